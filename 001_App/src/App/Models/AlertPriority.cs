@@ -1,0 +1,9 @@
+namespace App.Models
+{
+    public enum AlertPriority
+    {
+        Normal,
+
+        High
+    }
+}

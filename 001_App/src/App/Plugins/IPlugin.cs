@@ -1,0 +1,11 @@
+namespace App.Plugins
+{
+    public interface IPlugin
+    {
+        string Name { get; }
+
+        void Start();
+
+        bool IsReady();
+    }
+}

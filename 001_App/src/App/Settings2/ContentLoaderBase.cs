@@ -1,0 +1,9 @@
+namespace App.Settings2
+{
+    internal abstract class ContentLoaderBase
+    {
+        protected ContentLoaderBase()
+        {
+        }
+    }
+}

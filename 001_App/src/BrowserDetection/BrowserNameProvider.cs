@@ -1,0 +1,87 @@
+using System;
+using Fiddler;
+using Microsoft.Win32;
+
+namespace BrowserDetection
+{
+    /// <summary>
+    /// Provides current browser
+    /// </summary>
+    internal class BrowserNameProvider : IBrowserNameProvider
+    {
+        #region Singleton realization
+        /// <summary>
+        /// Instance of current class
+        /// </summary>
+        private static readonly IBrowserNameProvider ClassInstance = new BrowserNameProvider();
+
+        /// <summary>
+        /// Cached browser name.
+        /// </summary>
+        private string cachedBrowserName;
+
+        /// <summary>
+        /// Private constructor.
+        /// </summary>
+        private BrowserNameProvider()
+        {
+        }
+
+        /// <summary>
+        /// Current instance of current class
+        /// </summary>
+        public static IBrowserNameProvider Instance
+        {
+            get { return ClassInstance; }
+        }
+        #endregion
+
+        /// <summary>
+        /// Gets current browser name.
+        /// </summary>
+        /// <returns>Name of current user browser, or an empty string.</returns>
+        public string GetDetectedBrowser()
+        {
+            if (this.cachedBrowserName != null)
+            {
+                return this.cachedBrowserName;
+            }
+
+            try
+            {
+                using (RegistryKey rk = Registry.CurrentUser.OpenSubKey(CONFIG.GetRegPath("Root"), false))
+                {
+                    if (rk == null)
+                    {
+                        this.cachedBrowserName = string.Empty;
+                        return this.cachedBrowserName;
+                    }
+
+                    string s = rk.GetValue("DetectedBrowser") as string;
+
+                    if (string.IsNullOrEmpty(s))
+                    {
+                        this.cachedBrowserName = string.Empty;
+                        return this.cachedBrowserName;
+                    }
+
+                    int index = s.LastIndexOf('.');
+                    if (index > 0)
+                    {
+                        s = s.Remove(index);
+                    }
+
+                    this.cachedBrowserName = s;
+                    return this.cachedBrowserName;
+                }
+            }
+            catch (Exception ex)
+            {
+                FiddlerApplication.oTelemetry.TrackException(ex);
+
+                this.cachedBrowserName = string.Empty;
+                return this.cachedBrowserName;
+            }
+        }
+    }
+}

@@ -1,0 +1,5 @@
+using Fiddler;
+
+namespace Fiddler
+{
+}

@@ -1,0 +1,46 @@
+using System;
+using App.Network;
+
+namespace PlatformSupport
+{
+	internal class NullProxyHelper : IProxyHelper
+	{
+		private static NullProxyHelper instance;
+
+		private NullProxyHelper()
+		{
+		}
+
+		public static NullProxyHelper Instance
+		{
+			get
+			{
+				if (instance == null)
+				{
+					instance = new NullProxyHelper();
+				}
+				return instance;
+			}
+		}
+
+		public void Initialize()
+		{
+			throw new NotSupportedException("This method is not supported on your platform.");
+		}
+
+		public string GetVersion()
+		{
+			throw new NotSupportedException("This method is not supported on your platform.");
+		}
+
+		public void Reset()
+		{
+			throw new NotSupportedException("This method is not supported on your platform.");
+		}
+
+		public void SetProxy(string first, string second)
+		{
+			throw new NotSupportedException("This method is not supported on your platform.");
+		}
+	}
+}

@@ -7,13 +7,13 @@ namespace BrowserDetection
     /// <summary>
     /// Provides current browser
     /// </summary>
-    internal class BrowserNameProvider : IBrowserNameProvider
+    internal class BrowserNameProvider : IDescriptionProvider
     {
         #region Singleton realization
         /// <summary>
         /// Instance of current class
         /// </summary>
-        private static readonly IBrowserNameProvider ClassInstance = new BrowserNameProvider();
+        private static readonly IDescriptionProvider ClassInstance = new BrowserNameProvider();
 
         /// <summary>
         /// Cached browser name.
@@ -30,11 +30,19 @@ namespace BrowserDetection
         /// <summary>
         /// Current instance of current class
         /// </summary>
-        public static IBrowserNameProvider Instance
+        public static IDescriptionProvider Instance
         {
             get { return ClassInstance; }
         }
         #endregion
+
+        /// <summary>
+        /// The description is the detected browser's name.
+        /// </summary>
+        public string GetDescription()
+        {
+            return this.GetDetectedBrowser();
+        }
 
         /// <summary>
         /// Gets current browser name.

@@ -1,19 +1,18 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Text.RegularExpressions;
 using System.CodeDom.Compiler;
-using Microsoft.JScript;
 
 namespace Fiddler
 {
     public enum ScriptElement
     {
-        ToolsMenuItem = 0,
-        RulesMenuOption = 1,
-        ContextMenuItem = 2,
-        HideRequestBasedOnHostname = 3,
-        BreakRequestBasedOnUrl = 4,
-        HideResponseBasedOnStatus = 5,
-        BreakResponseBasedOnUrl = 6
+        ToolsAddIn = 0,
+        RuleMenuAddIn = 1,
+        ContextMenuAddIn = 2,
+        HideHost = 3,
+        BreakRequestURL = 4,
+        HideOnStatus = 5,
+        BreakResponseURL = 6
     }
 
     public enum ScriptLanguage

@@ -57,14 +57,14 @@ namespace Fiddler
                 }
 
                 rule.Group = this;
-                this.ViewItem.Items.Add(rule.listViewItem_0);
+                this.ViewItem.Items.Add(rule.ruleListItem);
             }
         }
 
         internal void RemoveRule(ResponderRule rule)
         {
             rule.Group = null;
-            this.ViewItem.Items.Remove(rule.listViewItem_0);
+            this.ViewItem.Items.Remove(rule.ruleListItem);
         }
     }
 }

@@ -79,7 +79,7 @@ namespace Fiddler
 			{
 				string path = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 				string text = path + Path.DirectorySeparatorChar + ResponderRule.SanitizeFileName(action);
-				text += Utilities.smethod_20(Utilities.TrimAfter(responseHeaders["Content-Type"], ";"));
+				text += Utilities.FileExtensionForMIMEType(Utilities.TrimAfter(responseHeaders["Content-Type"], ";"));
 				// File.Create overwrites any existing desktop file with the same name.
 				FileStream fileStream = File.Create(text);
 				bool flag = true;

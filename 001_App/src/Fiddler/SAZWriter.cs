@@ -1,9 +1,5 @@
 using System.IO;
 using System.Diagnostics.CodeAnalysis;
-using Xceed.Zip;
-using Xceed.FileSystem;
-using Xceed.Compression;
-using Xceed.Compression.Formats;
 
 namespace Fiddler
 {

@@ -3,6 +3,13 @@ using System;
 namespace Fiddler
 {
     /// <summary>
+    /// One message of a WebSocket connection (handed to IWSMInspector).
+    /// </summary>
+    public class WebSocketMessage
+    {
+    }
+
+    /// <summary>
     /// Powers of two so flags combine; for example, Assembled plus Breakpointed is 12.
     /// </summary>
     [Flags]

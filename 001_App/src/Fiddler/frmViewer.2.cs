@@ -16,13 +16,10 @@ using Fiddler;
 using Newtonsoft.Json;
 
 using Microsoft.Win32;
-using Telerik.NetworkConnections;
 
-using Analytics;
 using System.Net.Sockets;
 
 using App.Interop;
-using Diagnostics2;
 
 namespace Fiddler
 {

@@ -7,7 +7,269 @@ namespace Fiddler
 {
 	public partial class frmViewer : System.Windows.Forms.Form
 	{
+		public frmViewer()
+		{
+			InitializeComponent();
+			FiddlerApplication.UI = this;
+		}
+
+		/// <summary>
+		/// Clean up any resources being used.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && (components != null))
+			{
+				components.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
 		#region Designer Controls
+
+		private System.ComponentModel.IContainer components;
+		internal System.Windows.Forms.MainMenu mnuMain;
+		internal System.Windows.Forms.MenuItem FileMenu;
+		internal System.Windows.Forms.MenuItem miCaptureEnabled;
+		internal System.Windows.Forms.MenuItem FileSeparator1;
+		internal System.Windows.Forms.MenuItem NewViewerMenuItem;
+		internal System.Windows.Forms.MenuItem LoadArchiveMenuItem;
+		internal System.Windows.Forms.MenuItem RecentArchivesMenu;
+		internal System.Windows.Forms.MenuItem RecentArchivesSeparator;
+		internal System.Windows.Forms.MenuItem ClearRecentArchivesMenuItem;
+		internal System.Windows.Forms.MenuItem DeleteOldArchivesMenuItem;
+		internal System.Windows.Forms.MenuItem SaveMenu;
+		internal System.Windows.Forms.MenuItem SaveAllSessionsMenuItem;
+		internal System.Windows.Forms.MenuItem SaveSeparator1;
+		internal System.Windows.Forms.MenuItem SaveSelectedSessionsMenu;
+		internal System.Windows.Forms.MenuItem SaveSelectedAsZipMenuItem;
+		internal System.Windows.Forms.MenuItem SaveSelectedAsTextMenuItem;
+		internal System.Windows.Forms.MenuItem SaveSelectedSeparator;
+		internal System.Windows.Forms.MenuItem SaveSelectedHeadersAsTextMenuItem;
+		internal System.Windows.Forms.MenuItem SaveRequestsMenu;
+		internal System.Windows.Forms.MenuItem SaveAllRequestsMenuItem;
+		internal System.Windows.Forms.MenuItem SaveRequestBodyMenuItem;
+		internal System.Windows.Forms.MenuItem SaveResponsesMenu;
+		internal System.Windows.Forms.MenuItem SaveAllResponsesMenuItem;
+		internal System.Windows.Forms.MenuItem SaveResponseBodyMenuItem;
+		internal System.Windows.Forms.MenuItem OpenAsLocalFileMenuItem;
+		internal System.Windows.Forms.MenuItem FileSeparator2;
+		internal System.Windows.Forms.MenuItem ExitMenuItem;
+		internal System.Windows.Forms.MenuItem EditMenu;
+		internal System.Windows.Forms.MenuItem CopyMenu;
+		internal System.Windows.Forms.MenuItem CopySessionMenuItem;
+		internal System.Windows.Forms.MenuItem CopyUrlMenuItem;
+		internal System.Windows.Forms.MenuItem CopyHeadersMenuItem;
+		internal System.Windows.Forms.MenuItem CopyFullSummaryMenuItem;
+		internal System.Windows.Forms.MenuItem CopyBriefSummaryMenuItem;
+		internal System.Windows.Forms.MenuItem RemoveMenu;
+		internal System.Windows.Forms.MenuItem RemoveSelectedSessionsMenuItem;
+		internal System.Windows.Forms.MenuItem RemoveDeselectSessionsMenuItem;
+		internal System.Windows.Forms.MenuItem RemoveAllSessionsMenuItem;
+		internal System.Windows.Forms.MenuItem SelectAllMenuItem;
+		internal System.Windows.Forms.MenuItem UndeleteMenuItem;
+		internal System.Windows.Forms.MenuItem PasteToSessionMenuItem;
+		internal System.Windows.Forms.MenuItem EditSeparator1;
+		internal System.Windows.Forms.MenuItem MarkMenu;
+		internal System.Windows.Forms.MenuItem MarkStrikethroughMenuItem;
+		internal System.Windows.Forms.MenuItem miHighlightRed;
+		internal System.Windows.Forms.MenuItem miHighlightBlue;
+		internal System.Windows.Forms.MenuItem miHighlightGold;
+		internal System.Windows.Forms.MenuItem miHighlightGreen;
+		internal System.Windows.Forms.MenuItem miHighlightOrange;
+		internal System.Windows.Forms.MenuItem miHighlightPurple;
+		internal System.Windows.Forms.MenuItem MarkSeparator;
+		internal System.Windows.Forms.MenuItem miHighlightNone;
+		internal System.Windows.Forms.MenuItem UnlockEditMenuItem;
+		internal System.Windows.Forms.MenuItem EditSeparator2;
+		internal System.Windows.Forms.MenuItem FindSessionMenuItem;
+		internal System.Windows.Forms.MenuItem mnuRules;
+		internal System.Windows.Forms.MenuItem miManipulateIgnoreImages;
+		internal System.Windows.Forms.MenuItem miRulesIgnoreConnects;
+		internal System.Windows.Forms.MenuItem RulesSeparator1;
+		internal System.Windows.Forms.MenuItem AutoBreakpointsMenu;
+		internal System.Windows.Forms.MenuItem miRulesBreakAtRequest;
+		internal System.Windows.Forms.MenuItem miRulesBreakAtResponse;
+		internal System.Windows.Forms.MenuItem AutoBreakpointsDisabledMenuItem;
+		internal System.Windows.Forms.MenuItem AutoBreakpointsSeparator;
+		internal System.Windows.Forms.MenuItem IgnoreImagesMenuItem;
+		internal System.Windows.Forms.MenuItem CustomRulesMenuItem;
+		internal System.Windows.Forms.MenuItem RulesSeparator2;
+		internal System.Windows.Forms.MenuItem miManipulateRequireProxyAuth;
+		internal System.Windows.Forms.MenuItem miManipulateGZIP;
+		internal System.Windows.Forms.MenuItem miRulesRemoveEncoding;
+		internal System.Windows.Forms.MenuItem mnuTools;
+		internal System.Windows.Forms.MenuItem OptionsMenuItem;
+		internal System.Windows.Forms.MenuItem WinInetOptionsMenuItem;
+		internal System.Windows.Forms.MenuItem ToolsSeparator1;
+		internal System.Windows.Forms.MenuItem ClearWinInetCacheMenuItem;
+		internal System.Windows.Forms.MenuItem ClearWinInetCookiesMenuItem;
+		internal System.Windows.Forms.MenuItem ToolsSeparator2;
+		internal System.Windows.Forms.MenuItem TextWizardMenuItem;
+		internal System.Windows.Forms.MenuItem CompareTextMenuItem;
+		internal System.Windows.Forms.MenuItem ToolsSeparator3;
+		internal System.Windows.Forms.MenuItem ViewMenu;
+		internal System.Windows.Forms.MenuItem ShowToolbarMenuItem;
+		internal System.Windows.Forms.MenuItem ViewSeparator1;
+		internal System.Windows.Forms.MenuItem miViewDefault;
+		internal System.Windows.Forms.MenuItem miViewStacked;
+		internal System.Windows.Forms.MenuItem miViewWide;
+		internal System.Windows.Forms.MenuItem ViewSeparator2;
+		internal System.Windows.Forms.MenuItem TabsMenuItem;
+		internal System.Windows.Forms.MenuItem StatisticsMenuItem;
+		internal System.Windows.Forms.MenuItem InspectorMenuItem;
+		internal System.Windows.Forms.MenuItem ComposerMenuItem;
+		internal System.Windows.Forms.MenuItem ViewSeparator3;
+		internal System.Windows.Forms.MenuItem MinimizeToTrayMenuItem;
+		internal System.Windows.Forms.MenuItem AlwaysOnTopMenuItem;
+		internal System.Windows.Forms.MenuItem ViewSeparator4;
+		internal System.Windows.Forms.MenuItem SessionListFormatMenuItem;
+		internal System.Windows.Forms.MenuItem AutoScrollSessionListMenuItem;
+		internal System.Windows.Forms.MenuItem RefreshMenuItem;
+		internal System.Windows.Forms.MenuItem HelpMenu;
+		internal System.Windows.Forms.MenuItem WelcomeMenuItem;
+		internal System.Windows.Forms.MenuItem HelpMenuItem;
+		internal System.Windows.Forms.MenuItem GetFiddlerBookMenuItem;
+		internal System.Windows.Forms.MenuItem ForumMenuItem;
+		internal System.Windows.Forms.MenuItem HelpSeparator1;
+		internal System.Windows.Forms.MenuItem HttpReferenceMenuItem;
+		internal System.Windows.Forms.MenuItem HelpSeparator2;
+		internal System.Windows.Forms.MenuItem TroubleshootingMenuItem;
+		internal System.Windows.Forms.MenuItem GetPrioritySupportMenuItem;
+		internal System.Windows.Forms.MenuItem CheckForUpdatesMenuItem;
+		internal System.Windows.Forms.MenuItem SendFeedbackMenuItem;
+		internal System.Windows.Forms.MenuItem HelpSeparator3;
+		internal System.Windows.Forms.MenuItem AboutMenuItem;
+		internal System.Windows.Forms.ContextMenu mnuSessionContext;
+		internal System.Windows.Forms.MenuItem miAutoScroll;
+		internal System.Windows.Forms.MenuItem SessionContextSeparator1;
+		internal System.Windows.Forms.MenuItem miSessionCopy;
+		internal System.Windows.Forms.MenuItem CopyUrlOnlyMenuItem;
+		internal System.Windows.Forms.MenuItem CopyColumnsMenuItem;
+		internal System.Windows.Forms.MenuItem CopyBriefSummaryContextMenuItem;
+		internal System.Windows.Forms.MenuItem CopySeparator1;
+		internal System.Windows.Forms.MenuItem CopyHeadersContextMenuItem;
+		internal System.Windows.Forms.MenuItem CopySeparator2;
+		internal System.Windows.Forms.MenuItem CopySessionContextMenuItem;
+		internal System.Windows.Forms.MenuItem CopyResponseUriMenuItem;
+		internal System.Windows.Forms.MenuItem CopyFullSummaryContextMenuItem;
+		internal System.Windows.Forms.MenuItem miSessionSave;
+		internal System.Windows.Forms.MenuItem SaveSelectedSessionMenu;
+		internal System.Windows.Forms.MenuItem SaveSelectedZipMenuItem;
+		internal System.Windows.Forms.MenuItem miSessionSaveAs;
+		internal System.Windows.Forms.MenuItem SaveSelectedSeparator2;
+		internal System.Windows.Forms.MenuItem miSessionDelete;
+		internal System.Windows.Forms.MenuItem SaveSeparator2;
+		internal System.Windows.Forms.MenuItem SaveRequestsContextMenu;
+		internal System.Windows.Forms.MenuItem SaveAllRequestsContextMenuItem;
+		internal System.Windows.Forms.MenuItem miSessionRemove;
+		internal System.Windows.Forms.MenuItem SaveResponsesContextMenu;
+		internal System.Windows.Forms.MenuItem SaveAllResponsesContextMenuItem;
+		internal System.Windows.Forms.MenuItem miSessionResume;
+		internal System.Windows.Forms.MenuItem SaveAndOpenLocalFileMenuItem;
+		internal System.Windows.Forms.MenuItem miSessionRemoveAll;
+		internal System.Windows.Forms.MenuItem miSessionCopyUrl;
+		internal System.Windows.Forms.MenuItem miSessionSaveAll;
+		internal System.Windows.Forms.MenuItem RemoveAllContextMenuItem;
+		internal System.Windows.Forms.MenuItem miSessionHideMenu;
+		internal System.Windows.Forms.MenuItem SessionContextSeparator2;
+		internal System.Windows.Forms.MenuItem miSessionComment;
+		internal System.Windows.Forms.MenuItem miSessionColumnFilter;
+		internal System.Windows.Forms.MenuItem AverageMenuItem;
+		internal System.Windows.Forms.MenuItem miSessionMarkMenu;
+		internal System.Windows.Forms.MenuItem ContextMarkStrikethroughMenuItem;
+		internal System.Windows.Forms.MenuItem miMarkRed;
+		internal System.Windows.Forms.MenuItem miMarkBlue;
+		internal System.Windows.Forms.MenuItem miMarkGold;
+		internal System.Windows.Forms.MenuItem miMarkGreen;
+		internal System.Windows.Forms.MenuItem miMarkOrange;
+		internal System.Windows.Forms.MenuItem miMarkPurple;
+		internal System.Windows.Forms.MenuItem ContextMarkSeparator;
+		internal System.Windows.Forms.MenuItem miMarkNone;
+		internal System.Windows.Forms.MenuItem miSessionReplay;
+		internal System.Windows.Forms.MenuItem ReplayRequestMenuItem;
+		internal System.Windows.Forms.MenuItem ReplayUnconditionalMenuItem;
+		internal System.Windows.Forms.MenuItem ReplayAndEditMenuItem;
+		internal System.Windows.Forms.MenuItem ReissueAndVerifyMenuItem;
+		internal System.Windows.Forms.MenuItem ReplaySequentialMenuItem;
+		internal System.Windows.Forms.MenuItem ReplayFromComposerMenuItem;
+		internal System.Windows.Forms.MenuItem ReplaySeparator;
+		internal System.Windows.Forms.MenuItem RevisitInIEMenuItem;
+		internal System.Windows.Forms.MenuItem miSessionSelect;
+		internal System.Windows.Forms.MenuItem SelectParentMenuItem;
+		internal System.Windows.Forms.MenuItem SelectChildMenuItem;
+		internal System.Windows.Forms.MenuItem SelectDuplicateMenuItem;
+		internal System.Windows.Forms.MenuItem SelectMatchingValueMenuItem;
+		internal System.Windows.Forms.MenuItem miSessionCompare;
+		internal System.Windows.Forms.MenuItem miSessionCometPeek;
+		internal System.Windows.Forms.MenuItem miSessionAbort;
+		internal System.Windows.Forms.MenuItem miSessionCloneResponse;
+		internal System.Windows.Forms.MenuItem miSessionUnlock;
+		internal System.Windows.Forms.MenuItem SessionContextSeparator3;
+		internal System.Windows.Forms.MenuItem miSessionInspect;
+		internal System.Windows.Forms.MenuItem miSessionProperties;
+		internal System.Windows.Forms.ImageList imglSessionIcons;
+		internal System.Windows.Forms.StatusBar sbStatus;
+		internal System.Windows.Forms.StatusBarPanel sbpCapture;
+		internal System.Windows.Forms.StatusBarPanel sbpProcessFilter;
+		internal System.Windows.Forms.StatusBarPanel sbpBreakpoints;
+		internal System.Windows.Forms.StatusBarPanel sbpSelCount;
+		internal System.Windows.Forms.StatusBarPanel sbpMemory;
+		internal System.Windows.Forms.StatusBarPanel sbpInfo;
+		internal System.Windows.Forms.Panel pnlSessions;
+		internal Fiddler.SessionListView lvSessions;
+		internal System.Windows.Forms.ColumnHeader NumberColumnHeader;
+		internal System.Windows.Forms.ColumnHeader ResultColumnHeader;
+		internal System.Windows.Forms.ColumnHeader ProtocolColumnHeader;
+		internal System.Windows.Forms.ColumnHeader HostColumnHeader;
+		internal System.Windows.Forms.ColumnHeader UrlColumnHeader;
+		internal System.Windows.Forms.ColumnHeader BodyColumnHeader;
+		internal System.Windows.Forms.ColumnHeader CacheColumnHeader;
+		internal System.Windows.Forms.ColumnHeader ContentTypeColumnHeader;
+		internal System.Windows.Forms.ColumnHeader ProcessColumnHeader;
+		internal System.Windows.Forms.ColumnHeader CommentColumnHeader;
+		internal System.Windows.Forms.ColumnHeader CustomColumnHeader;
+		internal Fiddler.QuickExec txtExec;
+		internal System.Windows.Forms.Splitter splitterMain;
+		internal System.Windows.Forms.Panel pnlInspector;
+		internal System.Windows.Forms.TabControl tabsViews;
+		internal WelcomeScreen.Views.WinForms.WelcomeScreenTabItem WelcomeScreenTab;
+		internal System.Windows.Forms.TabPage pageStatistics;
+		internal System.Windows.Forms.TabPage pageInspector;
+		internal System.Windows.Forms.TabControl tabsResponse;
+		internal System.Windows.Forms.ContextMenu InspectorContextMenu;
+		internal System.Windows.Forms.MenuItem InspectorPropertiesMenuItem;
+		internal System.Windows.Forms.MenuItem CopyToImageMenuItem;
+		internal System.Windows.Forms.MenuItem InspectorSeparator;
+		internal System.Windows.Forms.MenuItem HideInspectorMenuItem;
+		internal System.Windows.Forms.Panel pnlInfoTip;
+		internal System.Windows.Forms.Button btnResponseBodyDropped;
+		internal System.Windows.Forms.Button btnDecodeResponse;
+		internal System.Windows.Forms.Panel pnlSessionControls;
+		internal System.Windows.Forms.ComboBox cbxLoadFrom;
+		internal System.Windows.Forms.Label lblBreakpoint;
+		internal System.Windows.Forms.Button btnTamperSendClient;
+		internal System.Windows.Forms.Button btnTamperSendServer;
+		internal System.Windows.Forms.Splitter splitterInspector;
+		internal System.Windows.Forms.TabControl tabsRequest;
+		internal System.Windows.Forms.Panel pnlInfoTipRequest;
+		internal System.Windows.Forms.Button btnDecodeRequest;
+		internal System.Windows.Forms.Panel pnlInfoBar;
+		internal System.Windows.Forms.Button btnPromptHTTPS;
+		internal System.Windows.Forms.TabPage pageResponder;
+		internal System.Windows.Forms.TabPage pageBuilder;
+		internal System.Windows.Forms.SaveFileDialog SaveFileDialog;
+		internal System.Windows.Forms.NotifyIcon TrayIcon;
+		internal System.Windows.Forms.ContextMenuStrip mnuNotify;
+		internal System.Windows.Forms.ToolStripMenuItem miNotifyRestore;
+		internal System.Windows.Forms.ToolStripMenuItem miNotifyCapturing;
+		internal System.Windows.Forms.ToolStripSeparator toolStripMenuItem1;
+		internal System.Windows.Forms.ToolStripMenuItem miNotifyExit;
+		internal System.Windows.Forms.SaveFileDialog SaveArchiveDialog;
+		internal System.Windows.Forms.OpenFileDialog OpenArchiveDialog;
+		internal System.Windows.Forms.ImageList imglToolbar;
+		internal System.Windows.Forms.Panel pnlTopNotice;
+		internal System.Windows.Forms.Button btnWarnDetached;
 
 		/// <summary>
 		/// Required designer method. Do not modify.
@@ -390,13 +652,13 @@ namespace Fiddler
             this.SaveSelectedAsZipMenuItem.DefaultItem = true;
             this.SaveSelectedAsZipMenuItem.Index = 0;
             this.SaveSelectedAsZipMenuItem.Text = "&存档在ZIP";
-            this.SaveSelectedAsZipMenuItem.Click += new System.EventHandler(this.menuItem_89_Click);
+            this.SaveSelectedAsZipMenuItem.Click += new System.EventHandler(this.OnSaveSessionsToZipClick);
             // 
             // SaveSelectedAsTextMenuItem
             // 
             this.SaveSelectedAsTextMenuItem.Index = 1;
             this.SaveSelectedAsTextMenuItem.Text = "&到文本";
-            this.SaveSelectedAsTextMenuItem.Click += new System.EventHandler(this.menuItem_83_Click);
+            this.SaveSelectedAsTextMenuItem.Click += new System.EventHandler(this.OnSaveSessionsClick);
             // 
             // SaveSelectedSeparator
             // 
@@ -407,7 +669,7 @@ namespace Fiddler
             // 
             this.SaveSelectedHeadersAsTextMenuItem.Index = 3;
             this.SaveSelectedHeadersAsTextMenuItem.Text = "到文本(&仅标头)...";
-            this.SaveSelectedHeadersAsTextMenuItem.Click += new System.EventHandler(this.menuItem_84_Click);
+            this.SaveSelectedHeadersAsTextMenuItem.Click += new System.EventHandler(this.OnSaveHeadersClick);
             // 
             // SaveRequestsMenu
             // 
@@ -421,13 +683,13 @@ namespace Fiddler
             // 
             this.SaveAllRequestsMenuItem.Index = 0;
             this.SaveAllRequestsMenuItem.Text = "&全部请求.";
-            this.SaveAllRequestsMenuItem.Click += new System.EventHandler(this.menuItem_85_Click);
+            this.SaveAllRequestsMenuItem.Click += new System.EventHandler(this.OnSaveRequestsClick);
             // 
             // SaveRequestBodyMenuItem
             // 
             this.SaveRequestBodyMenuItem.Index = 1;
             this.SaveRequestBodyMenuItem.Text = "&请求主体";
-            this.SaveRequestBodyMenuItem.Click += new System.EventHandler(this.menuItem_86_Click);
+            this.SaveRequestBodyMenuItem.Click += new System.EventHandler(this.OnSaveRequestBodyClick);
             // 
             // SaveResponsesMenu
             // 
@@ -442,19 +704,19 @@ namespace Fiddler
             // 
             this.SaveAllResponsesMenuItem.Index = 0;
             this.SaveAllResponsesMenuItem.Text = "&全部响应";
-            this.SaveAllResponsesMenuItem.Click += new System.EventHandler(this.menuItem_87_Click);
+            this.SaveAllResponsesMenuItem.Click += new System.EventHandler(this.OnSaveResponsesClick);
             // 
             // SaveResponseBodyMenuItem
             // 
             this.SaveResponseBodyMenuItem.Index = 1;
             this.SaveResponseBodyMenuItem.Text = "&响应主体";
-            this.SaveResponseBodyMenuItem.Click += new System.EventHandler(this.menuItem_88_Click);
+            this.SaveResponseBodyMenuItem.Click += new System.EventHandler(this.OnSaveResponseBodyClick);
             // 
             // OpenAsLocalFileMenuItem
             // 
             this.OpenAsLocalFileMenuItem.Index = 2;
             this.OpenAsLocalFileMenuItem.Text = "&打开为本地文件";
-            this.OpenAsLocalFileMenuItem.Click += new System.EventHandler(this.menuItem_142_Click);
+            this.OpenAsLocalFileMenuItem.Click += new System.EventHandler(this.miFileSaveAndOpenResponse_Click);
             // 
             // FileSeparator2
             // 
@@ -499,31 +761,31 @@ namespace Fiddler
             // 
             this.CopySessionMenuItem.Index = 0;
             this.CopySessionMenuItem.Text = "&会话\tCtrl+Shift+S";
-            this.CopySessionMenuItem.Click += new System.EventHandler(this.menuItem_73_Click);
+            this.CopySessionMenuItem.Click += new System.EventHandler(this.OnCopyClick);
             // 
             // CopyUrlMenuItem
             // 
             this.CopyUrlMenuItem.Index = 1;
             this.CopyUrlMenuItem.Text = "&仅URL\tCtrl+U";
-            this.CopyUrlMenuItem.Click += new System.EventHandler(this.menuItem_97_Click);
+            this.CopyUrlMenuItem.Click += new System.EventHandler(this.OnCopyUrlClick);
             // 
             // CopyHeadersMenuItem
             // 
             this.CopyHeadersMenuItem.Index = 2;
             this.CopyHeadersMenuItem.Text = "&仅标头\tCtrl+Shift+C";
-            this.CopyHeadersMenuItem.Click += new System.EventHandler(this.menuItem_98_Click);
+            this.CopyHeadersMenuItem.Click += new System.EventHandler(this.OnCopyHeadersClick);
             // 
             // CopyFullSummaryMenuItem
             // 
             this.CopyFullSummaryMenuItem.Index = 3;
             this.CopyFullSummaryMenuItem.Text = "&完整摘要\tCtrl+C";
-            this.CopyFullSummaryMenuItem.Click += new System.EventHandler(this.menuItem_99_Click);
+            this.CopyFullSummaryMenuItem.Click += new System.EventHandler(this.OnCopySummaryClick);
             // 
             // CopyBriefSummaryMenuItem
             // 
             this.CopyBriefSummaryMenuItem.Index = 4;
             this.CopyBriefSummaryMenuItem.Text = "&简介摘要\tCtrl+Shift+T";
-            this.CopyBriefSummaryMenuItem.Click += new System.EventHandler(this.menuItem_100_Click);
+            this.CopyBriefSummaryMenuItem.Click += new System.EventHandler(this.OnCopyHeadlinesClick);
             // 
             // RemoveMenu
             // 
@@ -539,19 +801,19 @@ namespace Fiddler
             // 
             this.RemoveSelectedSessionsMenuItem.Index = 0;
             this.RemoveSelectedSessionsMenuItem.Text = "&选中的会话\tDel";
-            this.RemoveSelectedSessionsMenuItem.Click += new System.EventHandler(this.menuItem_80_Click);
+            this.RemoveSelectedSessionsMenuItem.Click += new System.EventHandler(this.OnRemoveSelectedClick);
             // 
             // RemoveDeselectSessionsMenuItem
             // 
             this.RemoveDeselectSessionsMenuItem.Index = 1;
             this.RemoveDeselectSessionsMenuItem.Text = "&取消会话选择\tShift+Del";
-            this.RemoveDeselectSessionsMenuItem.Click += new System.EventHandler(this.menuItem_81_Click);
+            this.RemoveDeselectSessionsMenuItem.Click += new System.EventHandler(this.OnRemoveUnselectedClick);
             // 
             // RemoveAllSessionsMenuItem
             // 
             this.RemoveAllSessionsMenuItem.Index = 2;
             this.RemoveAllSessionsMenuItem.Text = "&所有会话\tCtrl+X";
-            this.RemoveAllSessionsMenuItem.Click += new System.EventHandler(this.menuItem_82_Click);
+            this.RemoveAllSessionsMenuItem.Click += new System.EventHandler(this.OnRemoveAllClick);
             // 
             // SelectAllMenuItem
             // 
@@ -601,37 +863,37 @@ namespace Fiddler
             // 
             this.miHighlightRed.Index = 1;
             this.miHighlightRed.Text = "&红色\tCtrl+1";
-            this.miHighlightRed.Click += new System.EventHandler(this.menuItem_90_Click);
+            this.miHighlightRed.Click += new System.EventHandler(this.OnMarkClick);
             // 
             // miHighlightBlue
             // 
             this.miHighlightBlue.Index = 2;
             this.miHighlightBlue.Text = "&蓝色\tCtrl+2";
-            this.miHighlightBlue.Click += new System.EventHandler(this.menuItem_91_Click);
+            this.miHighlightBlue.Click += new System.EventHandler(this.OnMarkClick);
             // 
             // miHighlightGold
             // 
             this.miHighlightGold.Index = 3;
             this.miHighlightGold.Text = "&金色\tCtrl+3";
-            this.miHighlightGold.Click += new System.EventHandler(this.menuItem_92_Click);
+            this.miHighlightGold.Click += new System.EventHandler(this.OnMarkClick);
             // 
             // miHighlightGreen
             // 
             this.miHighlightGreen.Index = 4;
             this.miHighlightGreen.Text = "&绿色\tCtrl+4";
-            this.miHighlightGreen.Click += new System.EventHandler(this.menuItem_93_Click);
+            this.miHighlightGreen.Click += new System.EventHandler(this.OnMarkClick);
             // 
             // miHighlightOrange
             // 
             this.miHighlightOrange.Index = 5;
             this.miHighlightOrange.Text = "&橙色\tCtrl+5";
-            this.miHighlightOrange.Click += new System.EventHandler(this.menuItem_94_Click);
+            this.miHighlightOrange.Click += new System.EventHandler(this.OnMarkClick);
             // 
             // miHighlightPurple
             // 
             this.miHighlightPurple.Index = 6;
             this.miHighlightPurple.Text = "&紫色\tCtrl+6";
-            this.miHighlightPurple.Click += new System.EventHandler(this.menuItem_95_Click);
+            this.miHighlightPurple.Click += new System.EventHandler(this.OnMarkClick);
             // 
             // MarkSeparator
             // 
@@ -642,7 +904,7 @@ namespace Fiddler
             // 
             this.miHighlightNone.Index = 8;
             this.miHighlightNone.Text = "&取消标记\tCtrl+0";
-            this.miHighlightNone.Click += new System.EventHandler(this.menuItem_96_Click);
+            this.miHighlightNone.Click += new System.EventHandler(this.OnMarkClick);
             // 
             // UnlockEditMenuItem
             // 
@@ -711,7 +973,7 @@ namespace Fiddler
             this.miRulesBreakAtRequest.RadioCheck = true;
             this.miRulesBreakAtRequest.Shortcut = System.Windows.Forms.Shortcut.F11;
             this.miRulesBreakAtRequest.Text = "&之前请求";
-            this.miRulesBreakAtRequest.Click += new System.EventHandler(this.miRulesBreakAtRequest_Click);
+            this.miRulesBreakAtRequest.Click += new System.EventHandler(this.OnBreakpointModeClick);
             // 
             // miRulesBreakAtResponse
             // 
@@ -719,7 +981,7 @@ namespace Fiddler
             this.miRulesBreakAtResponse.RadioCheck = true;
             this.miRulesBreakAtResponse.Shortcut = System.Windows.Forms.Shortcut.AltF11;
             this.miRulesBreakAtResponse.Text = "&之后请求";
-            this.miRulesBreakAtResponse.Click += new System.EventHandler(this.miRulesBreakAtResponse_Click);
+            this.miRulesBreakAtResponse.Click += new System.EventHandler(this.OnBreakpointModeClick);
             // 
             // AutoBreakpointsDisabledMenuItem
             // 
@@ -728,7 +990,7 @@ namespace Fiddler
             this.AutoBreakpointsDisabledMenuItem.RadioCheck = true;
             this.AutoBreakpointsDisabledMenuItem.Shortcut = System.Windows.Forms.Shortcut.ShiftF11;
             this.AutoBreakpointsDisabledMenuItem.Text = "&禁用";
-            this.AutoBreakpointsDisabledMenuItem.Click += new System.EventHandler(this.menuItem_58_Click);
+            this.AutoBreakpointsDisabledMenuItem.Click += new System.EventHandler(this.OnBreakpointModeClick);
             // 
             // AutoBreakpointsSeparator
             // 
@@ -834,7 +1096,7 @@ namespace Fiddler
             // 
             this.CompareTextMenuItem.Index = 7;
             this.CompareTextMenuItem.Text = "&比较文本\tCtrl+W";
-            this.CompareTextMenuItem.Click += new System.EventHandler(this.menuItem_71_Click);
+            this.CompareTextMenuItem.Click += new System.EventHandler(this.OnCompareClick);
             // 
             // ToolsSeparator3
             // 
@@ -882,21 +1144,21 @@ namespace Fiddler
             this.miViewDefault.Index = 2;
             this.miViewDefault.RadioCheck = true;
             this.miViewDefault.Text = "&默认布局";
-            this.miViewDefault.Click += new System.EventHandler(this.miViewDefault_Click);
+            this.miViewDefault.Click += new System.EventHandler(this.OnViewLayoutClick);
             // 
             // miViewStacked
             // 
             this.miViewStacked.Index = 3;
             this.miViewStacked.RadioCheck = true;
             this.miViewStacked.Text = "&堆叠布局";
-            this.miViewStacked.Click += new System.EventHandler(this.miViewStacked_Click);
+            this.miViewStacked.Click += new System.EventHandler(this.OnViewLayoutClick);
             // 
             // miViewWide
             // 
             this.miViewWide.Index = 4;
             this.miViewWide.RadioCheck = true;
             this.miViewWide.Text = "&宽松布局";
-            this.miViewWide.Click += new System.EventHandler(this.miViewWide_Click);
+            this.miViewWide.Click += new System.EventHandler(this.OnViewLayoutClick);
             // 
             // ViewSeparator2
             // 
@@ -1085,7 +1347,7 @@ namespace Fiddler
             this.miAutoScroll.Checked = true;
             this.miAutoScroll.Index = 0;
             this.miAutoScroll.Text = "自动滚动会话列表";
-            this.miAutoScroll.Click += new System.EventHandler(this.menuItem_123_Click);
+            this.miAutoScroll.Click += new System.EventHandler(this.miAutoScroll_Click);
             // 
             // SessionContextSeparator1
             // 
@@ -1111,19 +1373,19 @@ namespace Fiddler
             // 
             this.CopyUrlOnlyMenuItem.Index = 0;
             this.CopyUrlOnlyMenuItem.Text = "仅 &Url\tCtrl+U";
-            this.CopyUrlOnlyMenuItem.Click += new System.EventHandler(this.menuItem_48_Click);
+            this.CopyUrlOnlyMenuItem.Click += new System.EventHandler(this.OnCopyUrlClick);
             // 
             // CopyColumnsMenuItem
             // 
             this.CopyColumnsMenuItem.Index = 1;
             this.CopyColumnsMenuItem.Text = "&列";
-            this.CopyColumnsMenuItem.Click += new System.EventHandler(this.menuItem_129_Click);
+            this.CopyColumnsMenuItem.Click += new System.EventHandler(this.miSessionCopyColumn_Click);
             // 
             // CopyBriefSummaryContextMenuItem
             // 
             this.CopyBriefSummaryContextMenuItem.Index = 2;
             this.CopyBriefSummaryContextMenuItem.Text = "&简洁摘要\tCtrl+Shift+T";
-            this.CopyBriefSummaryContextMenuItem.Click += new System.EventHandler(this.menuItem_41_Click);
+            this.CopyBriefSummaryContextMenuItem.Click += new System.EventHandler(this.OnCopyHeadlinesClick);
             // 
             // CopySeparator1
             // 
@@ -1135,7 +1397,7 @@ namespace Fiddler
             this.CopyHeadersContextMenuItem.DefaultItem = true;
             this.CopyHeadersContextMenuItem.Index = 4;
             this.CopyHeadersContextMenuItem.Text = "&仅标头\tCtrl+Shift+C";
-            this.CopyHeadersContextMenuItem.Click += new System.EventHandler(this.menuItem_20_Click);
+            this.CopyHeadersContextMenuItem.Click += new System.EventHandler(this.OnCopyHeadersClick);
             // 
             // CopySeparator2
             // 
@@ -1146,19 +1408,19 @@ namespace Fiddler
             // 
             this.CopySessionContextMenuItem.Index = 6;
             this.CopySessionContextMenuItem.Text = "&会话\tCtrl+Shift+S";
-            this.CopySessionContextMenuItem.Click += new System.EventHandler(this.menuItem_19_Click);
+            this.CopySessionContextMenuItem.Click += new System.EventHandler(this.OnCopyClick);
             // 
             // CopyResponseUriMenuItem
             // 
             this.CopyResponseUriMenuItem.Index = 7;
             this.CopyResponseUriMenuItem.Text = "响应数据&URI";
-            this.CopyResponseUriMenuItem.Click += new System.EventHandler(this.menuItem_143_Click);
+            this.CopyResponseUriMenuItem.Click += new System.EventHandler(this.miSessionCopyDataUri_Click);
             // 
             // CopyFullSummaryContextMenuItem
             // 
             this.CopyFullSummaryContextMenuItem.Index = 8;
             this.CopyFullSummaryContextMenuItem.Text = "&全部摘要\tCtrl+C";
-            this.CopyFullSummaryContextMenuItem.Click += new System.EventHandler(this.menuItem_50_Click);
+            this.CopyFullSummaryContextMenuItem.Click += new System.EventHandler(this.OnCopySummaryClick);
             // 
             // miSessionSave
             // 
@@ -1186,13 +1448,13 @@ namespace Fiddler
             this.SaveSelectedZipMenuItem.DefaultItem = true;
             this.SaveSelectedZipMenuItem.Index = 0;
             this.SaveSelectedZipMenuItem.Text = "&存档在ZIP";
-            this.SaveSelectedZipMenuItem.Click += new System.EventHandler(this.menuItem_59_Click);
+            this.SaveSelectedZipMenuItem.Click += new System.EventHandler(this.OnSaveSessionsToZipClick);
             // 
             // miSessionSaveAs
             // 
             this.miSessionSaveAs.Index = 1;
             this.miSessionSaveAs.Text = "到文本...";
-            this.miSessionSaveAs.Click += new System.EventHandler(this.menuItem_12_Click);
+            this.miSessionSaveAs.Click += new System.EventHandler(this.OnSaveSessionsClick);
             // 
             // SaveSelectedSeparator2
             // 
@@ -1203,7 +1465,7 @@ namespace Fiddler
             // 
             this.miSessionDelete.Index = 3;
             this.miSessionDelete.Text = "到文本(&仅标头)...";
-            this.miSessionDelete.Click += new System.EventHandler(this.menuItem_18_Click);
+            this.miSessionDelete.Click += new System.EventHandler(this.OnSaveHeadersClick);
             // 
             // SaveSeparator2
             // 
@@ -1223,13 +1485,13 @@ namespace Fiddler
             this.SaveAllRequestsContextMenuItem.DefaultItem = true;
             this.SaveAllRequestsContextMenuItem.Index = 0;
             this.SaveAllRequestsContextMenuItem.Text = "&全部请求";
-            this.SaveAllRequestsContextMenuItem.Click += new System.EventHandler(this.menuItem_62_Click);
+            this.SaveAllRequestsContextMenuItem.Click += new System.EventHandler(this.OnSaveRequestsClick);
             // 
             // miSessionRemove
             // 
             this.miSessionRemove.Index = 1;
             this.miSessionRemove.Text = "&请求主体";
-            this.miSessionRemove.Click += new System.EventHandler(this.menuItem_17_Click);
+            this.miSessionRemove.Click += new System.EventHandler(this.OnSaveRequestBodyClick);
             // 
             // SaveResponsesContextMenu
             // 
@@ -1243,20 +1505,20 @@ namespace Fiddler
             // 
             this.SaveAllResponsesContextMenuItem.Index = 0;
             this.SaveAllResponsesContextMenuItem.Text = "&全部响应";
-            this.SaveAllResponsesContextMenuItem.Click += new System.EventHandler(this.menuItem_61_Click);
+            this.SaveAllResponsesContextMenuItem.Click += new System.EventHandler(this.OnSaveResponsesClick);
             // 
             // miSessionResume
             // 
             this.miSessionResume.DefaultItem = true;
             this.miSessionResume.Index = 1;
             this.miSessionResume.Text = "&响应主体";
-            this.miSessionResume.Click += new System.EventHandler(this.menuItem_10_Click);
+            this.miSessionResume.Click += new System.EventHandler(this.OnSaveResponseBodyClick);
             // 
             // SaveAndOpenLocalFileMenuItem
             // 
             this.SaveAndOpenLocalFileMenuItem.Index = 4;
             this.SaveAndOpenLocalFileMenuItem.Text = "...并打开为本地&文件";
-            this.SaveAndOpenLocalFileMenuItem.Click += new System.EventHandler(this.menuItem_139_Click);
+            this.SaveAndOpenLocalFileMenuItem.Click += new System.EventHandler(this.OnSaveAndOpenResponseClick);
             // 
             // miSessionRemoveAll
             // 
@@ -1271,25 +1533,25 @@ namespace Fiddler
             // 
             this.miSessionCopyUrl.Index = 0;
             this.miSessionCopyUrl.Text = "&选择会话\tDel";
-            this.miSessionCopyUrl.Click += new System.EventHandler(this.menuItem_16_Click);
+            this.miSessionCopyUrl.Click += new System.EventHandler(this.OnRemoveSelectedClick);
             // 
             // miSessionSaveAll
             // 
             this.miSessionSaveAll.Index = 1;
             this.miSessionSaveAll.Text = "&取消选择会话\tShift+Del";
-            this.miSessionSaveAll.Click += new System.EventHandler(this.menuItem_40_Click);
+            this.miSessionSaveAll.Click += new System.EventHandler(this.OnRemoveUnselectedClick);
             // 
             // RemoveAllContextMenuItem
             // 
             this.RemoveAllContextMenuItem.Index = 2;
             this.RemoveAllContextMenuItem.Text = "&所有会话\tCtrl+X";
-            this.RemoveAllContextMenuItem.Click += new System.EventHandler(this.menuItem_14_Click);
+            this.RemoveAllContextMenuItem.Click += new System.EventHandler(this.OnRemoveAllClick);
             // 
             // miSessionHideMenu
             // 
             this.miSessionHideMenu.Index = 5;
             this.miSessionHideMenu.Text = "&立即过滤";
-            this.miSessionHideMenu.Popup += new System.EventHandler(this.menuItem_134_Popup);
+            this.miSessionHideMenu.Popup += new System.EventHandler(this.miSessionHideMenu_Popup);
             // 
             // SessionContextSeparator2
             // 
@@ -1300,7 +1562,7 @@ namespace Fiddler
             // 
             this.miSessionComment.Index = 7;
             this.miSessionComment.Text = "描述/注释&t...\tM";
-            this.miSessionComment.Click += new System.EventHandler(this.menuItem_125_Click);
+            this.miSessionComment.Click += new System.EventHandler(this.miSessionComment_Click);
             // 
             // miSessionColumnFilter
             // 
@@ -1341,37 +1603,37 @@ namespace Fiddler
             // 
             this.miMarkRed.Index = 1;
             this.miMarkRed.Text = "&红色\tCtrl+1";
-            this.miMarkRed.Click += new System.EventHandler(this.menuItem_22_Click);
+            this.miMarkRed.Click += new System.EventHandler(this.OnMarkClick);
             // 
             // miMarkBlue
             // 
             this.miMarkBlue.Index = 2;
             this.miMarkBlue.Text = "&蓝色\tCtrl+2";
-            this.miMarkBlue.Click += new System.EventHandler(this.menuItem_23_Click);
+            this.miMarkBlue.Click += new System.EventHandler(this.OnMarkClick);
             // 
             // miMarkGold
             // 
             this.miMarkGold.Index = 3;
             this.miMarkGold.Text = "&金色\tCtrl+3";
-            this.miMarkGold.Click += new System.EventHandler(this.menuItem_27_Click);
+            this.miMarkGold.Click += new System.EventHandler(this.OnMarkClick);
             // 
             // miMarkGreen
             // 
             this.miMarkGreen.Index = 4;
             this.miMarkGreen.Text = "&绿色\tCtrl+4";
-            this.miMarkGreen.Click += new System.EventHandler(this.menuItem_24_Click);
+            this.miMarkGreen.Click += new System.EventHandler(this.OnMarkClick);
             // 
             // miMarkOrange
             // 
             this.miMarkOrange.Index = 5;
             this.miMarkOrange.Text = "&橙色\tCtrl+5";
-            this.miMarkOrange.Click += new System.EventHandler(this.menuItem_25_Click);
+            this.miMarkOrange.Click += new System.EventHandler(this.OnMarkClick);
             // 
             // miMarkPurple
             // 
             this.miMarkPurple.Index = 6;
             this.miMarkPurple.Text = "&紫色\tCtrl+6";
-            this.miMarkPurple.Click += new System.EventHandler(this.menuItem_26_Click);
+            this.miMarkPurple.Click += new System.EventHandler(this.OnMarkClick);
             // 
             // ContextMarkSeparator
             // 
@@ -1382,7 +1644,7 @@ namespace Fiddler
             // 
             this.miMarkNone.Index = 8;
             this.miMarkNone.Text = "&取消标记\tCtrl+0";
-            this.miMarkNone.Click += new System.EventHandler(this.menuItem_29_Click);
+            this.miMarkNone.Click += new System.EventHandler(this.OnMarkClick);
             // 
             // miSessionReplay
             // 
@@ -1402,25 +1664,25 @@ namespace Fiddler
             // 
             this.ReplayRequestMenuItem.Index = 0;
             this.ReplayRequestMenuItem.Text = "&重放请求\tR";
-            this.ReplayRequestMenuItem.Click += new System.EventHandler(this.menuItem_117_Click);
+            this.ReplayRequestMenuItem.Click += new System.EventHandler(this.OnReissueSelectedClick);
             // 
             // ReplayUnconditionalMenuItem
             // 
             this.ReplayUnconditionalMenuItem.Index = 1;
             this.ReplayUnconditionalMenuItem.Text = "&无条件重放\tU";
-            this.ReplayUnconditionalMenuItem.Click += new System.EventHandler(this.menuItem_118_Click);
+            this.ReplayUnconditionalMenuItem.Click += new System.EventHandler(this.OnUnconditionalReissueClick);
             // 
             // ReplayAndEditMenuItem
             // 
             this.ReplayAndEditMenuItem.Index = 2;
             this.ReplayAndEditMenuItem.Text = "&重放并编辑\tE";
-            this.ReplayAndEditMenuItem.Click += new System.EventHandler(this.menuItem_135_Click);
+            this.ReplayAndEditMenuItem.Click += new System.EventHandler(this.OnReissueBreakClick);
             // 
             // ReissueAndVerifyMenuItem
             // 
             this.ReissueAndVerifyMenuItem.Index = 3;
             this.ReissueAndVerifyMenuItem.Text = "&重新签发并验证\tV";
-            this.ReissueAndVerifyMenuItem.Click += new System.EventHandler(this.menuItem_151_Click);
+            this.ReissueAndVerifyMenuItem.Click += new System.EventHandler(this.OnReissueSessionsClick);
             // 
             // ReplaySequentialMenuItem
             // 
@@ -1432,7 +1694,7 @@ namespace Fiddler
             // 
             this.ReplayFromComposerMenuItem.Index = 5;
             this.ReplayFromComposerMenuItem.Text = "&从组合器重放";
-            this.ReplayFromComposerMenuItem.Click += new System.EventHandler(this.menuItem_144_Click);
+            this.ReplayFromComposerMenuItem.Click += new System.EventHandler(this.OnComposeByCloningClick);
             // 
             // ReplaySeparator
             // 
@@ -1443,7 +1705,7 @@ namespace Fiddler
             // 
             this.RevisitInIEMenuItem.Index = 7;
             this.RevisitInIEMenuItem.Text = "在&IE中重新访问";
-            this.RevisitInIEMenuItem.Click += new System.EventHandler(this.menuItem_119_Click);
+            this.RevisitInIEMenuItem.Click += new System.EventHandler(this.miSessionRevisit_Click);
             // 
             // miSessionSelect
             // 
@@ -1459,55 +1721,55 @@ namespace Fiddler
             // 
             this.SelectParentMenuItem.Index = 0;
             this.SelectParentMenuItem.Text = "&父请求\tP";
-            this.SelectParentMenuItem.Click += new System.EventHandler(this.menuItem_120_Click);
+            this.SelectParentMenuItem.Click += new System.EventHandler(this.OnSelectParentClick);
             // 
             // SelectChildMenuItem
             // 
             this.SelectChildMenuItem.Index = 1;
             this.SelectChildMenuItem.Text = "&子请求\tC";
-            this.SelectChildMenuItem.Click += new System.EventHandler(this.menuItem_121_Click);
+            this.SelectChildMenuItem.Click += new System.EventHandler(this.OnSelectChildrenClick);
             // 
             // SelectDuplicateMenuItem
             // 
             this.SelectDuplicateMenuItem.Index = 2;
             this.SelectDuplicateMenuItem.Text = "&重复请求\tD";
-            this.SelectDuplicateMenuItem.Click += new System.EventHandler(this.menuItem_122_Click);
+            this.SelectDuplicateMenuItem.Click += new System.EventHandler(this.OnSelectDuplicatesClick);
             // 
             // SelectMatchingValueMenuItem
             // 
             this.SelectMatchingValueMenuItem.Index = 3;
             this.SelectMatchingValueMenuItem.Text = "匹配值\tAlt+Click";
-            this.SelectMatchingValueMenuItem.Click += new System.EventHandler(this.menuItem_156_Click);
+            this.SelectMatchingValueMenuItem.Click += new System.EventHandler(this.OnSelectMatchingColumnClick);
             // 
             // miSessionCompare
             // 
             this.miSessionCompare.Index = 12;
             this.miSessionCompare.Text = "&比较\tCtrl+W";
-            this.miSessionCompare.Click += new System.EventHandler(this.menuItem_42_Click);
+            this.miSessionCompare.Click += new System.EventHandler(this.OnCompareClick);
             // 
             // miSessionCometPeek
             // 
             this.miSessionCometPeek.Index = 13;
             this.miSessionCometPeek.Text = "COMETPeek(慧眼)";
-            this.miSessionCometPeek.Click += new System.EventHandler(this.menuItem_131_Click);
+            this.miSessionCometPeek.Click += new System.EventHandler(this.miSessionCometPeek_Click);
             // 
             // miSessionAbort
             // 
             this.miSessionAbort.Index = 14;
             this.miSessionAbort.Text = "终止会话";
-            this.miSessionAbort.Click += new System.EventHandler(this.menuItem_130_Click);
+            this.miSessionAbort.Click += new System.EventHandler(this.miSessionAbort_Click);
             // 
             // miSessionCloneResponse
             // 
             this.miSessionCloneResponse.Index = 15;
             this.miSessionCloneResponse.Text = "&克隆响应";
-            this.miSessionCloneResponse.Click += new System.EventHandler(this.menuItem_106_Click);
+            this.miSessionCloneResponse.Click += new System.EventHandler(this.miSessionCloneResponse_Click);
             // 
             // miSessionUnlock
             // 
             this.miSessionUnlock.Index = 16;
             this.miSessionUnlock.Text = "&解锁编辑\tF2";
-            this.miSessionUnlock.Click += new System.EventHandler(this.menuItem_126_Click);
+            this.miSessionUnlock.Click += new System.EventHandler(this.miSessionUnlock_Click);
             // 
             // SessionContextSeparator3
             // 
@@ -1681,12 +1943,12 @@ namespace Fiddler
             this.lvSessions.TabIndex = 1;
             this.lvSessions.UseCompatibleStateImageBehavior = false;
             this.lvSessions.View = System.Windows.Forms.View.Details;
-            this.lvSessions.ItemShowProperties += new System.EventHandler(this.lvSessions_ItemShowProperties);
+            this.lvSessions.ItemShowProperties += new System.EventHandler(this.miSessionProperties_Click);
             this.lvSessions.ItemDrag += new System.Windows.Forms.ItemDragEventHandler(this.lvSessions_ItemDrag);
             this.lvSessions.SelectedIndexChanged += new System.EventHandler(this.lvSessions_SelectedIndexChanged);
             this.lvSessions.DragDrop += new System.Windows.Forms.DragEventHandler(this.lvSessions_DragDrop);
             this.lvSessions.DragEnter += new System.Windows.Forms.DragEventHandler(this.lvSessions_DragEnter);
-            this.lvSessions.DoubleClick += new System.EventHandler(this.lvSessions_DoubleClick);
+            this.lvSessions.DoubleClick += new System.EventHandler(this.OnSessionActionClick);
             this.lvSessions.KeyDown += new System.Windows.Forms.KeyEventHandler(this.lvSessions_KeyDown);
             this.lvSessions.KeyUp += new System.Windows.Forms.KeyEventHandler(this.lvSessions_KeyUp);
             // 
@@ -2104,7 +2366,7 @@ namespace Fiddler
             this.TrayIcon.ContextMenuStrip = this.mnuNotify;
             this.TrayIcon.Icon = ((System.Drawing.Icon)(resources.GetObject("notifyIcon.Icon")));
             this.TrayIcon.Text = "Fiddler 网络抓包工具";
-            this.TrayIcon.MouseClick += new System.Windows.Forms.MouseEventHandler(this.notifyIcon_0_MouseClick);
+            this.TrayIcon.MouseClick += new System.Windows.Forms.MouseEventHandler(this.notifyIcon_MouseClick);
             // 
             // mnuNotify
             // 

@@ -2,12 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Threading;
-using Analytics;
-using Analytics.Interfaces;
 using Fiddler;
 using Fiddler.Analytics;
-using Fiddler.Utilities;
-using FiddlerCore.Analytics;
 
 namespace UsageTracking
 {
@@ -116,7 +112,7 @@ namespace UsageTracking
             return TrackerBuilder.Instance.AddGoogleAnalytics(
                 trackingId: "UA-000000-00",
                 appName: "Fiddler",
-                version: ThisAssemblyVersion.ToString(),
+                version: System.Windows.Forms.Application.ProductVersion,
                 sampleFrequency: 0,
                 proxy: proxy
             ).Build();
@@ -249,7 +245,7 @@ namespace UsageTracking
 
             public override void Execute()
             {
-                this.gateway.compositeTracker.TrackFeatureValue(this.category, this.eventAction, this.value);
+                this.gateway.compositeTracker.TrackFeatureValue(this.category, this.eventAction, this.label, this.value);
             }
         }
 

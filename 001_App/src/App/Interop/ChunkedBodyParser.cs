@@ -48,7 +48,7 @@ namespace App.Interop
                         int byteValue = HexValue(data[offset ++]);
                         if (byteValue < 0)
                         {
-                            chunkedTransferState = this._state = ChunkedTransferState.Error;
+                            chunkedTransferState = this._state = ChunkedTransferState.Malformed;
                             return chunkedTransferState;
                         }
                         if (this._chunkRemaining != 0) throw new InvalidDataException("?");
@@ -68,7 +68,7 @@ namespace App.Interop
                         }
                         else
                         {
-                            FiddlerApplication.smethod_21("Reached Non-Size character '0x{0:X}'; block size is {1}", new object[2]
+                            FiddlerApplication.DebugSpew("Reached Non-Size character '0x{0:X}'; block size is {1}", new object[2]
                             {
                 (object) byte1,
                 (object) this._chunkRemaining
@@ -84,7 +84,7 @@ namespace App.Interop
                                     this._state = ChunkedTransferState.ReadingChunkExtToCR;
                                     break;
                                 default:
-                                    chunkedTransferState = this._state = ChunkedTransferState.Error;
+                                    chunkedTransferState = this._state = ChunkedTransferState.Malformed;
                                     return chunkedTransferState;
                             }
                         }
@@ -111,7 +111,7 @@ namespace App.Interop
                         count --;
                         if (data[offset ++] != 10)
                         {
-                            chunkedTransferState = this._state = Fiddler.ChunkedTransferState.Error;
+                            chunkedTransferState = this._state = Fiddler.ChunkedTransferState.Malformed;
                             return chunkedTransferState;
                         }
                         else
@@ -156,7 +156,7 @@ namespace App.Interop
                             this._state = ChunkedTransferState.ReadLFAfterBlock;
                             break;
                         }
-                        chunkedTransferState = this._state = Fiddler.ChunkedTransferState.Error;
+                        chunkedTransferState = this._state = Fiddler.ChunkedTransferState.Malformed;
                         return chunkedTransferState;
                     }
                     case Fiddler.ChunkedTransferState.ReadLFAfterBlock:
@@ -164,7 +164,7 @@ namespace App.Interop
                         count --;
                         if (data[offset ++] != 10)
                         {
-                            chunkedTransferState = this._state = Fiddler.ChunkedTransferState.Error;
+                            chunkedTransferState = this._state = Fiddler.ChunkedTransferState.Malformed;
                             return chunkedTransferState;
                         }
                         else
@@ -200,13 +200,13 @@ namespace App.Interop
                     case Fiddler.ChunkedTransferState.ReadTrailerLF:
                     {
                         count --;
-                        this._state = data[offset ++] == 10 ? ChunkedTransferState.ReadStartOfTrailer : ChunkedTransferState.Error;
+                        this._state = data[offset ++] == 10 ? ChunkedTransferState.ReadStartOfTrailer : ChunkedTransferState.Malformed;
                         break;
                     }
                     case Fiddler.ChunkedTransferState.ReadFinalLF:
                     {
                         count --;
-                        this._state = data[offset ++] == 10 ? ChunkedTransferState.Completed : ChunkedTransferState.Error;
+                        this._state = data[offset ++] == 10 ? ChunkedTransferState.Completed : ChunkedTransferState.Malformed;
                         break;
                     }
                     case Fiddler.ChunkedTransferState.Completed:
@@ -219,7 +219,7 @@ namespace App.Interop
                     }
                     default:
                     {
-                        // Reached if called again with bytes after Error or Overread.
+                        // Reached if called again with bytes after Malformed or Overread.
                         throw new InvalidDataException("We should never get called in state: " + this._state.ToString());
                     }
                 }

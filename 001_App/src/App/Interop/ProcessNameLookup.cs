@@ -14,7 +14,7 @@ namespace App.Interop
             ProcessNameLookup.cache = new Dictionary<int, CacheEntry>();
             // Purges every 60 seconds, so a stale entry can linger up to about 90 seconds unless a
             // lookup replaces it first.
-            FiddlerApplication.PeriodicWorker.AddWork(new SimpleEventHandler(ProcessNameLookup.PurgeExpired), 60000U);
+            FiddlerApplication.PeriodicWorker.AddTask(new SimpleEventHandler(ProcessNameLookup.PurgeExpired), 60000U);
             if (Utilities.IsProcessDecorationSupported() && FiddlerApplication.Prefs.GetBoolPref("fiddler.ProcessInfo.DecorateWithAppName", true))
             {
                 ProcessNameLookup.decorateWithAppName = true;

@@ -13,8 +13,8 @@ namespace App.Settings2
 
         public ActionCommand(string name, Action action)
         {
-            this.name = ArgumentChecks.smethod_0(name, "name");
-            this.action = ArgumentChecks.smethod_0(action, "action");
+            this.name = ArgumentChecks.ArgumentNotNull(name, "name");
+            this.action = ArgumentChecks.ArgumentNotNull(action, "action");
         }
 
         public string Name

@@ -2,7 +2,7 @@ using App.Diagnostics;
 
 using App.Plugins;
 
-using ns26;
+using WelcomeScreen.Views.WinForms;
 
 namespace App.Settings2
 {
@@ -13,7 +13,7 @@ namespace App.Settings2
         public BannerLoader(string clientId, ISettingsStore storage, BannerSection bannerSection)
             : base(clientId, storage)
         {
-            this.bannerSection = ArgumentChecks.smethod_0(bannerSection, "bannerSection");
+            this.bannerSection = ArgumentChecks.ArgumentNotNull(bannerSection, "bannerSection");
             LoadBanner();
         }
 

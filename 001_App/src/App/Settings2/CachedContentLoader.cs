@@ -13,8 +13,8 @@ namespace App.Settings2
 
         public CachedContentLoader(string clientId, ISettingsStore storage)
         {
-            contentClient = new ContentWebClient(ArgumentChecks.smethod_1(clientId, "clientId"));
-            this.storage = ArgumentChecks.smethod_0(storage, "storage");
+            contentClient = new ContentWebClient(ArgumentChecks.ArgumentCannotBeEmpty(clientId, "clientId"));
+            this.storage = ArgumentChecks.ArgumentNotNull(storage, "storage");
         }
 
         public abstract string StorageName { get; }

@@ -18,7 +18,7 @@ namespace App.Settings2
 
         public ContentWebClient(string clientId)
         {
-            this.clientId = ArgumentChecks.smethod_1(clientId, "clientId");
+            this.clientId = ArgumentChecks.ArgumentCannotBeEmpty(clientId, "clientId");
             webClient = new WebClient();
         }
 
@@ -36,7 +36,8 @@ namespace App.Settings2
 
         private string BuildUrl(string action)
         {
-            return string.Format(@"http://content.example/content/{0}?clientId={1}", action, clientId);
+            string baseUrl = Fiddler.FiddlerApplication.Prefs.GetStringPref("fiddler.welcomescreen.contenturl", @"http://content.example/content/");
+            return string.Format(@"{0}{1}?clientId={2}", baseUrl, action, clientId);
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using WelcomeScreen.Models;
 using Fiddler;
-using Views;
 
 namespace WelcomeScreen.Views.WinForms
 {

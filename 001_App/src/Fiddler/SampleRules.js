@@ -1,0 +1,40 @@
+// The sample rules script. Rules > Customize Rules copies it to CustomRules.js in the user's Scripts
+// folder and opens that copy in the script editor. The proxy calls the Handlers class: OnBeforeRequest
+// before a request is sent, OnBeforeResponse before a response is returned, OnExecAction for a command
+// typed in the QuickExec box.
+import System;
+import System.Windows.Forms;
+import Fiddler;
+
+class Handlers
+{
+    // The Rules menu shows this option; checked, 304 responses are hidden from the session list.
+    public static RulesOption("Hide 304s")
+    var m_Hide304s: boolean = false;
+
+    // Set by the QuickExec command "hide HOST": the sessions of that host are hidden.
+    static var m_sHideHost: String = null;
+
+    static function OnBeforeRequest(oSession: Session) {
+        if ((null != m_sHideHost) && oSession.host.EndsWith(m_sHideHost)) {
+            oSession["ui-hide"] = "QuickExec hide";
+        }
+    }
+
+    static function OnBeforeResponse(oSession: Session) {
+        if (m_Hide304s && (oSession.responseCode == 304)) {
+            oSession["ui-hide"] = "Hide 304s";
+        }
+    }
+
+    // Returns true when the command was handled. "hide HOST" starts hiding a host, "hide" alone stops.
+    static function OnExecAction(sParams: String[]): Boolean {
+        switch (sParams[0].toLowerCase()) {
+            case "hide":
+                m_sHideHost = (sParams.Length > 1) ? sParams[1] : null;
+                return true;
+            default:
+                return false;
+        }
+    }
+}

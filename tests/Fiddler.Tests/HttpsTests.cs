@@ -1,0 +1,222 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
+using System.Text;
+using System.Threading;
+using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Crypto.Generators;
+using Org.BouncyCastle.Crypto.Operators;
+using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Pkcs;
+using Org.BouncyCastle.Security;
+using Org.BouncyCastle.X509;
+using Xunit;
+using X509Certificate = System.Security.Cryptography.X509Certificates.X509Certificate;
+using X509Certificate2 = System.Security.Cryptography.X509Certificates.X509Certificate2;
+
+namespace Fiddler.Tests
+{
+    /// <summary>
+    /// CONNECT through the proxy to an HTTPS origin server on loopback, with decryption on and off.
+    /// </summary>
+    public class HttpsTests : IDisposable
+    {
+        private static readonly string sTestFolder = Path.Combine(Path.GetTempPath(), "FiddlerHttpsTests-" + Guid.NewGuid().ToString("N"));
+
+        private static readonly Lazy<X509Certificate2> oTrustedOrigin = new Lazy<X509Certificate2>(() => MakeOriginCert(true));
+
+        private readonly Proxy oProxy = new Proxy();
+
+        /// <summary>
+        /// The user's certificate stores (Mono: $XDG_CONFIG_HOME/.mono, fixed at first use in a process)
+        /// and the root certificate's folder go to a test-only folder, removed when the process ends.
+        /// </summary>
+        static HttpsTests()
+        {
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(sTestFolder, "config"));
+            if (String.IsNullOrEmpty(Environment.GetEnvironmentVariable("FIDDLER_USERDATA")))
+            {
+                Environment.SetEnvironmentVariable("FIDDLER_USERDATA", Path.Combine(sTestFolder, "userdata"));
+            }
+            AppDomain.CurrentDomain.ProcessExit += delegate { try { Directory.Delete(sTestFolder, true); } catch (Exception) { } };
+        }
+
+        /// <summary>
+        /// Runs the static constructor: call before any certificate work.
+        /// </summary>
+        internal static void UseTestStores()
+        {
+        }
+
+        public HttpsTests()
+        {
+            UseTestStores();
+            CONFIG.QuietMode = true;
+            Assert.True(oProxy.Start(0));
+        }
+
+        public void Dispose()
+        {
+            FiddlerApplication.Prefs.SetBoolPref(Proxy.sDecryptHTTPSPref, false);
+            oProxy.Dispose();
+        }
+
+        /// <summary>
+        /// A self-signed certificate for 127.0.0.1; a trusted one goes into the test user's Root store
+        /// with Mono's own tool, cert-sync (which also fills the store Mono's TLS reads).
+        /// </summary>
+        private static X509Certificate2 MakeOriginCert(bool bTrusted)
+        {
+            SecureRandom oRandom = new SecureRandom();
+            RsaKeyPairGenerator oKeyGen = new RsaKeyPairGenerator();
+            oKeyGen.Init(new KeyGenerationParameters(oRandom, 2048));
+            AsymmetricCipherKeyPair oKeys = oKeyGen.GenerateKeyPair();
+            X509Name oName = new X509Name("CN=127.0.0.1, O=Origin " + Guid.NewGuid().ToString("N"));
+            X509V3CertificateGenerator oGen = new X509V3CertificateGenerator();
+            oGen.SetSerialNumber(BigInteger.ProbablePrime(64, oRandom));
+            oGen.SetSubjectDN(oName);
+            oGen.SetIssuerDN(oName);
+            oGen.SetNotBefore(DateTime.UtcNow.AddDays(-1));
+            oGen.SetNotAfter(DateTime.UtcNow.AddDays(1));
+            oGen.SetPublicKey(oKeys.Public);
+            oGen.AddExtension(X509Extensions.SubjectAlternativeName, false, new GeneralNames(new GeneralName(GeneralName.IPAddress, "127.0.0.1")));
+            Org.BouncyCastle.X509.X509Certificate oCert = oGen.Generate(new Asn1SignatureFactory("SHA256WITHRSA", oKeys.Private, oRandom));
+            if (bTrusted)
+            {
+                string sPem = Path.Combine(sTestFolder, "origin.pem");
+                Directory.CreateDirectory(sTestFolder);
+                File.WriteAllText(sPem, "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(oCert.GetEncoded(), Base64FormattingOptions.InsertLineBreaks) + "\n-----END CERTIFICATE-----\n");
+                Process oSync = Process.Start(new ProcessStartInfo("cert-sync", "--quiet --user \"" + sPem + "\"") { UseShellExecute = false });
+                oSync.WaitForExit();
+                Assert.Equal(0, oSync.ExitCode);
+            }
+            Pkcs12Store oStore = new Pkcs12StoreBuilder().Build();
+            oStore.SetKeyEntry("origin", new AsymmetricKeyEntry(oKeys.Private), new[] { new X509CertificateEntry(oCert) });
+            MemoryStream oPfx = new MemoryStream();
+            oStore.Save(oPfx, new char[0], oRandom);
+            return new X509Certificate2(oPfx.ToArray(), String.Empty, X509KeyStorageFlags.Exportable);
+        }
+
+        /// <summary>
+        /// An HTTPS server on loopback that answers one request with "secret" and closes.
+        /// </summary>
+        private static int StartOrigin(X509Certificate2 oCert)
+        {
+            TcpListener oListener = new TcpListener(IPAddress.Loopback, 0);
+            oListener.Start();
+            new Thread(() =>
+            {
+                using (TcpClient oConn = oListener.AcceptTcpClient())
+                using (SslStream oTls = new SslStream(oConn.GetStream()))
+                {
+                    try
+                    {
+                        oTls.AuthenticateAsServer(oCert);
+                        ReadHead(oTls);
+                        byte[] arrAnswer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/plain\r\nContent-Length: 6\r\nConnection: close\r\n\r\nsecret");
+                        oTls.Write(arrAnswer, 0, arrAnswer.Length);
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
+                oListener.Stop();
+            }) { IsBackground = true }.Start();
+            return ((IPEndPoint)oListener.LocalEndpoint).Port;
+        }
+
+        private static string ReadHead(Stream oStream)
+        {
+            StringBuilder sb = new StringBuilder();
+            while (!sb.ToString().EndsWith("\r\n\r\n"))
+            {
+                int iByte = oStream.ReadByte();
+                if (iByte < 0) break;
+                sb.Append((char)iByte);
+            }
+            return sb.ToString();
+        }
+
+        /// <summary>
+        /// A client: CONNECT, then TLS (any certificate accepted, the one seen kept) and one GET.
+        /// </summary>
+        private string GetThroughTunnel(string sHost, out X509Certificate oSeen)
+        {
+            using (TcpClient oClient = new TcpClient("127.0.0.1", oProxy.ListenPort))
+            {
+                byte[] arrConnect = Encoding.ASCII.GetBytes("CONNECT " + sHost + " HTTP/1.1\r\nHost: " + sHost + "\r\n\r\n");
+                oClient.GetStream().Write(arrConnect, 0, arrConnect.Length);
+                Assert.StartsWith("HTTP/1.1 200 Connection Established", ReadHead(oClient.GetStream()));
+                X509Certificate oCert = null;
+                SslStream oTls = new SslStream(oClient.GetStream(), false, (o, c, ch, e) => { oCert = new X509Certificate(c.GetRawCertData()); return true; });
+                oTls.AuthenticateAsClient("127.0.0.1");
+                oSeen = oCert;
+                byte[] arrGet = Encoding.ASCII.GetBytes("GET /data?q=1 HTTP/1.1\r\nHost: " + sHost + "\r\nConnection: close\r\n\r\n");
+                oTls.Write(arrGet, 0, arrGet.Length);
+                return new StreamReader(oTls).ReadToEnd();
+            }
+        }
+
+        private static Session WaitFor(Func<Session, bool> fnMatch, SessionStates oState)
+        {
+            for (int i = 0; i < 400; i++, Thread.Sleep(25))
+            {
+                Session oS = FiddlerApplication.GetAllSessions().LastOrDefault(fnMatch);
+                if (oS != null && oS.state == oState) return oS;
+            }
+            throw new TimeoutException("No session reached " + oState);
+        }
+
+        [Fact]
+        public void DecryptedRequestIsRecordedAsAnHttpsSession()
+        {
+            FiddlerApplication.Prefs.SetBoolPref(Proxy.sDecryptHTTPSPref, true);
+            string sHost = "127.0.0.1:" + StartOrigin(oTrustedOrigin.Value);
+            X509Certificate oSeen;
+            string sAnswer = GetThroughTunnel(sHost, out oSeen);
+
+            Assert.StartsWith("HTTP/1.1 200 OK", sAnswer);
+            Assert.EndsWith("\r\n\r\nsecret", sAnswer);
+            Assert.Equal(CertMaker.GetRootCertificate().Subject, oSeen.Issuer);
+            Session oTunnel = WaitFor(s => s.RequestMethod == "CONNECT" && s.fullUrl == sHost, SessionStates.Done);
+            Assert.True(oTunnel.isFlagSet(SessionFlags.IsDecryptingTunnel));
+            Assert.False(oTunnel.isFlagSet(SessionFlags.IsBlindTunnel));
+            Session oS = WaitFor(s => s.fullUrl == "https://" + sHost + "/data?q=1", SessionStates.Done);
+            Assert.Equal(200, oS.responseCode);
+            Assert.Equal("secret", Encoding.ASCII.GetString(oS.responseBodyBytes));
+        }
+
+        [Fact]
+        public void UntrustedServerCertificateFailsTheDecryptedSession()
+        {
+            FiddlerApplication.Prefs.SetBoolPref(Proxy.sDecryptHTTPSPref, true);
+            string sHost = "127.0.0.1:" + StartOrigin(MakeOriginCert(false));
+            X509Certificate oSeen;
+            string sAnswer = GetThroughTunnel(sHost, out oSeen);
+
+            Assert.StartsWith("HTTP/1.1 502", sAnswer);
+            Session oS = WaitFor(s => s.fullUrl == "https://" + sHost + "/data?q=1", SessionStates.Aborted);
+            Assert.Contains("HTTPS handshake", Encoding.UTF8.GetString(oS.responseBodyBytes));
+        }
+
+        [Fact]
+        public void WithDecryptionOffTheTunnelStaysBlind()
+        {
+            string sHost = "127.0.0.1:" + StartOrigin(oTrustedOrigin.Value);
+            X509Certificate oSeen;
+            string sAnswer = GetThroughTunnel(sHost, out oSeen);
+
+            Assert.EndsWith("\r\n\r\nsecret", sAnswer);
+            Assert.Equal(oTrustedOrigin.Value.Subject, oSeen.Subject);
+            Session oTunnel = WaitFor(s => s.RequestMethod == "CONNECT" && s.fullUrl == sHost, SessionStates.Done);
+            Assert.True(oTunnel.isFlagSet(SessionFlags.IsBlindTunnel));
+            Assert.DoesNotContain(FiddlerApplication.GetAllSessions(), s => s.fullUrl.StartsWith("https://" + sHost));
+        }
+    }
+}

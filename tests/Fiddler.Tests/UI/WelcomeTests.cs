@@ -1,0 +1,142 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using App.Commands;
+using App.Settings2;
+using BrowserDetection;
+using Notifications;
+using WelcomeScreen;
+using WelcomeScreen.Views.WinForms;
+using Xunit;
+
+namespace Fiddler.Tests.UI
+{
+    [Collection("Window")]
+    public class WelcomeTests
+    {
+        private readonly WindowFixture oWindow;
+
+        public WelcomeTests(WindowFixture oWindow)
+        {
+            this.oWindow = oWindow;
+        }
+
+        private static int FreePort()
+        {
+            var l = new TcpListener(IPAddress.Loopback, 0);
+            l.Start();
+            int iPort = ((IPEndPoint)l.LocalEndpoint).Port;
+            l.Stop();
+            return iPort;
+        }
+
+        private static bool Until(Func<bool> oTest)
+        {
+            for (int i = 0; i < 200 && !oTest(); i++) Thread.Sleep(50);
+            return oTest();
+        }
+
+        private static void Load(string sClientId, out BannerSection oBanner, out ArticlesSection oArticles)
+        {
+            oBanner = new BannerSection();
+            oArticles = new ArticlesSection();
+            new BannerLoader(sClientId, new WelcomeScreenStore(), oBanner);
+            new ArticlesLoader(sClientId, new WelcomeScreenStore(), oArticles);
+        }
+
+        [Fact]
+        public void BannerAndArticlesComeFromTheServiceThenFromTheCache()
+        {
+            string sData = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
+            int iPort = FreePort();
+            FiddlerApplication.Prefs.SetStringPref("fiddler.welcomescreen.contenturl", "http://127.0.0.1:" + iPort + "/content/");
+            string sCache = Path.Combine(CONFIG.GetPath("Root"), "WelcomeScreen");
+            if (Directory.Exists(sCache)) Directory.Delete(sCache, true);
+
+            HttpListener oService = ContentService.Program.Start(iPort, sData);
+            Load("test-client", out BannerSection oBanner, out ArticlesSection oArticles);
+            Assert.True(Until(() => oBanner.BannerTitle == "抓包入门" && oArticles.Links.Length == 3));
+            Assert.Equal("比较两个会话", oArticles.Links[1].Text);
+            oService.Stop();
+
+            // service down: the cached copy
+            Load("test-client", out oBanner, out oArticles);
+            Assert.True(Until(() => oBanner.BannerTitle == "抓包入门" && oArticles.Links.Length == 3));
+
+            // service down and no cache: the empty default
+            Directory.Delete(sCache, true);
+            Load("test-client", out oBanner, out oArticles);
+            Thread.Sleep(1500);
+            Assert.True(string.IsNullOrEmpty(oBanner.BannerTitle));
+            Assert.Empty(oArticles.Links);
+        }
+
+        [Fact]
+        public void ShowOnStartupIsKeptAndWelcomeReopensTheTab()
+        {
+            CheckBox oShow = oWindow.Run(v => v.WelcomeScreenTab.ShowOnStartupCheckBox);
+            oWindow.Run(v => oShow.Checked = false);
+            Assert.False(new WelcomeScreenStore().ShowOnStartupSetting);
+            oWindow.Run(v => oShow.Checked = true);
+            Assert.True(new WelcomeScreenStore().ShowOnStartupSetting);
+
+            oWindow.Run(v => v.tabsViews.TabPages.Remove(v.WelcomeScreenTab));
+            oWindow.Click("menuItem_5_Click");
+            Assert.True(oWindow.Run(v => v.tabsViews.SelectedTab == v.WelcomeScreenTab));
+        }
+
+        [Fact]
+        public void LearnAndStartSectionsOfferTheirLinks()
+        {
+            LinkLabel[] arrLearn = oWindow.Run(v => v.WelcomeScreenTab.LearnSection.Links);
+            Assert.Equal(new[] { "文档", "文章", "博客", "视频" }, arrLearn.Select(l => l.Text));
+            Assert.All(arrLearn, l => Assert.NotNull(l.Image));
+            Assert.Contains(oWindow.Run(v => v.WelcomeScreenTab.StartSection.Links), l => l.Text == "组合器");
+        }
+
+        // Runs the start-up notice and presses one of its buttons.
+        private void RunNotice(string sButton)
+        {
+            FiddlerApplication.Prefs.SetBoolPref("fiddler.proxy.WarnAboutAppContainers", true);
+            oWindow.BeginRun(v => frmViewer.WarnAboutAppContainersIfNeeded());
+            Form oBox = oWindow.WaitForForm(f => f is AppContainerConfigurationMessageBox);
+            Assert.NotNull(oBox);
+            oWindow.Run(v => ((Button)typeof(AppContainerConfigurationMessageBox).GetField(sButton,
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(oBox)).PerformClick());
+            Assert.True(oWindow.WaitFor(v => !oBox.Visible));
+        }
+
+        [Fact]
+        public void StartupNoticeButtons()
+        {
+            string sLog = Path.Combine(CONFIG.GetPath("Root"), "stubs.log");
+            Environment.SetEnvironmentVariable("FIDDLER_STUB_LOG", sLog);
+            RegistryKeyValue("AppContainer.exe");   // the installer's detected browser picks the WinConfig variant
+
+            RunNotice("btnYes");
+            Assert.Contains(FiddlerApplication.Log.GetLines(), s => s.Contains(CONFIG.GetRedirUrl("Win8EL")));
+
+            RunNotice("btnNo");
+            Assert.True(FiddlerApplication.Prefs.GetBoolPref("fiddler.proxy.WarnAboutAppContainers", false));
+
+            RunNotice("btnCancel");
+            Assert.False(FiddlerApplication.Prefs.GetBoolPref("fiddler.proxy.WarnAboutAppContainers", true));
+            oWindow.Run(v => frmViewer.WarnAboutAppContainersIfNeeded());   // off now: returns at once
+
+            RunNotice("btnWinConfig");
+            Assert.True(Until(() => File.Exists(sLog) && File.ReadAllText(sLog).Contains("EnableLoopback.exe")));
+        }
+
+        private static void RegistryKeyValue(string sBrowser)
+        {
+            using (var rk = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(CONFIG.GetRegPath("Root")))
+            {
+                rk.SetValue("DetectedBrowser", sBrowser);
+            }
+        }
+    }
+}

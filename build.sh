@@ -2,6 +2,10 @@
 # Builds every part (native stand-ins with gcc, the .NET parts with the SDK) and runs all tests under Mono.
 set -uo pipefail
 cd "$(dirname "$0")"
+# one X server (Xvfb) for the whole run: the window tests need a display
+if [ -z "${DISPLAY:-}" ]; then
+    exec xvfb-run -a -s "-screen 0 1280x1024x24" "$0" "$@"
+fi
 mkdir -p out/native
 for d in stubs/*/; do
     ls "$d"*.c >/dev/null 2>&1 || continue
@@ -17,7 +21,7 @@ export FIDDLER_USERDATA=$HOME/userdata/
 passed=0 failed=0 rc=0
 for dll in out/tests/*/*.Tests.dll; do
     log=$(mktemp)
-    timeout 1200 xvfb-run -a mono "$runner" "$dll" -noshadow -parallel none 2>&1 | tee "$log"
+    timeout 1200 mono "$runner" "$dll" -noshadow -parallel none 2>&1 | tee "$log"
     [ "${PIPESTATUS[0]}" -eq 0 ] || rc=1
     sum=$(grep -E "Total: [0-9]+" "$log" | tail -1)
     [ -n "$sum" ] || { rc=1; continue; }

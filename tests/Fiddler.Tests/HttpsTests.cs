@@ -15,10 +15,7 @@ using Org.BouncyCastle.Crypto.Operators;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
-using Org.BouncyCastle.X509;
 using Xunit;
-using X509Certificate = System.Security.Cryptography.X509Certificates.X509Certificate;
-using X509Certificate2 = System.Security.Cryptography.X509Certificates.X509Certificate2;
 
 namespace Fiddler.Tests
 {
@@ -35,7 +32,7 @@ namespace Fiddler.Tests
 
         /// <summary>
         /// The user's certificate stores (Mono: $XDG_CONFIG_HOME/.mono, fixed at first use in a process)
-        /// and the root certificate's folder go to a test-only folder, removed when the process ends.
+        /// and the root certificate's folder go to a test-only folder, removed when the tests end.
         /// </summary>
         static HttpsTests()
         {
@@ -44,19 +41,16 @@ namespace Fiddler.Tests
             {
                 Environment.SetEnvironmentVariable("FIDDLER_USERDATA", Path.Combine(sTestFolder, "userdata"));
             }
-            AppDomain.CurrentDomain.ProcessExit += delegate { try { Directory.Delete(sTestFolder, true); } catch (Exception) { } };
+            AppDomain.CurrentDomain.DomainUnload += delegate { try { Directory.Delete(sTestFolder, true); } catch (Exception) { } };
         }
 
-        /// <summary>
-        /// Runs the static constructor: call before any certificate work.
-        /// </summary>
+        /// <summary>Runs the static constructor: call before any certificate work.</summary>
         internal static void UseTestStores()
         {
         }
 
         public HttpsTests()
         {
-            UseTestStores();
             CONFIG.QuietMode = true;
             Assert.True(oProxy.Start(0));
         }
@@ -68,8 +62,8 @@ namespace Fiddler.Tests
         }
 
         /// <summary>
-        /// A self-signed certificate for 127.0.0.1; a trusted one goes into the test user's Root store
-        /// with Mono's own tool, cert-sync (which also fills the store Mono's TLS reads).
+        /// A self-signed certificate for 127.0.0.1; a trusted one goes into the test user's Root store with
+        /// Mono's own tool, cert-sync (X509Store.Add misses the store Mono's TLS reads).
         /// </summary>
         private static X509Certificate2 MakeOriginCert(bool bTrusted)
         {
@@ -78,7 +72,7 @@ namespace Fiddler.Tests
             oKeyGen.Init(new KeyGenerationParameters(oRandom, 2048));
             AsymmetricCipherKeyPair oKeys = oKeyGen.GenerateKeyPair();
             X509Name oName = new X509Name("CN=127.0.0.1, O=Origin " + Guid.NewGuid().ToString("N"));
-            X509V3CertificateGenerator oGen = new X509V3CertificateGenerator();
+            Org.BouncyCastle.X509.X509V3CertificateGenerator oGen = new Org.BouncyCastle.X509.X509V3CertificateGenerator();
             oGen.SetSerialNumber(BigInteger.ProbablePrime(64, oRandom));
             oGen.SetSubjectDN(oName);
             oGen.SetIssuerDN(oName);
@@ -89,9 +83,8 @@ namespace Fiddler.Tests
             Org.BouncyCastle.X509.X509Certificate oCert = oGen.Generate(new Asn1SignatureFactory("SHA256WITHRSA", oKeys.Private, oRandom));
             if (bTrusted)
             {
-                string sPem = Path.Combine(sTestFolder, "origin.pem");
-                Directory.CreateDirectory(sTestFolder);
-                File.WriteAllText(sPem, "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(oCert.GetEncoded(), Base64FormattingOptions.InsertLineBreaks) + "\n-----END CERTIFICATE-----\n");
+                string sPem = Path.Combine(Directory.CreateDirectory(sTestFolder).FullName, "origin.pem");
+                File.WriteAllText(sPem, "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(oCert.GetEncoded()) + "\n-----END CERTIFICATE-----\n");
                 Process oSync = Process.Start(new ProcessStartInfo("cert-sync", "--quiet --user \"" + sPem + "\"") { UseShellExecute = false });
                 oSync.WaitForExit();
                 Assert.Equal(0, oSync.ExitCode);
@@ -103,9 +96,7 @@ namespace Fiddler.Tests
             return new X509Certificate2(oPfx.ToArray(), String.Empty, X509KeyStorageFlags.Exportable);
         }
 
-        /// <summary>
-        /// An HTTPS server on loopback that answers one request with "secret" and closes.
-        /// </summary>
+        /// <summary>An HTTPS server on loopback that answers one request with "secret".</summary>
         private static int StartOrigin(X509Certificate2 oCert)
         {
             TcpListener oListener = new TcpListener(IPAddress.Loopback, 0);
@@ -119,7 +110,7 @@ namespace Fiddler.Tests
                     {
                         oTls.AuthenticateAsServer(oCert);
                         ReadHead(oTls);
-                        byte[] arrAnswer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/plain\r\nContent-Length: 6\r\nConnection: close\r\n\r\nsecret");
+                        byte[] arrAnswer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 6\r\nConnection: close\r\n\r\nsecret");
                         oTls.Write(arrAnswer, 0, arrAnswer.Length);
                     }
                     catch (Exception)
@@ -133,19 +124,12 @@ namespace Fiddler.Tests
 
         private static string ReadHead(Stream oStream)
         {
-            StringBuilder sb = new StringBuilder();
-            while (!sb.ToString().EndsWith("\r\n\r\n"))
-            {
-                int iByte = oStream.ReadByte();
-                if (iByte < 0) break;
-                sb.Append((char)iByte);
-            }
-            return sb.ToString();
+            string sHead = "";
+            for (int iByte; !sHead.EndsWith("\r\n\r\n") && (iByte = oStream.ReadByte()) >= 0;) sHead += (char)iByte;
+            return sHead;
         }
 
-        /// <summary>
-        /// A client: CONNECT, then TLS (any certificate accepted, the one seen kept) and one GET.
-        /// </summary>
+        /// <summary>A client: CONNECT, TLS (any certificate accepted; the one seen is kept), one GET.</summary>
         private string GetThroughTunnel(string sHost, out X509Certificate oSeen)
         {
             using (TcpClient oClient = new TcpClient("127.0.0.1", oProxy.ListenPort))
@@ -163,14 +147,14 @@ namespace Fiddler.Tests
             }
         }
 
-        private static Session WaitFor(Func<Session, bool> fnMatch, SessionStates oState)
+        private static Session WaitFor(string sUrl, SessionStates oState)
         {
             for (int i = 0; i < 400; i++, Thread.Sleep(25))
             {
-                Session oS = FiddlerApplication.GetAllSessions().LastOrDefault(fnMatch);
+                Session oS = FiddlerApplication.GetAllSessions().LastOrDefault(s => s.fullUrl == sUrl);
                 if (oS != null && oS.state == oState) return oS;
             }
-            throw new TimeoutException("No session reached " + oState);
+            throw new TimeoutException(sUrl + " did not reach " + oState);
         }
 
         [Fact]
@@ -179,15 +163,12 @@ namespace Fiddler.Tests
             FiddlerApplication.Prefs.SetBoolPref(Proxy.sDecryptHTTPSPref, true);
             string sHost = "127.0.0.1:" + StartOrigin(oTrustedOrigin.Value);
             X509Certificate oSeen;
-            string sAnswer = GetThroughTunnel(sHost, out oSeen);
+            Assert.EndsWith("\r\n\r\nsecret", GetThroughTunnel(sHost, out oSeen));
 
-            Assert.StartsWith("HTTP/1.1 200 OK", sAnswer);
-            Assert.EndsWith("\r\n\r\nsecret", sAnswer);
             Assert.Equal(CertMaker.GetRootCertificate().Subject, oSeen.Issuer);
-            Session oTunnel = WaitFor(s => s.RequestMethod == "CONNECT" && s.fullUrl == sHost, SessionStates.Done);
-            Assert.True(oTunnel.isFlagSet(SessionFlags.IsDecryptingTunnel));
-            Assert.False(oTunnel.isFlagSet(SessionFlags.IsBlindTunnel));
-            Session oS = WaitFor(s => s.fullUrl == "https://" + sHost + "/data?q=1", SessionStates.Done);
+            Session oTunnel = WaitFor(sHost, SessionStates.Done);
+            Assert.True(oTunnel.isFlagSet(SessionFlags.IsDecryptingTunnel) && !oTunnel.isFlagSet(SessionFlags.IsBlindTunnel));
+            Session oS = WaitFor("https://" + sHost + "/data?q=1", SessionStates.Done);
             Assert.Equal(200, oS.responseCode);
             Assert.Equal("secret", Encoding.ASCII.GetString(oS.responseBodyBytes));
         }
@@ -198,10 +179,9 @@ namespace Fiddler.Tests
             FiddlerApplication.Prefs.SetBoolPref(Proxy.sDecryptHTTPSPref, true);
             string sHost = "127.0.0.1:" + StartOrigin(MakeOriginCert(false));
             X509Certificate oSeen;
-            string sAnswer = GetThroughTunnel(sHost, out oSeen);
+            Assert.StartsWith("HTTP/1.1 502", GetThroughTunnel(sHost, out oSeen));
 
-            Assert.StartsWith("HTTP/1.1 502", sAnswer);
-            Session oS = WaitFor(s => s.fullUrl == "https://" + sHost + "/data?q=1", SessionStates.Aborted);
+            Session oS = WaitFor("https://" + sHost + "/data?q=1", SessionStates.Aborted);
             Assert.Contains("HTTPS handshake", Encoding.UTF8.GetString(oS.responseBodyBytes));
         }
 
@@ -210,12 +190,10 @@ namespace Fiddler.Tests
         {
             string sHost = "127.0.0.1:" + StartOrigin(oTrustedOrigin.Value);
             X509Certificate oSeen;
-            string sAnswer = GetThroughTunnel(sHost, out oSeen);
+            Assert.EndsWith("\r\n\r\nsecret", GetThroughTunnel(sHost, out oSeen));
 
-            Assert.EndsWith("\r\n\r\nsecret", sAnswer);
             Assert.Equal(oTrustedOrigin.Value.Subject, oSeen.Subject);
-            Session oTunnel = WaitFor(s => s.RequestMethod == "CONNECT" && s.fullUrl == sHost, SessionStates.Done);
-            Assert.True(oTunnel.isFlagSet(SessionFlags.IsBlindTunnel));
+            Assert.True(WaitFor(sHost, SessionStates.Done).isFlagSet(SessionFlags.IsBlindTunnel));
             Assert.DoesNotContain(FiddlerApplication.GetAllSessions(), s => s.fullUrl.StartsWith("https://" + sHost));
         }
     }

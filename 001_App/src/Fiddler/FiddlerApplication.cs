@@ -22,7 +22,6 @@ namespace Fiddler
 
         internal static readonly PeriodicTaskScheduler PeriodicWorker = new PeriodicTaskScheduler();
 
-#if WINDOW
         public static frmViewer UI;
 
         public static AutoResponder oAutoResponder = new AutoResponder();
@@ -34,7 +33,6 @@ namespace Fiddler
         {
             UIComposer.FillFromSession(oSession);
         }
-#endif
 
         /// <summary>
         /// True in a view-only instance (-viewer), which runs no proxy.

@@ -211,9 +211,15 @@ namespace Fiddler
             {
             }
             oSocket.Close();
-            if (oStream != null)
+            try
             {
-                oStream.Dispose();
+                if (oStream != null)
+                {
+                    oStream.Dispose();
+                }
+            }
+            catch (Exception)
+            {
             }
         }
     }

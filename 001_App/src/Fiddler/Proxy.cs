@@ -409,7 +409,7 @@ namespace Fiddler
                     FiddlerApplication.DoBeforeResponse(oSession);
                 }
                 ApplyResponseRules(oSession);
-                if (bFromServer && ShouldBreak(oSession, "fiddler.ui.ephemeral.rules.breakonresponse", oSession.oResponse.MIMEType.OICStartsWith("image/")))
+                if (bFromServer && !oSession.oFlags.ContainsKey("x-RunToCompletion") && (oSession.oFlags.ContainsKey("x-breakresponse") || ShouldBreak(oSession, "fiddler.ui.ephemeral.rules.breakonresponse", oSession.oResponse.MIMEType.OICStartsWith("image/"))))
                 {
                     Pause(oSession, SessionStates.HandTamperResponse);
                     if (oSession.state == SessionStates.Aborted)

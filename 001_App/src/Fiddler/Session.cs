@@ -615,12 +615,10 @@ namespace Fiddler
         /// </summary>
         public void RefreshUI()
         {
-#if WINDOW
             if (FiddlerApplication.UI != null && ViewItem != null)
             {
                 FiddlerApplication.UI.updateSession(this);
             }
-#endif
         }
 
         public override string ToString()

@@ -204,7 +204,7 @@ namespace Fiddler
                         iNext = Utilities.IndexOfSequence(new byte[] { 0x50, 0x4b, 0x01, 0x02 }, bazof, iCurrentPosition + 4);
                         if (iNext < 0)
                         {
-                            iNext = bazof.Length - 1;
+                            iNext = bazof.Length;
                         }
                         bDone = true;
                     }

@@ -122,10 +122,10 @@ namespace Fiddler
                         lvSessions.BeginUpdate();
                         foreach (ListViewItem itmSess in lvSessions.Items)
                         {
-                            if (strLocalProcess.Equals(((Session)itmSess.Tag).LocalProcess, StringComparison.OrdinalIgnoreCase))
+                            if (((Session)itmSess.Tag).LocalProcess.StartsWith(strLocalProcess, StringComparison.OrdinalIgnoreCase))
                             {
                                 Debug.Assert(((Session)itmSess.Tag).LocalProcess.Contains(strLocalProcess));
-                                lvSessions.SelectedItems.Remove(itmSess);
+                                itmSess.Selected = true;
                             }
                         }
                         lvSessions.EndUpdate();
@@ -139,7 +139,7 @@ namespace Fiddler
                     {
                         if (iProcessID == ((Session)itmSess.Tag).LocalProcessID)
                         {
-                            lvSessions.SelectedItems.Remove(itmSess);
+                            itmSess.Selected = true;
                         }
                     }
                     lvSessions.EndUpdate();
@@ -148,11 +148,12 @@ namespace Fiddler
                 miSessionHideMenu.MenuItems.Add(string.Format("仅显示&进程={0}", iProcessID)).Click += delegate (object s, EventArgs a)
                 {
                     lvSessions.BeginUpdate();
+                    lvSessions.SelectedItems.Clear();
                     foreach (ListViewItem itmSess in lvSessions.Items)
                     {
                         if (iProcessID != ((Session)itmSess.Tag).LocalProcessID)
                         {
-                            lvSessions.SelectedItems.Remove(itmSess);
+                            itmSess.Selected = true;
                         }
                     }
                     lvSessions.EndUpdate();
@@ -170,7 +171,7 @@ namespace Fiddler
                         !(oItem.PathAndQuery.StartsWith("/wsdl") || oItem.PathAndQuery.StartsWith("/soap") || oItem.PathAndQuery.StartsWith("/_vti_bin"))) // Don't remove WebService-y sessions
                     {
                         Debug.Assert(oItem.hostname.Contains(strHost));
-                        lvSessions.SelectedItems.Remove(itmSess);
+                        itmSess.Selected = true;
                     }
                 }
                 lvSessions.EndUpdate();
@@ -193,7 +194,7 @@ namespace Fiddler
 
                                 if (0 == string.Compare(strPath, oItem.PathAndQuery, StringComparison.OrdinalIgnoreCase))
                                 {
-                                    lvSessions.SelectedItems.Remove(itmSess);
+                                    itmSess.Selected = true;
                                 }
                             }
                             lvSessions.EndUpdate();
@@ -213,7 +214,7 @@ namespace Fiddler
                         )
                     {
                         Debug.Assert(oItem.fullUrl.Contains(strFullURL));
-                        lvSessions.SelectedItems.Remove(itmSess);
+                        itmSess.Selected = true;
                     }
                 }
                 lvSessions.EndUpdate();
@@ -239,7 +240,7 @@ namespace Fiddler
                                         (0 == string.Compare(strMIMEType, oItem.oResponse.MIMEType, StringComparison.OrdinalIgnoreCase)))
                                     {
                                         Debug.Assert(oItem.oResponse.MIMEType.ToLower().Contains(strMIMEType));
-                                        this.lvSessions.SelectedItems.Remove(itmSess);
+                                        itmSess.Selected = true;
                                     }
                                 }
                                 this.lvSessions.EndUpdate();
@@ -682,18 +683,18 @@ namespace Fiddler
                     {
                         if (current != original)
                         {
-                            if (original.fullUrl == current.fullUrl && ((string)original.oRequest.headers["Method"]).Equals(current.oRequest.headers["Method"], StringComparison.OrdinalIgnoreCase))
+                            if (original.fullUrl == current.fullUrl && original.RequestMethod.Equals(current.RequestMethod, StringComparison.OrdinalIgnoreCase))
                             {
                                 if (!current.isFlagSet(SessionFlags.CompareAborted) || !current.isFlagSet(SessionFlags.CompareCompleted))
                                 {
-                                    if (current.state >= SessionStates.Aborted)
+                                    if (current.state >= SessionStates.Done)
                                     {
                                         CompareSessionResponses(original, current);
                                     }
-                                    else if (current.state < SessionStates.SentRequest && original.oResponse.headers.Exists("ETag"))
+                                    else if (current.state < SessionStates.SendingRequest && original.oResponse.headers.Exists("ETag"))
                                     {
                                         current.SetBitFlag(SessionFlags.CompareAborted, true);
-                                        int iSessionId = FiddlerApplication.oProxy.SendRequest(current.requestBodyBytes, stringDictionary, delegate (object oSender, StateChangeEventArgs StateChangeArgs)
+                                        int iSessionId = FiddlerApplication.oProxy.SendRequest(current.oRequest.headers, current.requestBodyBytes, stringDictionary, delegate (object oSender, StateChangeEventArgs StateChangeArgs)
                                         {
                                             Session tmpCurrent = (Session)oSender;
                                             if (tmpCurrent.state == SessionStates.Done)
@@ -731,6 +732,7 @@ namespace Fiddler
                     Session[][] prevMatchSession = new Session[arraySessions.Length][];
                     for (int i = 0; i < arraySessions.Length; i++)
                     {
+                        int iMatch = i; // the SendRequest callback below runs after the loop has moved on
                         Session prevSessionMatch = arraySessions[i];
                         Session[] allSessions = FiddlerApplication.GetAllSessions();
                         bool bPrevSessionMatchFound = false;
@@ -740,11 +742,11 @@ namespace Fiddler
                             if (!(current == prevSessionMatch))
                             {
                                 if (!(prevMatchSession[i] != null && prevMatchSession[i][0] != current & prevMatchSession[i][0] != prevSessionMatch) &&
-                                    prevSessionMatch.fullUrl == current.fullUrl && ((String)prevSessionMatch.oRequest.headers["Method"]).Equals(current.oRequest.headers["Method"], StringComparison.OrdinalIgnoreCase))
+                                    prevSessionMatch.fullUrl == current.fullUrl && prevSessionMatch.RequestMethod.Equals(current.RequestMethod, StringComparison.OrdinalIgnoreCase))
                                 {
                                     bPrevSessionMatchFound = true;
                                     prevSessionMatch.SetBitFlag(SessionFlags.CompareCompleted, true);
-                                    if (current.state >= SessionStates.Aborted)
+                                    if (current.state >= SessionStates.Done)
                                     {
                                         prevMatchSession[i] = new Session[]
                                         {
@@ -754,12 +756,12 @@ namespace Fiddler
                                         CompareSessionResponses(prevSessionMatch, current);
                                         prevSessionMatch = current;
                                     }
-                                    else if (current.state < SessionStates.SentRequest && prevSessionMatch.oResponse.headers.Exists("ETag"))
+                                    else if (current.state < SessionStates.SendingRequest && prevSessionMatch.oResponse.headers.Exists("ETag"))
                                     {
                                         current.SetBitFlag(SessionFlags.CompareAborted, true);
                                         Session prevSessionMatch3 = prevSessionMatch;
                                         Session current3 = current;
-                                        int sessionId = FiddlerApplication.oProxy.SendRequest(current.requestBodyBytes, oHeaders, delegate (Object oSender, StateChangeEventArgs e)
+                                        int sessionId = FiddlerApplication.oProxy.SendRequest(current.oRequest.headers, current.requestBodyBytes, oHeaders, delegate (Object oSender, StateChangeEventArgs e)
                                         {
                                             Session s = (Session)oSender;
                                             if (s.state == SessionStates.Done)
@@ -769,7 +771,7 @@ namespace Fiddler
                                                     CompareSessionResponses(prevSessionMatch3, s);
                                                     s.SetBitFlag(SessionFlags.CompareCompleted, true);
                                                     s.SetBitFlag(SessionFlags.CompareAborted, false);
-                                                    if (!prevMatchSession[i][0].isFlagSet(SessionFlags.CompareCompleted))
+                                                    if (!prevMatchSession[iMatch][0].isFlagSet(SessionFlags.CompareCompleted))
                                                     {
                                                         CompareSessionResponses(prevSessionMatch3, s);
                                                         current3.SetBitFlag(SessionFlags.CompareCompleted, true);
@@ -802,7 +804,7 @@ namespace Fiddler
                         if (!bPrevSessionMatchFound)
                         {
                             prevSessionMatch.SetBitFlag(SessionFlags.CompareAborted, true);
-                            var session = FiddlerApplication.GetSession(FiddlerApplication.oProxy.SendRequest(prevSessionMatch.requestBodyBytes, oHeaders, delegate (Object oSender, StateChangeEventArgs e)
+                            var session = FiddlerApplication.GetSession(FiddlerApplication.oProxy.SendRequest(prevSessionMatch.oRequest.headers, prevSessionMatch.requestBodyBytes, oHeaders, delegate (Object oSender, StateChangeEventArgs e)
                             {
                                 Session s = (Session)oSender;
                                 if (s.state == SessionStates.Done)

@@ -39,6 +39,7 @@ namespace Fiddler.Tests.UI
 
         private void Select(params Session[] arrSessions)
         {
+            w.Click("menuItem_46_Click");
             w.Run(delegate (frmViewer v)
             {
                 v.lvSessions.SelectedItems.Clear();
@@ -124,7 +125,7 @@ namespace Fiddler.Tests.UI
             string sSaw = OriginSaw("X-Edited: yes");
             Assert.NotNull(sSaw);
             Assert.StartsWith("GET /edited HTTP/1.1", sSaw);
-            Assert.True(w.WaitFor(v => oS.state == SessionStates.Done));
+            Assert.True(w.WaitFor(v => oS.state == SessionStates.Done && View(v.tabsResponse, "Raw").Text.EndsWith("origin")));
         }
 
         [Fact]

@@ -62,15 +62,10 @@ namespace Fiddler.Tests.UI
             }
             oOrigin.Stop();
 
-            Assert.True(w.WaitFor(v => List.Items.Count == 1 && List.Items[0].SubItems[1].Text == "200"), "no finished row");
-            string[] arrCols = w.Run(v =>
-            {
-                ListViewItem oRow = List.Items[0];
-                string[] arr = new string[oRow.SubItems.Count];
-                for (int i = 0; i < arr.Length; i++) arr[i] = oRow.SubItems[i].Text;
-                return arr;
-            });
-            Session oS = FiddlerApplication.GetAllSessions()[0];
+            Session oS = Array.Find(FiddlerApplication.GetAllSessions(), s => s.fullUrl == sUrl);
+            Assert.NotNull(oS);
+            Assert.True(w.WaitFor(v => oS.ViewItem != null && oS.ViewItem.ListView == List && oS.ViewItem.SubItems[1].Text == "200"), "no finished row");
+            string[] arrCols = w.Run(v => oS.ViewItem.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(si => si.Text).ToArray());
             Assert.Equal(new[] { oS.id.ToString(), "200", "HTTP", "127.0.0.1", "/list/test.txt", "5" }, arrCols.Take(6));
             Assert.Equal("text/plain", arrCols[7]);
         }

@@ -21,6 +21,7 @@ namespace Fiddler.Tests.UI
     {
         private readonly WindowFixture w;
         private readonly string sStubLog = Path.Combine(Path.GetTempPath(), "stubs-" + Guid.NewGuid().ToString("N") + ".log");
+        private readonly bool bWasQuiet = CONFIG.QuietMode;
 
         public ToolsTests(WindowFixture w)
         {
@@ -32,7 +33,7 @@ namespace Fiddler.Tests.UI
 
         public void Dispose()
         {
-            CONFIG.QuietMode = false;
+            CONFIG.QuietMode = bWasQuiet;
         }
 
         private static Session MakeSession(string sUrl, string sBody)

@@ -8,6 +8,9 @@ using System.Windows.Forms;
 using Fiddler;
 using Xunit;
 
+// The window and the engine's static state (FiddlerApplication) are shared: no test runs beside another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Fiddler.Tests.UI
 {
     /// <summary>
@@ -32,6 +35,7 @@ namespace Fiddler.Tests.UI
             {
                 Environment.SetEnvironmentVariable("FIDDLER_USERDATA", Path.Combine(Path.GetTempPath(), "FiddlerWindowTests"));
             }
+            HttpsTests.UseTestStores();   // certificate stores in a test-only folder before anything opens them
             CONFIG.QuietMode = true;
             FiddlerApplication.Prefs.SetBoolPref("fiddler.proxy.WarnAboutAppContainers", false);
             ManualResetEvent oShown = new ManualResetEvent(false);

@@ -30,7 +30,6 @@ namespace Fiddler
         public AutoResponder()
         {
             FiddlerApplication.BeforeRequest += new SessionStateHandler(HandleRequest);
-            FiddlerApplication.BeforeResponse += new SessionStateHandler(HandleResponse);
         }
 
         public void ClearRuleSuggestions()
@@ -248,16 +247,6 @@ namespace Fiddler
             }
         }
 
-        /// <summary>*bpafter: the session stops at a response breakpoint like the automatic ones.</summary>
-        private static void HandleResponse(Session oSession)
-        {
-            if (oSession.oFlags.ContainsKey("x-breakresponse"))
-            {
-                oSession.state = SessionStates.HandTamperResponse;
-                oSession.ThreadPause();
-            }
-        }
-
         /// <summary>Applies a matched rule's action; true when the request is dealt with and no later rule applies.</summary>
         private static bool DoAction(Session oSession, ResponderRule oRule)
         {
@@ -266,6 +255,10 @@ namespace Fiddler
             {
                 Respond(oSession, (HTTPResponseHeaders)oRule.responseHeaders.Clone(), oRule.responseBytes);
                 return true;
+            }
+            if (sAction.Length == 0)
+            {
+                return false;
             }
             if (sAction.StartsWith("*"))
             {
@@ -324,7 +317,7 @@ namespace Fiddler
 
         /// <summary>A bare name is looked up in the Responses and TemplateResponses folders (as the load-from list shows them).
         /// A file starting "HTTP/" holds a whole response; any other is the body of a 200 response.</summary>
-        private static void RespondWithFile(Session oSession, string sFilename)
+        internal static void RespondWithFile(Session oSession, string sFilename)
         {
             if (!Path.IsPathRooted(sFilename))
             {

@@ -28,11 +28,14 @@ namespace Fiddler
 
         public virtual void CopyAsImage(TabPage oPage)
         {
-            using (Bitmap oBMP = new Bitmap(Math.Max(1, oPage.Width), Math.Max(1, oPage.Height)))
+            // The page as it stands on the screen (Mono's DrawToBitmap paints no child controls). Not disposed:
+            // the clipboard may hand the bitmap out later (X11 clipboards do).
+            Bitmap oBMP = new Bitmap(Math.Max(1, oPage.Width), Math.Max(1, oPage.Height));
+            using (Graphics g = Graphics.FromImage(oBMP))
             {
-                oPage.DrawToBitmap(oBMP, new Rectangle(Point.Empty, oBMP.Size));
-                Clipboard.SetImage(oBMP);
+                g.CopyFromScreen(oPage.PointToScreen(Point.Empty), Point.Empty, oBMP.Size);
             }
+            Clipboard.SetImage(oBMP);
         }
 
         /// <summary>

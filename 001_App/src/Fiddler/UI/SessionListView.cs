@@ -90,10 +90,11 @@ namespace Fiddler
             ListViewItem oLVI = new ListViewItem(oSession.id.ToString());
             oLVI.Tag = oSession;
             oSession.ViewItem = oLVI;
-            UpdateSessionViewItem(oSession, oLVI);
-            Items.Add(oLVI);
+            // subscribe first: a state change while the row is built (e.g. a request answered at once) is not missed
             oSession.OnStateChanged -= OnSessionStateChanged;
             oSession.OnStateChanged += OnSessionStateChanged;
+            UpdateSessionViewItem(oSession, oLVI);
+            Items.Add(oLVI);
             if (AutoScrollNewItems)
             {
                 oLVI.EnsureVisible();
@@ -116,7 +117,7 @@ namespace Fiddler
                 }
                 if (null != oSession["ui-hide"])
                 {
-                    oLVI.Remove();
+                    Items.Remove(oLVI);
                     return;
                 }
                 UpdateSessionViewItem(oSession, oLVI);

@@ -17,7 +17,8 @@ namespace Fiddler
         public static void GetUpdatedVersionInfo(object oForceMessage)
         {
             bool bVerbose = true.Equals(oForceMessage);
-            string sUrl = FiddlerApplication.Prefs.GetStringPref("fiddler.updatecheck.url", CONFIG.GetUrl("VerCheck")) + Application.ProductVersion;
+            Version verMine = typeof(UpdateChecker).Assembly.GetName().Version;
+            string sUrl = FiddlerApplication.Prefs.GetStringPref("fiddler.updatecheck.url", CONFIG.GetUrl("VerCheck")) + verMine;
             try
             {
                 string sReply;
@@ -26,14 +27,14 @@ namespace Fiddler
                     sReply = oClient.DownloadString(sUrl).Trim();
                 }
                 string sLatest = Utilities.TrimAfter(sReply, '\n').Trim();
-                if (new Version(sLatest) > new Version(Application.ProductVersion))
+                if (new Version(sLatest) > verMine)
                 {
-                    FiddlerApplication.DoNotifyUser(string.Format("Version {0} is available; you have {1}.\n\n{2}", sLatest, Application.ProductVersion,
+                    FiddlerApplication.DoNotifyUser(string.Format("Version {0} is available; you have {1}.\n\n{2}", sLatest, verMine,
                         sReply.Substring(sLatest.Length).Trim()), "Update Available", MessageBoxIcon.Information);
                 }
                 else if (bVerbose)
                 {
-                    FiddlerApplication.DoNotifyUser(string.Format("You have the latest version ({0}); the newest is {1}.", Application.ProductVersion, sLatest),
+                    FiddlerApplication.DoNotifyUser(string.Format("You have the latest version ({0}); the newest is {1}.", verMine, sLatest),
                         "No Update Available", MessageBoxIcon.Information);
                 }
             }

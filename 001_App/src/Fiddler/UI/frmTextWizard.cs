@@ -30,6 +30,7 @@ namespace Fiddler
             txtInput.TextChanged += delegate { DoTransform(); };
             cbxTransform.SelectedIndexChanged += delegate { DoTransform(); };
             cbxTransform.SelectedIndex = 0;
+            ActiveControl = txtInput;
         }
 
         private void DoTransform()

@@ -94,7 +94,7 @@ namespace Fiddler.Tests.UI
         {
             LinkLabel[] arrLearn = oWindow.Run(v => v.WelcomeScreenTab.LearnSection.Links);
             Assert.Equal(new[] { "文档", "文章", "博客", "视频" }, arrLearn.Select(l => l.Text));
-            Assert.All(arrLearn, l => Assert.NotNull(l.Image));
+            Assert.All(arrLearn, l => Assert.NotNull(((PictureBox)l.Parent.Controls[0]).Image));
             Assert.Contains(oWindow.Run(v => v.WelcomeScreenTab.StartSection.Links), l => l.Text == "组合器");
         }
 

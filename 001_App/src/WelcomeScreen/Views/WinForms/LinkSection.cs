@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -12,6 +13,8 @@ namespace WelcomeScreen.Views.WinForms
         private readonly Label lblTitle;
 
         private readonly FlowLayoutPanel pnlLinks;
+
+        private readonly List<LinkLabel> listLinks = new List<LinkLabel>();
 
         protected LinkSection(string sTitle)
         {
@@ -31,33 +34,41 @@ namespace WelcomeScreen.Views.WinForms
 
         public LinkLabel[] Links
         {
-            get
-            {
-                LinkLabel[] arrLinks = new LinkLabel[this.pnlLinks.Controls.Count];
-                this.pnlLinks.Controls.CopyTo(arrLinks, 0);
-                return arrLinks;
-            }
+            get { return listLinks.ToArray(); }
         }
 
+        /// <summary>
+        /// Adds a link; with an icon, the two stand in a row.
+        /// </summary>
         public LinkLabel AddLink(string sText, Image oIcon, Action oAction)
         {
             LinkLabel oLink = new LinkLabel();
             oLink.AutoSize = true;
             oLink.Text = sText;
-            if (oIcon != null)
-            {
-                oLink.Image = oIcon;
-                oLink.ImageAlign = ContentAlignment.MiddleLeft;
-                oLink.Padding = new Padding(oIcon.Width + 4, 2, 0, 2);
-            }
             oLink.LinkClicked += delegate (object sender, LinkLabelLinkClickedEventArgs e) { oAction(); };
-            this.pnlLinks.Controls.Add(oLink);
+            this.listLinks.Add(oLink);
+            if (oIcon == null)
+            {
+                this.pnlLinks.Controls.Add(oLink);
+                return oLink;
+            }
+            FlowLayoutPanel oRow = new FlowLayoutPanel();
+            oRow.AutoSize = true;
+            oRow.WrapContents = false;
+            oRow.Margin = Padding.Empty;
+            PictureBox oPicture = new PictureBox();
+            oPicture.Image = oIcon;
+            oPicture.Size = oIcon.Size;
+            oRow.Controls.Add(oPicture);
+            oRow.Controls.Add(oLink);
+            this.pnlLinks.Controls.Add(oRow);
             return oLink;
         }
 
         public void ClearLinks()
         {
             this.pnlLinks.Controls.Clear();
+            this.listLinks.Clear();
         }
     }
 }

@@ -422,6 +422,29 @@ namespace Fiddler.Tests.UI
         }
 
         [Fact]
+        public void NewViewerStartsAViewOnlyInstance()
+        {
+            w.Run(v => v.NewViewerMenuItem.PerformClick());
+            System.Diagnostics.Process oViewer = null;
+            Assert.True(SpinWait.SpinUntil(delegate
+            {
+                foreach (string sProc in Directory.GetDirectories("/proc"))
+                {
+                    try
+                    {
+                        if (File.ReadAllText(sProc + "/cmdline").Contains("Fiddler.exe\0-viewer"))
+                        {
+                            oViewer = System.Diagnostics.Process.GetProcessById(int.Parse(Path.GetFileName(sProc)));
+                        }
+                    }
+                    catch (Exception) { }   // not a process, or gone meanwhile
+                }
+                return oViewer != null;
+            }, 20000));
+            oViewer.Kill();
+        }
+
+        [Fact]
         public void HelpLinkIsHandedToTheDesktopAndItsErrorPathAnswers()
         {
             w.Run(v => v.HttpReferenceMenuItem.PerformClick());

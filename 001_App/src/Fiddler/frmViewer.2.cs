@@ -423,6 +423,7 @@ namespace Fiddler
                     if (!File.Exists(CONFIG.GetPath("CustomRules")))
                     {
                         FiddlerApplication.Log.LogFormat("Generating user's script file; copying '{0}' to '{1}'.", CONFIG.GetPath("SampleRules"), CONFIG.GetPath("CustomRules"));
+                        Directory.CreateDirectory(CONFIG.GetPath("Scripts"));
                         File.Copy(CONFIG.GetPath("SampleRules"), CONFIG.GetPath("CustomRules"));
                     }
                 }

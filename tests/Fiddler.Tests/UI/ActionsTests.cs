@@ -422,6 +422,25 @@ namespace Fiddler.Tests.UI
         }
 
         [Fact]
+        public void CustomizeRulesCopiesTheSampleAndOpensItInTheEditor()
+        {
+            string sLog = Path.Combine(sDir, "stubs.log");
+            Environment.SetEnvironmentVariable("FIDDLER_STUB_LOG", sLog);
+            FiddlerApplication.Prefs.SetStringPref("fiddler.config.path.scripteditor", "windiff.exe");   // a stand-in that logs its arguments
+            if (Directory.Exists(CONFIG.GetPath("Scripts"))) Directory.Delete(CONFIG.GetPath("Scripts"), true);
+            try
+            {
+                w.Run(v => v.CustomRulesMenuItem.PerformClick());
+                Assert.Contains("OnBeforeRequest", File.ReadAllText(CONFIG.GetPath("CustomRules")));
+                Assert.True(SpinWait.SpinUntil(() => File.Exists(sLog) && File.ReadAllText(sLog).Contains(CONFIG.GetPath("CustomRules")), 10000));
+            }
+            finally
+            {
+                FiddlerApplication.Prefs.RemovePref("fiddler.config.path.scripteditor");
+            }
+        }
+
+        [Fact]
         public void NewViewerStartsAViewOnlyInstance()
         {
             w.Run(v => v.NewViewerMenuItem.PerformClick());

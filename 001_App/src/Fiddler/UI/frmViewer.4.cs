@@ -956,8 +956,9 @@ namespace Fiddler
             pnlSessions.Dock = splitterMain.Dock = (0 == iLayout) ? DockStyle.Left : DockStyle.Top;
             if (0 == iLayout) pnlSessions.Width = ClientSize.Width * 2 / 5; else pnlSessions.Height = ClientSize.Height * 2 / 5;
             tabsRequest.Dock = splitterInspector.Dock = (2 == iLayout) ? DockStyle.Left : DockStyle.Top;
-            if (2 == iLayout) tabsRequest.Width = pageInspector.ClientSize.Width / 2; else tabsRequest.Height = pageInspector.ClientSize.Height / 2;
+            splitterMain.Size = splitterInspector.Size = new Size(3, 3);
             ResumeLayout(true);
+            if (2 == iLayout) tabsRequest.Width = pageInspector.ClientSize.Width / 2; else tabsRequest.Height = pageInspector.ClientSize.Height / 2;
             miViewDefault.Checked = (0 == iLayout);
             miViewStacked.Checked = (1 == iLayout);
             miViewWide.Checked = (2 == iLayout);

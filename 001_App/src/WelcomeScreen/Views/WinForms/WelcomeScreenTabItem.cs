@@ -46,8 +46,8 @@ namespace WelcomeScreen.Views.WinForms
         /// <summary>
         /// Three columns at 45/10/45 percent. At 900 wide, minus 15 padding per side, that is 870,
         /// which splits into 391.5/87/391.5; the middle column stays an empty gutter. The panel is
-        /// held between 640×540 and 900×650. The logo click passes its link to Process.Start, which
-        /// on .NET Framework goes through the shell and opens the default browser.
+        /// held between 640×540 and 900×650. The logo click opens its link in the default browser
+        /// (Utilities.LaunchHyperlink, which tells the user when no browser starts).
         /// </summary>
         private void InitializeComponent()
         {
@@ -136,7 +136,7 @@ namespace WelcomeScreen.Views.WinForms
             this.logoPictureBox.Location = new System.Drawing.Point(0, 0);
             this.logoPictureBox.Cursor = Cursors.Hand;
             this.logoPictureBox.Click += delegate(object sender, EventArgs e) {
-              System.Diagnostics.Process.Start("https://www.product-home.example/fiddler");
+              Utilities.LaunchHyperlink("https://www.product-home.example/fiddler");
             };
             this.logoPictureBox.Size = new System.Drawing.Size(228, 33);
             this.logoPictureBox.SizeMode = PictureBoxSizeMode.Zoom;

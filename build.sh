@@ -15,9 +15,12 @@ dotnet build Fiddler.sln -c Release -nologo -clp:ErrorsOnly || exit 1
 
 runner=${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 source ./env.sh
-# tests keep prefs, Mono's registry and certificate stores in a scratch home of their own
+# tests keep prefs, Mono's registry, certificate stores and temporary files in a scratch home of their own,
+# removed when the run ends
 export HOME=$(mktemp -d)
-export FIDDLER_USERDATA=$HOME/userdata/
+trap 'rm -rf "$HOME"' EXIT
+export FIDDLER_USERDATA=$HOME/userdata/ TMPDIR=$HOME/tmp
+mkdir -p "$TMPDIR"
 passed=0 failed=0 rc=0
 for dll in out/tests/*/*.Tests.dll; do
     log=$(mktemp)

@@ -1,6 +1,6 @@
 // STAND-IN for the usage-tracker library the program and the script editor report to
 // (namespace Fiddler.Analytics). It sends nothing over the network: a tracker only keeps, in
-// memory, what it was told (Records), so that a run or a test can see it.
+// memory, what it was told.
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -26,28 +26,6 @@ namespace Fiddler.Analytics
 
         public GATracker(string measurementId, string apiSecret, string appName, string version, IWebProxy proxy)
         {
-            AppName = appName;
-            Version = version;
-        }
-
-        public string AppName { get; private set; }
-
-        public string Version { get; private set; }
-
-        public bool IsStarted { get; private set; }
-
-        /// <summary>
-        /// What the tracker was told, one line per call, oldest first.
-        /// </summary>
-        public string[] Records
-        {
-            get
-            {
-                lock (records)
-                {
-                    return records.ToArray();
-                }
-            }
         }
 
         private void Keep(string format, params object[] args)
@@ -60,13 +38,11 @@ namespace Fiddler.Analytics
 
         public void Start(bool sendAppView)
         {
-            IsStarted = true;
             Keep("start {0}", sendAppView ? "appview" : string.Empty);
         }
 
         public void Stop()
         {
-            IsStarted = false;
             Keep("stop");
         }
 

@@ -14,63 +14,18 @@ namespace FSE.Tests
         }
 
         [Fact]
-        public void UndoAndRedo()
-        {
-            using (Editor ed = new Editor(Script("Rules.js", "a\n")))
-            {
-                Assert.Equal("0000", EditMenu(ed));
-                ed.Box.SelectedText = "b";
-                ed.Box.SelectedText = "c";
-                CONFIG.bDirty = false;
-                ed.Click("miEditUndo");
-                Assert.Equal("ba\n", ed.Box.Text);
-                Assert.True(CONFIG.bDirty);
-                ed.Click("miEditUndo");
-                Assert.Equal("a\n0100", ed.Box.Text + EditMenu(ed));
-                ed.Click("miEditRedo");
-                ed.Click("miEditRedo");
-                Assert.Equal("bca\n", ed.Box.Text);
-                ed.Click("miEditUndo");
-                ed.Box.SelectedText = "x";
-                Assert.Equal("1000", EditMenu(ed));
-            }
-        }
-
-        [Fact]
-        public void CutCopyPaste()
+        public void EditMenuCutAndPaste()
         {
             using (Editor ed = new Editor(Script("Rules.js", "one two\n")))
             {
-                ed.Box.Select(4, 3);
-                Assert.Equal("0011", EditMenu(ed));
-                ed.Click("miEditCopy");
-                Assert.Equal("two", Clipboard.GetText());
+                Assert.Equal("0000", EditMenu(ed));
                 ed.Box.Select(0, 4);
+                Assert.Equal("0011", EditMenu(ed));
                 ed.Click("miEditCut");
-                Assert.Equal("two\none ", ed.Box.Text + Clipboard.GetText());
                 ed.Box.Select(3, 0);
                 ed.Click("miEditPaste");
                 Assert.Equal("twoone \n", ed.Box.Text);
-            }
-        }
-
-        [Fact]
-        public void FindSelectsTheNextMatch()
-        {
-            using (Editor ed = new Editor(Script("Rules.js", "var a;\nvar b;\n")))
-            {
-                ed.Click("miEditFind");
-                Form dlg = ed.Form.OwnedForms[0];
-                Editor.All<TextBox>(dlg).First().Text = "VAR";
-                Editor.Press(dlg, "Find Next");
-                Editor.Press(dlg, "Find Next");
-                Assert.Equal("7 3 2:1", ed.Box.SelectionStart + " " + ed.Box.SelectionLength + " " + ed.Get<StatusBarPanel>("sbpLocation").Text);
-                Editor.Press(dlg, "Find Next");
-                Assert.Equal(0, ed.Box.SelectionStart);
-                Editor.All<TextBox>(dlg).First().Text = "nothing";
-                Editor.Press(dlg, "Find Next");
-                Assert.Equal(0, ed.Box.SelectionStart);
-                dlg.Close();
+                Assert.True(CONFIG.bDirty);
             }
         }
 

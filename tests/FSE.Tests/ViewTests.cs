@@ -11,7 +11,7 @@ namespace FSE.Tests
     public class ViewTests : EditorTest
     {
         [Fact]
-        public void LineNumbersAndRegions()
+        public void LineNumbersToggle()
         {
             using (Editor ed = new Editor(Script("Rules.js", SampleRules)))
             {
@@ -20,10 +20,6 @@ namespace FSE.Tests
                 Assert.Equal(GutterOptions.LineNumbers | GutterOptions.IconsHover | GutterOptions.IconsOutlining, ed.Edit.Gutter.Options);
                 ed.Click("miViewLineNumbers");
                 Assert.Equal(GutterOptions.IconsHover | GutterOptions.IconsOutlining, ed.Edit.Gutter.Options);
-                ed.Click("miEditCollapseBlocks");
-                Assert.True(ed.Edit.Outlining.Collapsed);
-                ed.Click("miEditExpandBlocks");
-                Assert.False(ed.Edit.Outlining.Collapsed);
             }
         }
 

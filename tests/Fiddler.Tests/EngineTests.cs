@@ -97,7 +97,7 @@ namespace Fiddler.Tests
                 oPrefs.SetInt32Pref("fiddler.proxy.port", 9999);
                 oPrefs.SetStringPref("fiddler.test.text", "a <b> & \"c\"");
                 oPrefs.SetStringPref("fiddler.test.gone", "x");
-                oPrefs.RemovePref("fiddler.test.gone");
+                oPrefs["fiddler.test.gone"] = null;
 
                 Preferences oRead = new Preferences(sFile);
                 Assert.True(oRead.GetBoolPref("FIDDLER.UI.RULES.HIDEIMAGES", false));

@@ -24,34 +24,18 @@ namespace Fiddler.Tests
     /// </summary>
     public class HttpsTests : IDisposable
     {
-        private static readonly string sTestFolder = Path.Combine(Path.GetTempPath(), "FiddlerHttpsTests-" + Guid.NewGuid().ToString("N"));
-
         private static readonly Lazy<X509Certificate2> oTrustedOrigin = new Lazy<X509Certificate2>(() => MakeOriginCert(true));
 
-        private readonly Proxy oProxy = new Proxy();
+        /// <summary>What the HTTPS origin answers.</summary>
+        private const string sSecret = "HTTP/1.1 200 OK\r\nContent-Length: 6\r\nConnection: close\r\n\r\nsecret";
 
-        /// <summary>
-        /// The user's certificate stores (Mono: $XDG_CONFIG_HOME/.mono, fixed at first use in a process)
-        /// and the root certificate's folder go to a test-only folder, removed when the tests end.
-        /// </summary>
-        static HttpsTests()
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(sTestFolder, "config"));
-            if (String.IsNullOrEmpty(Environment.GetEnvironmentVariable("FIDDLER_USERDATA")))
-            {
-                Environment.SetEnvironmentVariable("FIDDLER_USERDATA", Path.Combine(sTestFolder, "userdata"));
-            }
-            AppDomain.CurrentDomain.DomainUnload += delegate { try { Directory.Delete(sTestFolder, true); } catch (Exception) { } };
-        }
-
-        /// <summary>Runs the static constructor: call before any certificate work.</summary>
-        internal static void UseTestStores()
-        {
-        }
+        private readonly Proxy oProxy;
 
         public HttpsTests()
         {
+            TestStores.Use();
             CONFIG.QuietMode = true;
+            oProxy = new Proxy();
             Assert.True(oProxy.Start(0));
         }
 
@@ -83,7 +67,7 @@ namespace Fiddler.Tests
             Org.BouncyCastle.X509.X509Certificate oCert = oGen.Generate(new Asn1SignatureFactory("SHA256WITHRSA", oKeys.Private, oRandom));
             if (bTrusted)
             {
-                string sPem = Path.Combine(Directory.CreateDirectory(sTestFolder).FullName, "origin.pem");
+                string sPem = Path.Combine(TestStores.Use(), "origin.pem");
                 File.WriteAllText(sPem, "-----BEGIN CERTIFICATE-----\n" + Convert.ToBase64String(oCert.GetEncoded()) + "\n-----END CERTIFICATE-----\n");
                 Process oSync = Process.Start(new ProcessStartInfo("cert-sync", "--quiet --user \"" + sPem + "\"") { UseShellExecute = false });
                 oSync.WaitForExit();
@@ -94,32 +78,6 @@ namespace Fiddler.Tests
             MemoryStream oPfx = new MemoryStream();
             oStore.Save(oPfx, new char[0], oRandom);
             return new X509Certificate2(oPfx.ToArray(), String.Empty, X509KeyStorageFlags.Exportable);
-        }
-
-        /// <summary>An HTTPS server on loopback that answers one request with "secret".</summary>
-        private static int StartOrigin(X509Certificate2 oCert)
-        {
-            TcpListener oListener = new TcpListener(IPAddress.Loopback, 0);
-            oListener.Start();
-            new Thread(() =>
-            {
-                using (TcpClient oConn = oListener.AcceptTcpClient())
-                using (SslStream oTls = new SslStream(oConn.GetStream()))
-                {
-                    try
-                    {
-                        oTls.AuthenticateAsServer(oCert);
-                        ReadHead(oTls);
-                        byte[] arrAnswer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 6\r\nConnection: close\r\n\r\nsecret");
-                        oTls.Write(arrAnswer, 0, arrAnswer.Length);
-                    }
-                    catch (Exception)
-                    {
-                    }
-                }
-                oListener.Stop();
-            }) { IsBackground = true }.Start();
-            return ((IPEndPoint)oListener.LocalEndpoint).Port;
         }
 
         private static string ReadHead(Stream oStream)
@@ -147,28 +105,18 @@ namespace Fiddler.Tests
             }
         }
 
-        private static Session WaitFor(string sUrl, SessionStates oState)
-        {
-            for (int i = 0; i < 400; i++, Thread.Sleep(25))
-            {
-                Session oS = FiddlerApplication.GetAllSessions().LastOrDefault(s => s.fullUrl == sUrl);
-                if (oS != null && oS.state == oState) return oS;
-            }
-            throw new TimeoutException(sUrl + " did not reach " + oState);
-        }
-
         [Fact]
         public void DecryptedRequestIsRecordedAsAnHttpsSession()
         {
             FiddlerApplication.Prefs.SetBoolPref(Proxy.sDecryptHTTPSPref, true);
-            string sHost = "127.0.0.1:" + StartOrigin(oTrustedOrigin.Value);
+            string sHost = "127.0.0.1:" + Loopback.StartOrigin(sReq => sSecret, null, oTrustedOrigin.Value);
             X509Certificate oSeen;
             Assert.EndsWith("\r\n\r\nsecret", GetThroughTunnel(sHost, out oSeen));
 
             Assert.Equal(CertMaker.GetRootCertificate().Subject, oSeen.Issuer);
-            Session oTunnel = WaitFor(sHost, SessionStates.Done);
+            Session oTunnel = Loopback.WaitForSession(s => s.fullUrl == sHost, SessionStates.Done);
             Assert.True(oTunnel.isFlagSet(SessionFlags.IsDecryptingTunnel) && !oTunnel.isFlagSet(SessionFlags.IsBlindTunnel));
-            Session oS = WaitFor("https://" + sHost + "/data?q=1", SessionStates.Done);
+            Session oS = Loopback.WaitForSession(s => s.fullUrl == "https://" + sHost + "/data?q=1", SessionStates.Done);
             Assert.Equal(200, oS.responseCode);
             Assert.Equal("secret", Encoding.ASCII.GetString(oS.responseBodyBytes));
         }
@@ -177,23 +125,23 @@ namespace Fiddler.Tests
         public void UntrustedServerCertificateFailsTheDecryptedSession()
         {
             FiddlerApplication.Prefs.SetBoolPref(Proxy.sDecryptHTTPSPref, true);
-            string sHost = "127.0.0.1:" + StartOrigin(MakeOriginCert(false));
+            string sHost = "127.0.0.1:" + Loopback.StartOrigin(sReq => sSecret, null, MakeOriginCert(false));
             X509Certificate oSeen;
             Assert.StartsWith("HTTP/1.1 502", GetThroughTunnel(sHost, out oSeen));
 
-            Session oS = WaitFor("https://" + sHost + "/data?q=1", SessionStates.Aborted);
+            Session oS = Loopback.WaitForSession(s => s.fullUrl == "https://" + sHost + "/data?q=1", SessionStates.Aborted);
             Assert.Contains("HTTPS handshake", Encoding.UTF8.GetString(oS.responseBodyBytes));
         }
 
         [Fact]
         public void WithDecryptionOffTheTunnelStaysBlind()
         {
-            string sHost = "127.0.0.1:" + StartOrigin(oTrustedOrigin.Value);
+            string sHost = "127.0.0.1:" + Loopback.StartOrigin(sReq => sSecret, null, oTrustedOrigin.Value);
             X509Certificate oSeen;
             Assert.EndsWith("\r\n\r\nsecret", GetThroughTunnel(sHost, out oSeen));
 
             Assert.Equal(oTrustedOrigin.Value.Subject, oSeen.Subject);
-            Assert.True(WaitFor(sHost, SessionStates.Done).isFlagSet(SessionFlags.IsBlindTunnel));
+            Assert.True(Loopback.WaitForSession(s => s.fullUrl == sHost, SessionStates.Done).isFlagSet(SessionFlags.IsBlindTunnel));
             Assert.DoesNotContain(FiddlerApplication.GetAllSessions(), s => s.fullUrl.StartsWith("https://" + sHost));
         }
     }

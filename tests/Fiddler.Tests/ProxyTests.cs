@@ -34,44 +34,6 @@ namespace Fiddler.Tests
             oProxy.Dispose();
         }
 
-        /// <summary>
-        /// An origin server: each request (head and body, as received) is kept and answered by fnAnswer.
-        /// </summary>
-        private int StartOrigin(Func<string, string> fnAnswer)
-        {
-            TcpListener oListener = new TcpListener(IPAddress.Loopback, 0);
-            oListener.Start();
-            new Thread(() =>
-            {
-                while (true)
-                {
-                    Socket oConn = oListener.AcceptSocket();
-                    new Thread(() =>
-                    {
-                        string sPending = "";
-                        byte[] arrBuf = new byte[8192];
-                        int iRead;
-                        while ((iRead = oConn.Receive(arrBuf)) > 0)
-                        {
-                            sPending += Encoding.UTF8.GetString(arrBuf, 0, iRead);
-                            int ixEnd = sPending.IndexOf("\r\n\r\n");
-                            if (ixEnd < 0) continue;
-                            string sHead = sPending.Substring(0, ixEnd + 4);
-                            int iLen = sHead.Contains("chunked") ? sPending.IndexOf("0\r\n\r\n", ixEnd) + 5 - ixEnd - 4
-                                : sHead.Contains("Content-Length: ") ? int.Parse(sHead.Split(new[] { "Content-Length: " }, 0)[1].Split('\r')[0]) : 0;
-                            if (iLen < 0 || sPending.Length < ixEnd + 4 + iLen) continue;
-                            string sRequest = sPending.Substring(0, ixEnd + 4 + iLen);
-                            sPending = sPending.Substring(sRequest.Length);
-                            lock (listOriginSaw) listOriginSaw.Add(sRequest);
-                            oConn.Send(Encoding.UTF8.GetBytes(fnAnswer(sRequest)));
-                        }
-                        oConn.Close();
-                    }) { IsBackground = true }.Start();
-                }
-            }) { IsBackground = true }.Start();
-            return ((IPEndPoint)oListener.LocalEndpoint).Port;
-        }
-
         private string Ask(string sRequests)
         {
             using (TcpClient oClient = new TcpClient("127.0.0.1", oProxy.ListenPort))
@@ -81,23 +43,12 @@ namespace Fiddler.Tests
             }
         }
 
-        private static Session WaitFor(Func<Session, bool> fnMatch, SessionStates oState)
-        {
-            for (int i = 0; i < 200; i++)
-            {
-                Session oS = FiddlerApplication.GetAllSessions().LastOrDefault(fnMatch);
-                if (oS != null && oS.state == oState) return oS;
-                Thread.Sleep(25);
-            }
-            throw new TimeoutException("No session reached " + oState);
-        }
-
         [Fact]
         public void GetAndChunkedPostAreRelayedOnOneConnectionAndRecorded()
         {
-            int iPort = StartOrigin(sReq => sReq.StartsWith("GET")
+            int iPort = Loopback.StartOrigin(sReq => sReq.StartsWith("GET")
                 ? "HTTP/1.1 200 OK\r\nContent-Type: text/plain\r\nContent-Length: 5\r\n\r\nhello"
-                : "HTTP/1.1 201 Created\r\nTransfer-Encoding: chunked\r\n\r\n3\r\nabc\r\n2\r\nde\r\n0\r\n\r\n");
+                : "HTTP/1.1 201 Created\r\nTransfer-Encoding: chunked\r\n\r\n3\r\nabc\r\n2\r\nde\r\n0\r\n\r\n", listOriginSaw);
             string sHost = "127.0.0.1:" + iPort;
             string sChunked = "4\r\nwxyz\r\n0\r\n\r\n";
             string sAnswer = Ask("GET http://" + sHost + "/a HTTP/1.1\r\nHost: " + sHost + "\r\n\r\n"
@@ -108,10 +59,10 @@ namespace Fiddler.Tests
             Assert.StartsWith("GET /a HTTP/1.1", listOriginSaw[0]);
             Assert.EndsWith(sChunked, listOriginSaw[1]);
 
-            Session oGet = WaitFor(s => s.fullUrl == "http://" + sHost + "/a", SessionStates.Done);
+            Session oGet = Loopback.WaitForSession(s => s.fullUrl == "http://" + sHost + "/a", SessionStates.Done);
             Assert.Equal("text/plain", oGet.oResponse.MIMEType);
             Assert.Equal("hello", Encoding.UTF8.GetString(oGet.responseBodyBytes));
-            Session oPost = WaitFor(s => s.fullUrl == "http://" + sHost + "/b", SessionStates.Done);
+            Session oPost = Loopback.WaitForSession(s => s.fullUrl == "http://" + sHost + "/b", SessionStates.Done);
             Assert.Equal(201, oPost.responseCode);
             Assert.Equal(sChunked, Encoding.UTF8.GetString(oPost.requestBodyBytes));
             oPost.utilDecodeResponse();
@@ -145,14 +96,14 @@ namespace Fiddler.Tests
 
             Assert.StartsWith("HTTP/1.1 200 Connection Established", sAnswer);
             Assert.EndsWith("\r\n\r\necho:ping", sAnswer);
-            Session oTunnel = WaitFor(s => s.host == sTarget, SessionStates.Done);
+            Session oTunnel = Loopback.WaitForSession(s => s.host == sTarget, SessionStates.Done);
             Assert.True(oTunnel.isFlagSet(SessionFlags.IsBlindTunnel));
         }
 
         [Fact]
         public void BreakpointedRequestWaitsUntilResumedAndSendsTheEdits()
         {
-            int iPort = StartOrigin(sReq => "HTTP/1.1 200 OK\r\nContent-Length: 2\r\n\r\nok");
+            int iPort = Loopback.StartOrigin(sReq => "HTTP/1.1 200 OK\r\nContent-Length: 2\r\n\r\nok", listOriginSaw);
             string sHost = "127.0.0.1:" + iPort;
             FiddlerApplication.Prefs.SetBoolPref("fiddler.ui.ephemeral.rules.breakonrequest", true);
             try
@@ -160,7 +111,7 @@ namespace Fiddler.Tests
                 string sAnswer = null;
                 Thread oClient = new Thread(() => sAnswer = Ask("GET http://" + sHost + "/p HTTP/1.1\r\nHost: " + sHost + "\r\nConnection: close\r\n\r\n"));
                 oClient.Start();
-                Session oS = WaitFor(s => s.host == sHost, SessionStates.HandTamperRequest);
+                Session oS = Loopback.WaitForSession(s => s.host == sHost, SessionStates.HandTamperRequest);
                 Thread.Sleep(200);
                 Assert.Null(sAnswer);
                 Assert.Empty(listOriginSaw);
@@ -180,7 +131,7 @@ namespace Fiddler.Tests
         [Fact]
         public void RequireProxyAuthAnswers407UntilCredentialsCome()
         {
-            int iPort = StartOrigin(sReq => "HTTP/1.1 200 OK\r\nContent-Length: 0\r\n\r\n");
+            int iPort = Loopback.StartOrigin(sReq => "HTTP/1.1 200 OK\r\nContent-Length: 0\r\n\r\n", listOriginSaw);
             string sRequest = "GET http://127.0.0.1:" + iPort + "/ HTTP/1.1\r\nHost: 127.0.0.1:" + iPort + "\r\nConnection: close\r\n";
             FiddlerApplication.Prefs.SetBoolPref("fiddler.ui.ephemeral.rules.requireproxyauth", true);
             try
@@ -200,14 +151,14 @@ namespace Fiddler.Tests
         [Fact]
         public void RulesHideImagesAndGzipTheResponse()
         {
-            int iPort = StartOrigin(sReq => "HTTP/1.1 200 OK\r\nContent-Type: image/png\r\nContent-Length: 4\r\n\r\nPNG!");
+            int iPort = Loopback.StartOrigin(sReq => "HTTP/1.1 200 OK\r\nContent-Type: image/png\r\nContent-Length: 4\r\n\r\nPNG!", listOriginSaw);
             string sHost = "127.0.0.1:" + iPort;
             FiddlerApplication.Prefs.SetBoolPref("fiddler.ui.rules.hideimages", true);
             FiddlerApplication.Prefs.SetBoolPref("fiddler.ui.ephemeral.rules.forcegzip", true);
             try
             {
                 Ask("GET http://" + sHost + "/i.png HTTP/1.1\r\nHost: " + sHost + "\r\nConnection: close\r\n\r\n");
-                Session oS = WaitFor(s => s.host == sHost, SessionStates.Done);
+                Session oS = Loopback.WaitForSession(s => s.host == sHost, SessionStates.Done);
                 Assert.NotNull(oS["ui-hide"]);
                 Assert.Equal("gzip", oS.oResponse["Content-Encoding"]);
                 Assert.Equal("PNG!", Encoding.ASCII.GetString(Utilities.GzipExpand(oS.responseBodyBytes)));
@@ -222,9 +173,9 @@ namespace Fiddler.Tests
         [Fact]
         public void SendRequestRecordsNewSessionsAndFollowsRedirects()
         {
-            int iPort = StartOrigin(sReq => sReq.StartsWith("POST /r")
+            int iPort = Loopback.StartOrigin(sReq => sReq.StartsWith("POST /r")
                 ? "HTTP/1.1 302 Found\r\nLocation: /final\r\nContent-Length: 0\r\n\r\n"
-                : "HTTP/1.1 200 OK\r\nContent-Length: 4\r\n\r\ndone");
+                : "HTTP/1.1 200 OK\r\nContent-Length: 4\r\n\r\ndone", listOriginSaw);
             HTTPRequestHeaders oHeaders = HTTPRequestHeaders.Parse("POST http://127.0.0.1:" + iPort + "/r HTTP/1.1\r\nContent-Length: 1\r\n");
             StringDictionary oFlags = new StringDictionary();
             oFlags["x-Builder-MaxRedir"] = "1";
@@ -232,11 +183,11 @@ namespace Fiddler.Tests
 
             int iId = oProxy.SendRequest(oHeaders, new byte[] { 65 }, oFlags, (o, e) => listStates.Add(e.newState));
 
-            Session oFirst = WaitFor(s => s.id == iId, SessionStates.Done);
+            Session oFirst = Loopback.WaitForSession(s => s.id == iId, SessionStates.Done);
             Assert.Equal(302, oFirst.responseCode);
             Assert.Contains(SessionStates.SendingRequest, listStates);
             Assert.EndsWith("\r\n\r\nA", listOriginSaw[0]);
-            Session oFinal = WaitFor(s => s.id > iId && s.fullUrl == "http://127.0.0.1:" + iPort + "/final", SessionStates.Done);
+            Session oFinal = Loopback.WaitForSession(s => s.id > iId && s.fullUrl == "http://127.0.0.1:" + iPort + "/final", SessionStates.Done);
             Assert.Equal("GET", oFinal.RequestMethod);
             Assert.Equal("0", oFinal["x-Builder-MaxRedir"]);
         }

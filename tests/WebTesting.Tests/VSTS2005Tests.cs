@@ -31,7 +31,7 @@ namespace WebTesting.Tests
 
         public void Dispose()
         {
-            FiddlerApplication.Prefs.RemovePref(PREF_PLUGINS);
+            FiddlerApplication.Prefs.SetStringPref(PREF_PLUGINS, null);
             Directory.Delete(sDir, true);
         }
 

@@ -5,7 +5,7 @@ namespace Fiddler
 {
     /// <summary>
     /// Paths, addresses and settings. The per-user folder is ~/Fiddler2/ unless the environment
-    /// variable FIDDLER_USERDATA names another folder (tests and tries point it at a scratch folder).
+    /// variable FIDDLER_USERDATA names another folder.
     /// </summary>
     public static class CONFIG
     {
@@ -17,7 +17,7 @@ namespace Fiddler
         public static string sMyDomain = "www.product-home.example";
 
         /// <summary>
-        /// Set by -quiet and by tests: DoNotifyUser then only logs.
+        /// While set, DoNotifyUser only logs.
         /// </summary>
         public static bool QuietMode;
 
@@ -98,7 +98,6 @@ namespace Fiddler
                 case "Requests": return UserFolder + "Captures" + chSep + "Requests" + chSep;
                 case "Responses": return UserFolder + "Captures" + chSep + "Responses" + chSep;
                 case "TemplateResponses": return sApp + "ResponseTemplates" + chSep;
-                case "AutoResponderDefaultRules": return UserFolder + "AutoResponder.xml";
                 case "Transcoders_User": return UserFolder + "ImportExport" + chSep;
                 case "Transcoders_Machine": return sApp + "ImportExport" + chSep;
                 case "FilterNowRulesXmlFile": return UserFolder + "FilterNowRules.xml";

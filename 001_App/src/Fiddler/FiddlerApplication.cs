@@ -60,10 +60,6 @@ namespace Fiddler
         /// </summary>
         public static event SessionStateHandler BeforeRequest;
 
-        public static event SessionStateHandler BeforeResponse;
-
-        public static event SessionStateHandler AfterSessionComplete;
-
         internal static readonly IAnalytics oTelemetry = AnalyticsGateway.Instance;
 
         /// <summary>
@@ -168,16 +164,6 @@ namespace Fiddler
         internal static void DoBeforeRequest(Session oSession)
         {
             Raise(BeforeRequest, oSession);
-        }
-
-        internal static void DoBeforeResponse(Session oSession)
-        {
-            Raise(BeforeResponse, oSession);
-        }
-
-        internal static void DoAfterSessionComplete(Session oSession)
-        {
-            Raise(AfterSessionComplete, oSession);
         }
 
         #endregion

@@ -99,11 +99,6 @@ namespace Fiddler
             this[sPrefName] = iValue.ToString();
         }
 
-        public void RemovePref(string sPrefName)
-        {
-            this[sPrefName] = null;
-        }
-
         private void Save()
         {
             try

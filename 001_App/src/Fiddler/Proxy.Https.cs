@@ -47,7 +47,6 @@ namespace Fiddler
                 return false;
             }
             oSession.state = SessionStates.Done;
-            FiddlerApplication.DoAfterSessionComplete(oSession);
             HandleClient(pipeClient);
             return false;
         }

@@ -167,7 +167,10 @@ namespace Fiddler
             return StartRequest(oHeaders, arrRequestBodyBytes, oNewFlags, null);
         }
 
-        // the window's three body-only calls are mended to pass the headers too (PLAN decision 3); returns the new Session's id
+        /// <summary>
+        /// Sends the request (headers and body) as SendRequest does, reporting the new session's state changes
+        /// to onStateChange; returns the new Session's id.
+        /// </summary>
         public int SendRequest(HTTPRequestHeaders oHeaders, byte[] arrRequestBodyBytes, StringDictionary oNewFlags, EventHandler<StateChangeEventArgs> onStateChange)
         {
             return StartRequest(oHeaders, arrRequestBodyBytes, oNewFlags, onStateChange).id;
@@ -406,7 +409,6 @@ namespace Fiddler
                     oSession.state = SessionStates.SendingRequest;
                     pipeServer = Exchange(oSession, out bResponseFramed);
                     oSession.state = SessionStates.AutoTamperResponseBefore;
-                    FiddlerApplication.DoBeforeResponse(oSession);
                 }
                 ApplyResponseRules(oSession);
                 if (bFromServer && !oSession.oFlags.ContainsKey("x-RunToCompletion") && (oSession.oFlags.ContainsKey("x-breakresponse") || ShouldBreak(oSession, "fiddler.ui.ephemeral.rules.breakonresponse", oSession.oResponse.MIMEType.OICStartsWith("image/"))))
@@ -437,7 +439,6 @@ namespace Fiddler
                     pipeServer = oSession.pipeServer = null;
                 }
                 oSession.state = SessionStates.Done;
-                FiddlerApplication.DoAfterSessionComplete(oSession);
                 return bKeepAlive;
             }
             catch (Exception eX)
@@ -593,7 +594,6 @@ namespace Fiddler
                     // a tunnel of our own carries nothing
                     oSession.pipeServer.Dispose();
                     oSession.state = SessionStates.Done;
-                    FiddlerApplication.DoAfterSessionComplete(oSession);
                     return false;
                 }
                 pipeClient.Send(oSession.oResponse.headers.ToByteArray(true, true));
@@ -605,7 +605,6 @@ namespace Fiddler
                 oUp.Join();
                 oSession.pipeServer.Dispose();
                 oSession.state = SessionStates.Done;
-                FiddlerApplication.DoAfterSessionComplete(oSession);
             }
             catch (Exception eX)
             {
@@ -668,7 +667,6 @@ namespace Fiddler
                 pipeClient.Send(Concat(oSession.oResponse.headers.ToByteArray(true, true), oSession.responseBodyBytes));
             }
             oSession.state = SessionStates.Done;
-            FiddlerApplication.DoAfterSessionComplete(oSession);
             return IsKeepAlive(oSession.oRequest.headers) && IsKeepAlive(oSession.oResponse.headers);
         }
 
@@ -700,7 +698,6 @@ namespace Fiddler
                 }
             }
             oSession.state = SessionStates.Aborted;
-            FiddlerApplication.DoAfterSessionComplete(oSession);
         }
 
         private static bool RequireProxyAuth(Session oSession)

@@ -1,18 +1,17 @@
 // The sample rules script. Rules > Customize Rules copies it to CustomRules.js in the user's Scripts
-// folder and opens that copy in the script editor. The proxy calls the Handlers class: OnBeforeRequest
-// before a request is sent, OnBeforeResponse before a response is returned, OnExecAction for a command
-// typed in the QuickExec box.
+// folder and opens that copy in the script editor. Its Handlers class holds the rule functions:
+// OnBeforeRequest for a request, OnBeforeResponse for a response, OnExecAction for a command.
 import System;
 import System.Windows.Forms;
 import Fiddler;
 
 class Handlers
 {
-    // The Rules menu shows this option; checked, 304 responses are hidden from the session list.
+    // A rules option; checked, 304 responses are hidden from the session list.
     public static RulesOption("Hide 304s")
     var m_Hide304s: boolean = false;
 
-    // Set by the QuickExec command "hide HOST": the sessions of that host are hidden.
+    // Set by the command "hide HOST" (OnExecAction): the sessions of that host are hidden.
     static var m_sHideHost: String = null;
 
     static function OnBeforeRequest(oSession: Session) {

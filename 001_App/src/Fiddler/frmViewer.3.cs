@@ -49,7 +49,7 @@ namespace Fiddler
         private void miSessionUnlock_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeatureValue("InspectTraffic", "SessionsList.ContextMenu", "Ulock", (miSessionUnlock.Checked ? 1 : 0));
-            ToggleSessionUnlock();
+            ToggleUnlock();
         }
 
         private void mnuSessionContext_Popup(object sender, EventArgs e)
@@ -254,7 +254,7 @@ namespace Fiddler
         private void miAutoScroll_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeatureValue("InspectTraffic", "SessionsList.ContextMenu", "AutoScroll", (miAutoScroll.Checked ? 1 : 0));
-            SetAutoScroll(miAutoScroll.Checked);
+            SmoothAutoScrollLists(miAutoScroll.Checked);
         }
         private void miSessionCloneResponse_Click(object sender, System.EventArgs e)
         {

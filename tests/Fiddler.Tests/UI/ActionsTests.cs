@@ -18,7 +18,7 @@ namespace Fiddler.Tests.UI
     /// would: the file name typed into Mono's dialog, then its Open/Save button.
     /// </summary>
     [Collection("Window")]
-    public class ActionsTests
+    public class ActionsTests : IDisposable
     {
         private readonly WindowFixture w;
         private readonly string sDir = Path.Combine(Path.GetTempPath(), "FiddlerActions-" + Guid.NewGuid().ToString("N"));
@@ -30,6 +30,11 @@ namespace Fiddler.Tests.UI
             Directory.CreateDirectory(sDir);
             Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", sDir);    // the desktop, where repaired archives go
             w.Run(v => v.SaveFileDialog.InitialDirectory = v.SaveArchiveDialog.InitialDirectory = v.OpenArchiveDialog.InitialDirectory = sDir);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(sDir, true);
         }
 
         private Session Add(string sUrl, string sBody = "body", string sMethod = "GET", string sHeaders = "")
@@ -53,25 +58,6 @@ namespace Fiddler.Tests.UI
         private Session[] Selected()
         {
             return w.Run(v => v.GetSelectedSessions());
-        }
-
-        private static int StartOrigin()
-        {
-            TcpListener oListener = new TcpListener(IPAddress.Loopback, 0);
-            oListener.Start();
-            new Thread(delegate ()
-            {
-                while (true)
-                {
-                    using (Socket oConn = oListener.AcceptSocket())
-                    {
-                        oConn.Receive(new byte[8192]);
-                        oConn.Send(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 6\r\nConnection: close\r\n\r\norigin"));
-                        Thread.Sleep(100);
-                    }
-                }
-            }) { IsBackground = true }.Start();
-            return ((IPEndPoint)oListener.LocalEndpoint).Port;
         }
 
         private Session SendPaused(string sUrl)
@@ -289,7 +275,7 @@ namespace Fiddler.Tests.UI
         [Fact]
         public void BreakpointedRequestIsResumedByTheTamperButtons()
         {
-            int iOrigin = StartOrigin();
+            int iOrigin = Loopback.StartOrigin();
             w.Run(v => v.miRulesBreakAtRequest.PerformClick());
             Assert.True(FiddlerApplication.Prefs.GetBoolPref("fiddler.ui.ephemeral.rules.breakonrequest", false));
             string sReply = null;
@@ -380,6 +366,7 @@ namespace Fiddler.Tests.UI
             w.Run(v => v.miSessionCompare.PerformClick());
             Assert.True(w.WaitFor(v => File.Exists(sStubLog) && File.ReadAllText(sStubLog).EndsWith("\n")));
             Assert.Single(File.ReadAllLines(sStubLog));     // the diff tool ran once: for the two sessions
+            foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(File.ReadAllText(sStubLog), "\"([^\"]+)\"")) File.Delete(m.Groups[1].Value);
 
             Select(oPage);
             w.Click("miSessionHideMenu_Popup");
@@ -390,7 +377,7 @@ namespace Fiddler.Tests.UI
         [Fact]
         public void ContextMenuReplaysAbortsClonesAndAverages()
         {
-            Session oDone = Add("http://127.0.0.1:" + StartOrigin() + "/replay", "12");
+            Session oDone = Add("http://127.0.0.1:" + Loopback.StartOrigin() + "/replay", "12");
             Select(oDone);
             w.Run(v => v.ReplayRequestMenuItem.PerformClick());
             Session oReplay = null;
@@ -436,31 +423,34 @@ namespace Fiddler.Tests.UI
             }
             finally
             {
-                FiddlerApplication.Prefs.RemovePref("fiddler.config.path.scripteditor");
+                FiddlerApplication.Prefs.SetStringPref("fiddler.config.path.scripteditor", null);
             }
         }
 
         [Fact]
         public void NewViewerStartsAViewOnlyInstance()
         {
+            int iSelf = System.Diagnostics.Process.GetCurrentProcess().Id, iViewer = 0;
             w.Run(v => v.NewViewerMenuItem.PerformClick());
-            System.Diagnostics.Process oViewer = null;
+            // the process the menu item started: a child of this one with "-viewer" on its command line
             Assert.True(SpinWait.SpinUntil(delegate
             {
                 foreach (string sProc in Directory.GetDirectories("/proc"))
                 {
                     try
                     {
-                        if (File.ReadAllText(sProc + "/cmdline").Contains("Fiddler.exe\0-viewer"))
+                        string sStat = File.ReadAllText(sProc + "/stat");
+                        if (sStat.Substring(sStat.LastIndexOf(')') + 2).Split(' ')[1] == iSelf.ToString()
+                            && File.ReadAllText(sProc + "/cmdline").Contains("Fiddler.exe\0-viewer"))
                         {
-                            oViewer = System.Diagnostics.Process.GetProcessById(int.Parse(Path.GetFileName(sProc)));
+                            iViewer = int.Parse(Path.GetFileName(sProc));
                         }
                     }
                     catch (Exception) { }   // not a process, or gone meanwhile
                 }
-                return oViewer != null;
+                return iViewer != 0;
             }, 20000));
-            oViewer.Kill();
+            System.Diagnostics.Process.GetProcessById(iViewer).Kill();
         }
 
         [Fact]

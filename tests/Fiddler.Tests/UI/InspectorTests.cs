@@ -52,28 +52,6 @@ namespace Fiddler.Tests.UI
             return (TextBox)oTabs.TabPages.Cast<TabPage>().First(p => p.Text == sTitle).Controls[0];
         }
 
-        /// <summary>An origin server on loopback: keeps each request's head and answers 200 "origin".</summary>
-        private int StartOrigin()
-        {
-            TcpListener oListener = new TcpListener(IPAddress.Loopback, 0);
-            oListener.Start();
-            new Thread(delegate ()
-            {
-                while (true)
-                {
-                    using (Socket oConn = oListener.AcceptSocket())
-                    {
-                        byte[] arrBuf = new byte[8192];
-                        int iRead = oConn.Receive(arrBuf);
-                        lock (listOriginSaw) listOriginSaw.Add(Encoding.ASCII.GetString(arrBuf, 0, iRead));
-                        oConn.Send(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: 6\r\nConnection: close\r\n\r\norigin"));
-                        Thread.Sleep(100);
-                    }
-                }
-            }) { IsBackground = true }.Start();
-            return ((IPEndPoint)oListener.LocalEndpoint).Port;
-        }
-
         private string OriginSaw(string sText)
         {
             for (int i = 0; i < 100; i++, Thread.Sleep(100))
@@ -107,7 +85,7 @@ namespace Fiddler.Tests.UI
         [Fact]
         public void EditOfPausedRequestIsKeptAndSent()
         {
-            int iOrigin = StartOrigin();
+            int iOrigin = Loopback.StartOrigin(null, listOriginSaw);
             Session oS = FiddlerApplication.oProxy.SendRequest(new HTTPRequestHeaders("GET", "http://127.0.0.1:" + iOrigin + "/paused"),
                 null, new StringDictionary { { "x-breakrequest", "test" } });
             Assert.True(w.WaitFor(v => oS.state == SessionStates.HandTamperRequest && null != oS.ViewItem));
@@ -189,7 +167,7 @@ namespace Fiddler.Tests.UI
         [Fact]
         public void ComposerSendsARequestThroughTheProxy()
         {
-            int iOrigin = StartOrigin();
+            int iOrigin = Loopback.StartOrigin(null, listOriginSaw);
             UIComposer oComposer = UIComposer.oInstance;
             w.Run(delegate (frmViewer v)
             {

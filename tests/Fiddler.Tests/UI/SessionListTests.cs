@@ -38,20 +38,7 @@ namespace Fiddler.Tests.UI
         public void CapturedSessionIsListedWithItsColumns()
         {
             int iProxy = w.ProxyPort;
-            TcpListener oOrigin = new TcpListener(IPAddress.Loopback, 0);
-            oOrigin.Start();
-            int iOrigin = ((IPEndPoint)oOrigin.LocalEndpoint).Port;
-            new Thread(delegate ()
-            {
-                using (TcpClient c = oOrigin.AcceptTcpClient())
-                {
-                    NetworkStream s = c.GetStream();
-                    new StreamReader(s).ReadLine();
-                    byte[] arrResponse = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/plain\r\nContent-Length: 5\r\nConnection: close\r\n\r\nhello");
-                    s.Write(arrResponse, 0, arrResponse.Length);
-                    Thread.Sleep(200);
-                }
-            }) { IsBackground = true }.Start();
+            int iOrigin = Loopback.StartOrigin(sReq => "HTTP/1.1 200 OK\r\nContent-Type: text/plain\r\nContent-Length: 5\r\nConnection: close\r\n\r\nhello");
 
             string sUrl = "http://127.0.0.1:" + iOrigin + "/list/test.txt";
             using (TcpClient oClient = new TcpClient("127.0.0.1", iProxy))
@@ -60,7 +47,6 @@ namespace Fiddler.Tests.UI
                 oClient.GetStream().Write(arrRequest, 0, arrRequest.Length);
                 Assert.Contains("hello", new StreamReader(oClient.GetStream()).ReadToEnd());
             }
-            oOrigin.Stop();
 
             Session oS = Array.Find(FiddlerApplication.GetAllSessions(), s => s.fullUrl == sUrl);
             Assert.NotNull(oS);
@@ -104,7 +90,7 @@ namespace Fiddler.Tests.UI
         }
 
         [Fact]
-        public void QuickExecSelectsSessionsByUrlTextAndType()
+        public void QuickExecSelectsSessionsByUrlText()
         {
             Session oAlpha = MakeSession("http://alpha.example/one", "text/html");
             Session oBeta = MakeSession("http://beta.example/two", "image/png");
@@ -116,9 +102,6 @@ namespace Fiddler.Tests.UI
 
             w.Call("actQuickExec", "?regex:^http://a.*one$");
             Assert.Same(oAlpha, w.Run(v => List.SelectedItems[0].Tag));
-
-            w.Call("actQuickExec", "select image");
-            Assert.Same(oBeta, w.Run(v => List.SelectedCount == 1 ? List.SelectedItems[0].Tag : null));
 
             Assert.False((bool)w.Call("actQuickExec", "nosuchcommand"));
         }

@@ -34,6 +34,7 @@ namespace Fiddler.Tests.UI
         public void Dispose()
         {
             CONFIG.QuietMode = bWasQuiet;
+            File.Delete(sStubLog);
         }
 
         private static Session MakeSession(string sUrl, string sBody)
@@ -167,8 +168,8 @@ namespace Fiddler.Tests.UI
             }
             finally
             {
-                FiddlerApplication.Prefs.RemovePref("fiddler.config.path.scripteditor");
-                FiddlerApplication.Prefs.RemovePref("fiddler.config.path.differ");
+                FiddlerApplication.Prefs.SetStringPref("fiddler.config.path.scripteditor", null);
+                FiddlerApplication.Prefs.SetStringPref("fiddler.config.path.differ", null);
             }
         }
 
@@ -196,6 +197,7 @@ namespace Fiddler.Tests.UI
             Assert.Equal(2, arrFiles.Length);
             Assert.Contains("GET http://cmp.test/a HTTP/1.1", File.ReadAllText(arrFiles[0]));
             Assert.EndsWith("second", File.ReadAllText(arrFiles[1]));
+            foreach (string sFile in arrFiles) File.Delete(sFile);
         }
 
         [Fact]
@@ -225,7 +227,7 @@ namespace Fiddler.Tests.UI
             }
             finally
             {
-                FiddlerApplication.Prefs.RemovePref("fiddler.updatecheck.url");
+                FiddlerApplication.Prefs.SetStringPref("fiddler.updatecheck.url", null);
             }
         }
 

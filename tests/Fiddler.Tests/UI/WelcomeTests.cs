@@ -40,6 +40,17 @@ namespace Fiddler.Tests.UI
             return oTest();
         }
 
+        /// <summary>The links a section shows, in order (beside their icons or alone).</summary>
+        private static LinkLabel[] Links(Control oSection)
+        {
+            return oSection.Controls.Cast<Control>().SelectMany(c => c is LinkLabel ? new[] { (LinkLabel)c } : Links(c)).ToArray();
+        }
+
+        private static string BannerTitle(BannerSection oBanner)
+        {
+            return oBanner.Controls.OfType<Label>().First(l => l.Font.Bold).Text;
+        }
+
         private static void Load(string sClientId, out BannerSection oBanner, out ArticlesSection oArticles)
         {
             oBanner = new BannerSection();
@@ -59,20 +70,20 @@ namespace Fiddler.Tests.UI
 
             HttpListener oService = ContentService.Program.Start(iPort, sData);
             Load("test-client", out BannerSection oBanner, out ArticlesSection oArticles);
-            Assert.True(Until(() => oBanner.BannerTitle == "抓包入门" && oArticles.Links.Length == 3));
-            Assert.Equal("比较两个会话", oArticles.Links[1].Text);
+            Assert.True(Until(() => BannerTitle(oBanner) == "抓包入门" && Links(oArticles).Length == 3));
+            Assert.Equal("比较两个会话", Links(oArticles)[1].Text);
             oService.Stop();
 
             // service down: the cached copy
             Load("test-client", out oBanner, out oArticles);
-            Assert.True(Until(() => oBanner.BannerTitle == "抓包入门" && oArticles.Links.Length == 3));
+            Assert.True(Until(() => BannerTitle(oBanner) == "抓包入门" && Links(oArticles).Length == 3));
 
             // service down and no cache: the empty default
             Directory.Delete(sCache, true);
             Load("test-client", out oBanner, out oArticles);
             Thread.Sleep(1500);
-            Assert.True(string.IsNullOrEmpty(oBanner.BannerTitle));
-            Assert.Empty(oArticles.Links);
+            Assert.True(string.IsNullOrEmpty(BannerTitle(oBanner)));
+            Assert.Empty(Links(oArticles));
         }
 
         [Fact]
@@ -92,10 +103,10 @@ namespace Fiddler.Tests.UI
         [Fact]
         public void LearnAndStartSectionsOfferTheirLinks()
         {
-            LinkLabel[] arrLearn = oWindow.Run(v => v.WelcomeScreenTab.LearnSection.Links);
+            LinkLabel[] arrLearn = oWindow.Run(v => Links(v.WelcomeScreenTab.LearnSection));
             Assert.Equal(new[] { "文档", "文章", "博客", "视频" }, arrLearn.Select(l => l.Text));
             Assert.All(arrLearn, l => Assert.NotNull(((PictureBox)l.Parent.Controls[0]).Image));
-            Assert.Contains(oWindow.Run(v => v.WelcomeScreenTab.StartSection.Links), l => l.Text == "组合器");
+            Assert.Contains(oWindow.Run(v => Links(v.WelcomeScreenTab.StartSection)), l => l.Text == "组合器");
         }
 
         // Runs the start-up notice and presses one of its buttons.

@@ -15,7 +15,7 @@ namespace Fiddler.Tests.UI
 {
     /// <summary>
     /// The main window as Main builds it (engine started, proxy on a free loopback port), shown (under Xvfb)
-    /// on its own STA thread with a message loop. Prefs go to FIDDLER_USERDATA (a temp folder unless set);
+    /// on its own STA thread with a message loop. Prefs go to FIDDLER_USERDATA (a test-only folder unless set);
     /// CONFIG.QuietMode is on, so DoNotifyUser/ReportException show no MessageBox.
     /// One window per test run: window tests join [Collection("Window")] and take it in their constructor.
     /// </summary>
@@ -31,13 +31,14 @@ namespace Fiddler.Tests.UI
 
         public WindowFixture()
         {
-            if (String.IsNullOrEmpty(Environment.GetEnvironmentVariable("FIDDLER_USERDATA")))
-            {
-                Environment.SetEnvironmentVariable("FIDDLER_USERDATA", Path.Combine(Path.GetTempPath(), "FiddlerWindowTests"));
-            }
-            HttpsTests.UseTestStores();   // certificate stores in a test-only folder before anything opens them
+            TestStores.Use();   // certificate stores (and the user folder) in a test-only folder before anything opens them
             CONFIG.QuietMode = true;
             FiddlerApplication.Prefs.SetBoolPref("fiddler.proxy.WarnAboutAppContainers", false);
+            // the welcome tab's content service: a closed port on this machine
+            TcpListener oClosed = new TcpListener(IPAddress.Loopback, 0);
+            oClosed.Start();
+            FiddlerApplication.Prefs.SetStringPref("fiddler.welcomescreen.contenturl", "http://127.0.0.1:" + ((IPEndPoint)oClosed.LocalEndpoint).Port + "/content/");
+            oClosed.Stop();
             ManualResetEvent oShown = new ManualResetEvent(false);
             Exception eStart = null;
             oThread = new Thread(delegate ()

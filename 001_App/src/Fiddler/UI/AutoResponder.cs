@@ -77,7 +77,6 @@ namespace Fiddler
             lvRules.Columns.Add("then respond with...", 220);
             lvRules.Columns.Add("Latency", 60);
             lvRules.Columns.Add("Comment", 120);
-            lvRules.ContextMenu = new ContextMenu(new MenuItem[] { new MenuItem("Save Response to File", delegate { SaveSelectedResponses(); }) });
             lvRules.ItemChecked += delegate (object s, ItemCheckedEventArgs e) { ((ResponderRule)e.Item.Tag).IsEnabled = e.Item.Checked; };
             lvRules.DoubleClick += delegate { EditSelectedRule(); };
             lvRules.KeyDown += delegate (object s, KeyEventArgs e) { if (e.KeyCode == Keys.Delete) RemoveSelectedRules(); };
@@ -169,21 +168,6 @@ namespace Fiddler
                 }
                 lock (alRules) { alRules.Remove(oRule); }
                 lvRules.Items.Remove(oItem);
-            }
-        }
-
-        private void SaveSelectedResponses()
-        {
-            foreach (ListViewItem oItem in lvRules.SelectedItems)
-            {
-                try
-                {
-                    ((ResponderRule)oItem.Tag).SaveImportedResponse();
-                }
-                catch (Exception eX)
-                {
-                    FiddlerApplication.ReportException(eX, "Cannot save the response");
-                }
             }
         }
 

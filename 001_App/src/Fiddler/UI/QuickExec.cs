@@ -65,7 +65,7 @@ namespace Fiddler
     {
         /// <summary>
         /// Runs a command typed into QuickExec: "help"; "?text" (or "?regex:pattern") selects the sessions whose URL
-        /// matches; "select type" selects the sessions whose response Content-Type contains type.
+        /// matches.
         /// </summary>
         /// <returns>false when the command is unknown</returns>
         internal bool actQuickExec(string sCommand)
@@ -92,20 +92,10 @@ namespace Fiddler
                 return true;
             }
             string sVerb = Utilities.TrimAfter(sCommand, ' ').ToLowerInvariant();
-            string sParam = sCommand.Substring(sVerb.Length).Trim();
             switch (sVerb)
             {
                 case "help":
                     Utilities.LaunchHyperlink(CONFIG.GetUrl("QuickExec"));
-                    return true;
-
-                case "select":
-                    if (0 == sParam.Length) return false;
-                    SelectSessionsMatchingCriteria(delegate (Session oS)
-                    {
-                        return (null != oS.oResponse) && (null != oS.oResponse.headers) && (oS.oResponse.MIMEType ?? string.Empty).OICContains(sParam);
-                    });
-                    SetStatusText(string.Format("Selected {0} sessions of type '{1}'.", lvSessions.SelectedCount, sParam));
                     return true;
             }
             SetStatusText("Unknown QuickExec command: " + sCommand);

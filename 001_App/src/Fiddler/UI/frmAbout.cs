@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using App.Interop;
 
 namespace Fiddler
 {
@@ -13,13 +14,13 @@ namespace Fiddler
 
         public frmAbout()
         {
-            Text = "About Fiddler";
+            Text = "About " + AppConstants.ProductName;
             Size = new Size(440, 240);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             StartPosition = FormStartPosition.CenterParent;
             MaximizeBox = MinimizeBox = false;
             txtAbout = new TextBox { Dock = DockStyle.Fill, Multiline = true, ReadOnly = true, BorderStyle = BorderStyle.None };
-            txtAbout.Text = string.Format("Fiddler Web Debugger\r\nVersion {0}\r\n\r\n.NET runtime {1}, {2}-bit\r\n{3}\r\n\r\n{4}\r\nSettings: {5}",
+            txtAbout.Text = AppConstants.ProductName + string.Format("\r\nVersion {0}\r\n\r\n.NET runtime {1}, {2}-bit\r\n{3}\r\n\r\n{4}\r\nSettings: {5}",
                 Application.ProductVersion, Environment.Version, IntPtr.Size * 8, Environment.OSVersion.VersionString,
                 FiddlerApplication.IsViewerMode ? "Viewer mode: no proxy." : "Listening on 127.0.0.1:" + CONFIG.ListenPort,
                 CONFIG.GetPath("Root"));

@@ -494,11 +494,6 @@ namespace Fiddler
             actUpdateInspector(true, true);
         }
 
-        public void ToggleSessionUnlock()
-        {
-            ToggleUnlock();
-        }
-
         #endregion
 
         #region Archives, saving and copying
@@ -1008,11 +1003,6 @@ namespace Fiddler
         public void SmoothAutoScrollLists(bool bWasOn)
         {
             AutoScrollSessionListMenuItem.Checked = miAutoScroll.Checked = lvSessions.AutoScrollNewItems = !bWasOn;
-        }
-
-        public void SetAutoScroll(bool bWasOn)
-        {
-            SmoothAutoScrollLists(bWasOn);
         }
 
         private static TabPage TabAt(TabControl oTabs, Point ptClient)

@@ -47,10 +47,5 @@ namespace WelcomeScreen.Views.WinForms
                 this.lnkMore.Visible = !string.IsNullOrEmpty(value.Link);
             }
         }
-
-        public string BannerTitle
-        {
-            get { return this.lblTitle.Text; }
-        }
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -13,8 +12,6 @@ namespace WelcomeScreen.Views.WinForms
         private readonly Label lblTitle;
 
         private readonly FlowLayoutPanel pnlLinks;
-
-        private readonly List<LinkLabel> listLinks = new List<LinkLabel>();
 
         protected LinkSection(string sTitle)
         {
@@ -32,11 +29,6 @@ namespace WelcomeScreen.Views.WinForms
             this.Controls.Add(this.lblTitle);
         }
 
-        public LinkLabel[] Links
-        {
-            get { return listLinks.ToArray(); }
-        }
-
         /// <summary>
         /// Adds a link; with an icon, the two stand in a row.
         /// </summary>
@@ -46,7 +38,6 @@ namespace WelcomeScreen.Views.WinForms
             oLink.AutoSize = true;
             oLink.Text = sText;
             oLink.LinkClicked += delegate (object sender, LinkLabelLinkClickedEventArgs e) { oAction(); };
-            this.listLinks.Add(oLink);
             if (oIcon == null)
             {
                 this.pnlLinks.Controls.Add(oLink);
@@ -68,7 +59,6 @@ namespace WelcomeScreen.Views.WinForms
         public void ClearLinks()
         {
             this.pnlLinks.Controls.Clear();
-            this.listLinks.Clear();
         }
     }
 }

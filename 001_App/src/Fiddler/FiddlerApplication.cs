@@ -82,7 +82,8 @@ namespace Fiddler
         }
 
         /// <summary>
-        /// Starts the engine: the proxy on CONFIG.ListenPort (none in viewer mode), then FiddlerBoot.
+        /// Starts the engine: the proxy on CONFIG.ListenPort (none in viewer mode; the user is told when the port
+        /// cannot be had), then FiddlerBoot.
         /// </summary>
         public static bool Startup()
         {
@@ -91,6 +92,11 @@ namespace Fiddler
             {
                 oProxy = new Proxy();
                 bListening = oProxy.Start(CONFIG.ListenPort);
+                if (!bListening)
+                {
+                    DoNotifyUser(String.Format("Unable to bind to port [{0}]. This is usually because another program is already using that port; " +
+                        "no traffic will be captured. Choose another port (pref fiddler.proxy.port) and restart.", CONFIG.ListenPort), "Port In Use", MessageBoxIcon.Warning);
+                }
             }
             bStarted = true;
             SimpleEventHandler oBoot = FiddlerBoot;

@@ -432,7 +432,8 @@ namespace Fiddler
 
         /// <summary>
         /// Reads the sessions of a .saz archive through FiddlerApplication.oSAZProvider; null when it
-        /// cannot be read. The sessions are not recorded (FiddlerApplication.AddSessions does that).
+        /// cannot be read. A session one of whose files does not parse is passed over (logged). The sessions
+        /// are not recorded (FiddlerApplication.AddSessions does that).
         /// </summary>
         public static Session[] ReadSessionArchive(string sFilename)
         {
@@ -444,14 +445,21 @@ namespace Fiddler
                 foreach (string sRequestFile in oReader.GetRequestFileList())
                 {
                     string sPrefix = sRequestFile.Substring(0, sRequestFile.Length - "_c.txt".Length);
-                    Session oSession = new Session(oReader.GetFileBytes(sRequestFile), oReader.GetFileBytes(sPrefix + "_s.txt"));
-                    byte[] arrMeta = oReader.GetFileBytes(sPrefix + "_m.xml");
-                    if (arrMeta != null)
+                    try
                     {
-                        ReadSessionMetadata(oSession, arrMeta);
+                        Session oSession = new Session(oReader.GetFileBytes(sRequestFile), oReader.GetFileBytes(sPrefix + "_s.txt"));
+                        byte[] arrMeta = oReader.GetFileBytes(sPrefix + "_m.xml");
+                        if (arrMeta != null)
+                        {
+                            ReadSessionMetadata(oSession, arrMeta);
+                        }
+                        oSession.SetBitFlag(SessionFlags.LoadedFromSAZ, true);
+                        listSessions.Add(oSession);
                     }
-                    oSession.SetBitFlag(SessionFlags.LoadedFromSAZ, true);
-                    listSessions.Add(oSession);
+                    catch (Exception eX)
+                    {
+                        FiddlerApplication.Log.LogFormat("Passed over {0} of the archive {1}: {2}", sPrefix, sFilename, eX.Message);
+                    }
                 }
                 return listSessions.ToArray();
             }

@@ -614,6 +614,7 @@ namespace Fiddler
             {
                 oMatching["ui-backcolor"] = "#FF4848";
                 oMatching["ui-comments"] = string.Format("Response Status Code differs from Session #{0}", oOriginal.id);
+                oMatching.RefreshUI();
                 return;
             }
 
@@ -625,6 +626,7 @@ namespace Fiddler
             {
                 oMatching["ui-backcolor"] = "#FF4848";
                 oMatching["ui-comments"] = string.Format("Response body size differs from Session #{0}", oOriginal.id);
+                oMatching.RefreshUI();
                 return;
             }
             for (int i = 0; i < byteBody1.Length; i++)
@@ -633,6 +635,7 @@ namespace Fiddler
                 {
                     oMatching["ui-backcolor"] = "#FF4848";
                     oMatching["ui-comments"] = string.Format("Response body content differs from Session #{0}", oOriginal.id);
+                    oMatching.RefreshUI();
                     return;
                 }
             }
@@ -640,6 +643,7 @@ namespace Fiddler
             oMatching["ui-comments"] = string.Format("Matches Session #{0}", oOriginal.id);
             oOriginal["ui-strikeout"] = "match";
             oOriginal.RefreshUI();
+            oMatching.RefreshUI();
         }
 
         private StringDictionary BuildReissueHeaders()
@@ -1016,7 +1020,7 @@ namespace Fiddler
                 this.SelectSessionsMatchingCriteria(true, 0, delegate (Session S)
                 {
                     var targetCol = S.ViewItem.SubItems[iColumn];
-                    return (S.ViewItem.ImageIndex == iImageIndex) && (0 == string.Compare(sText, targetCol.Text)); // Case sensitive match
+                    return (0 == iColumn) ? (S.ViewItem.ImageIndex == iImageIndex) : (0 == string.Compare(sText, targetCol.Text)); // Case sensitive match
                 });
             }
             catch { }

@@ -161,13 +161,16 @@ namespace Fiddler.Tests.UI
             Assert.True(Utilities.WriteSessionArchive(sSaz, new[] { Add("http://repair.test/1", "first"), Add("http://repair.test/2", "second") }));
             byte[] arrZip = File.ReadAllBytes(sSaz);
             int ixDirectory = Utilities.IndexOfSequence(new byte[] { 0x50, 0x4b, 0x01, 0x02 }, arrZip, 0);
-            File.WriteAllBytes(sDamaged, arrZip.Take(ixDirectory).ToArray());   // the central directory is lost
+            int ixLast = Utilities.IndexOfSequence(Encoding.ASCII.GetBytes("raw/02_m.xml"), arrZip, 0) + 12;
+            // cut in the middle of the last entry: it and the central directory are lost
+            File.WriteAllBytes(sDamaged, arrZip.Take(ixLast + (ixDirectory - ixLast) / 2).ToArray());
             w.ClearSessions();
 
             Assert.False((bool)w.Call("actLoadSessionArchive", sDamaged));
             Assert.True((bool)w.Call("RepairArchive", sDamaged));
             Assert.True(File.Exists(Path.Combine(sDir, "damaged_REPAIRED.saz")));
-            Assert.Equal(new[] { "http://repair.test/1", "http://repair.test/2" }, ListedUrls().OrderBy(s => s));
+            Assert.Equal(new[] { "http://repair.test/1" }, ListedUrls());
+            Assert.Contains(FiddlerApplication.Log.GetLines(), s => s.Contains("Passed over raw/02"));
         }
 
         [Fact]
@@ -357,6 +360,9 @@ namespace Fiddler.Tests.UI
             Select(oPage);
             w.Run(v => v.SelectDuplicateMenuItem.PerformClick());
             Assert.Equal(new[] { oPage, oDupe }, Selected());
+            w.Run(v => v.lastContextPoint = v.lvSessions.PointToScreen(oPage.ViewItem.SubItems[3].Bounds.Location + new System.Drawing.Size(2, 2)));
+            w.Run(v => v.SelectMatchingValueMenuItem.PerformClick());   // the Host cell: every fam.test session
+            Assert.Equal(new[] { oPage, oChild, oDupe }, Selected());
 
             string sStubLog = Path.Combine(sDir, "stubs.log");
             Environment.SetEnvironmentVariable("FIDDLER_STUB_LOG", sStubLog);
@@ -406,6 +412,17 @@ namespace Fiddler.Tests.UI
             Assert.NotNull(oBox);
             ClickButton(oBox, "OK");
             Assert.True(oAveraged.WaitOne(10000));
+        }
+
+        [Fact]
+        public void ReissueAndVerifyShowsTheVerdictInTheNewRow()
+        {
+            Session oDone = Add("http://127.0.0.1:" + Loopback.StartOrigin() + "/verify", "origin");
+            Select(oDone);
+            w.Run(v => v.ReissueAndVerifyMenuItem.PerformClick());
+            Session oNew = null;
+            Assert.True(w.WaitFor(v => null != (oNew = v.GetAllSessions().FirstOrDefault(s => s != oDone && s.state == SessionStates.Done))));
+            Assert.True(w.WaitFor(v => null != oNew.ViewItem && oNew.ViewItem.SubItems[9].Text == "Matches Session #" + oDone.id));
         }
 
         [Fact]

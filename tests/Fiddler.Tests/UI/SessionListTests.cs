@@ -52,7 +52,7 @@ namespace Fiddler.Tests.UI
             Assert.NotNull(oS);
             Assert.True(w.WaitFor(v => oS.ViewItem != null && oS.ViewItem.ListView == List && oS.ViewItem.SubItems[1].Text == "200"), "no finished row");
             string[] arrCols = w.Run(v => oS.ViewItem.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(si => si.Text).ToArray());
-            Assert.Equal(new[] { oS.id.ToString(), "200", "HTTP", "127.0.0.1", "/list/test.txt", "5" }, arrCols.Take(6));
+            Assert.Equal(new[] { oS.id.ToString(), "200", "HTTP", "127.0.0.1:" + iOrigin, "/list/test.txt", "5" }, arrCols.Take(6));
             Assert.Equal("text/plain", arrCols[7]);
         }
 
@@ -87,6 +87,25 @@ namespace Fiddler.Tests.UI
             oMarked["ui-hide"] = "later";
             oMarked.state = SessionStates.Aborted;
             Assert.True(w.WaitFor(v => List.Items.Count == 0));
+        }
+
+        [Fact]
+        public void TroubleshootingModeListsHiddenSessionsStruckThroughWithTheReason()
+        {
+            Session oHidden = MakeSession("http://hidden.example/b.gif", "image/gif");
+            oHidden["ui-hide"] = "Rules.HideImages";
+            FiddlerApplication.Prefs.SetBoolPref("fiddler.filters.ephemeral.debugmode", true);
+            try
+            {
+                ListViewItem oRow = w.Run(v => { List.AddSession(oHidden); return oHidden.ViewItem; });
+                Assert.Same(oRow, w.Run(v => List.Items[0]));
+                Assert.True(oRow.Font.Strikeout);
+                Assert.Equal("Rules.HideImages", w.Run(v => oRow.SubItems[9].Text));
+            }
+            finally
+            {
+                FiddlerApplication.Prefs.SetStringPref("fiddler.filters.ephemeral.debugmode", null);
+            }
         }
 
         [Fact]

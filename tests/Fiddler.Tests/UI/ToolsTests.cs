@@ -94,6 +94,37 @@ namespace Fiddler.Tests.UI
         }
 
         [Fact]
+        public void EnterInTheRuleEditorsResponseMakesANewLine()
+        {
+            AutoResponder oAR = FiddlerApplication.oAutoResponder;
+            w.Run(v => { v.tabsViews.SelectedTab = v.pageResponder; oAR.AddRulesFromSessions(new[] { MakeSession("http://enter.test/", "body") }); });
+            ResponderRule oRule = oAR.GetRules().Single();
+            try
+            {
+                w.Run(v => oAR.EditRule(oRule));
+                Assert.True(w.WaitFor(v => oRule.editor != null && oRule.editor.Visible));
+                w.Run(delegate (frmViewer v)
+                {
+                    // Enter as the message loop hands it on: first to PreProcessMessage (the form's AcceptButton), else to the box
+                    TextBox oBox = oRule.editor.txtResponse;
+                    oBox.Select(0, 0);
+                    Message oKey = Message.Create(oBox.Handle, 0x100, (IntPtr)Keys.Return, IntPtr.Zero);
+                    if (oBox.PreProcessMessage(ref oKey)) return;
+                    System.Reflection.MethodInfo oWndProc = typeof(TextBox).GetMethod("WndProc", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    oWndProc.Invoke(oBox, new object[] { oKey });
+                    oWndProc.Invoke(oBox, new object[] { Message.Create(oBox.Handle, 0x102, (IntPtr)13, IntPtr.Zero) });
+                });
+                Assert.NotNull(oRule.editor);
+                Assert.Matches("^\r?\nHTTP/1.1 200", w.Run(v => oRule.editor.txtResponse.Text));
+                w.Run(v => oRule.editor.Close());
+            }
+            finally
+            {
+                w.Run(v => { foreach (ListViewItem o in oAR.lvRules.Items) o.Selected = true; oAR.RemoveSelectedRules(); });
+            }
+        }
+
+        [Fact]
         public void RulesAreAddedEditedDisabledAndRemoved()
         {
             AutoResponder oAR = FiddlerApplication.oAutoResponder;

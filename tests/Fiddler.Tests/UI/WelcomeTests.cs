@@ -95,9 +95,9 @@ namespace Fiddler.Tests.UI
             oWindow.Run(v => oShow.Checked = true);
             Assert.True(new WelcomeScreenStore().ShowOnStartupSetting);
 
-            oWindow.Run(v => v.tabsViews.TabPages.Remove(v.WelcomeScreenTab));
+            oWindow.Run(v => { v.tabsViews.TabPages.Remove(v.WelcomeScreenTab); v.tabsViews.SelectedIndex = 0; });
             oWindow.Click("menuItem_5_Click");
-            Assert.True(oWindow.Run(v => v.tabsViews.SelectedTab == v.WelcomeScreenTab));
+            Assert.True(oWindow.Run(v => v.tabsViews.SelectedTab == v.WelcomeScreenTab && v.WelcomeScreenTab.Visible));
         }
 
         [Fact]
@@ -107,6 +107,28 @@ namespace Fiddler.Tests.UI
             Assert.Equal(new[] { "文档", "文章", "博客", "视频" }, arrLearn.Select(l => l.Text));
             Assert.All(arrLearn, l => Assert.NotNull(((PictureBox)l.Parent.Controls[0]).Image));
             Assert.Contains(oWindow.Run(v => Links(v.WelcomeScreenTab.StartSection)), l => l.Text == "组合器");
+        }
+
+        [Fact]
+        public void StartOnATakenPortTellsTheUser()
+        {
+            TcpListener oTaken = new TcpListener(IPAddress.Loopback, 0);
+            oTaken.Start();
+            Proxy oRunning = FiddlerApplication.oProxy;
+            int iPort = CONFIG.ListenPort;
+            try
+            {
+                CONFIG.ListenPort = ((IPEndPoint)oTaken.LocalEndpoint).Port;
+                Assert.False(FiddlerApplication.Startup());
+                Assert.Contains(FiddlerApplication.Log.GetLines(), s => s.Contains("Port In Use: Unable to bind to port [" + CONFIG.ListenPort + "]"));
+            }
+            finally
+            {
+                FiddlerApplication.oProxy.Dispose();
+                FiddlerApplication.oProxy = oRunning;
+                CONFIG.ListenPort = iPort;
+                oTaken.Stop();
+            }
         }
 
         // Runs the start-up notice and presses one of its buttons.

@@ -73,8 +73,8 @@ namespace Fiddler
         }
 
         /// <summary>
-        /// Adds the row of a session (from any thread); sessions flagged ui-hide are not listed. The row follows
-        /// the session's state changes from then on.
+        /// Adds the row of a session (from any thread); sessions flagged ui-hide are not listed, unless
+        /// troubleshooting mode is on. The row follows the session's state changes from then on.
         /// </summary>
         public void AddSession(Session oSession)
         {
@@ -83,7 +83,7 @@ namespace Fiddler
                 BeginInvoke(new Action<Session>(AddSession), oSession);
                 return;
             }
-            if ((null != oSession["ui-hide"]) || ((null != oSession.ViewItem) && (this == oSession.ViewItem.ListView)))
+            if (IsHidden(oSession) || ((null != oSession.ViewItem) && (this == oSession.ViewItem.ListView)))
             {
                 return;
             }
@@ -115,13 +115,22 @@ namespace Fiddler
                 {
                     return;
                 }
-                if (null != oSession["ui-hide"])
+                if (IsHidden(oSession))
                 {
                     Items.Remove(oLVI);
                     return;
                 }
                 UpdateSessionViewItem(oSession, oLVI);
             }));
+        }
+
+        /// <summary>
+        /// Whether the session is left out of the list: flagged ui-hide while troubleshooting mode (which lists
+        /// such sessions struck through, the reason in Comments) is off.
+        /// </summary>
+        private static bool IsHidden(Session oSession)
+        {
+            return (null != oSession["ui-hide"]) && !FiddlerApplication.Prefs.GetBoolPref("fiddler.filters.ephemeral.debugmode", false);
         }
 
         /// <summary>
@@ -145,13 +154,13 @@ namespace Fiddler
             oLVI.SubItems[0].Text = oSession.id.ToString();
             oLVI.SubItems[1].Text = (oSession.responseCode > 0) ? oSession.responseCode.ToString() : "-";
             oLVI.SubItems[2].Text = (bTunnel || (ixScheme < 0)) ? "HTTP" : sURL.Substring(0, ixScheme).ToUpperInvariant();
-            oLVI.SubItems[3].Text = bTunnel ? "Tunnel to" : oSession.hostname;
+            oLVI.SubItems[3].Text = bTunnel ? "Tunnel to" : oSession.host;
             oLVI.SubItems[4].Text = bTunnel ? oSession.oRequest.headers.RequestPath : oSession.PathAndQuery;
             oLVI.SubItems[5].Text = (null == oSession.responseBodyBytes) ? "-1" : oSession.responseBodyBytes.Length.ToString();
             oLVI.SubItems[6].Text = bResponse ? JoinNonEmpty(oSession.oResponse["Cache-Control"], oSession.oResponse["Expires"] ?? string.Empty) : string.Empty;
             oLVI.SubItems[7].Text = bResponse ? oSession.oResponse["Content-Type"] : string.Empty;
             oLVI.SubItems[8].Text = oSession.LocalProcess ?? string.Empty;
-            oLVI.SubItems[9].Text = oSession["ui-comments"] ?? string.Empty;
+            oLVI.SubItems[9].Text = oSession["ui-hide"] ?? oSession["ui-comments"] ?? string.Empty;
             oLVI.SubItems[10].Text = oSession["ui-customcolumn"] ?? string.Empty;
 
             oLVI.ImageIndex = GetImageIndex(oSession, bTunnel, bResponse);
@@ -165,7 +174,7 @@ namespace Fiddler
             FontStyle oStyle = FontStyle.Regular;
             if (null != oSession["ui-bold"]) oStyle |= FontStyle.Bold;
             if (null != oSession["ui-italic"]) oStyle |= FontStyle.Italic;
-            if (null != oSession["ui-strikeout"]) oStyle |= FontStyle.Strikeout;
+            if ((null != oSession["ui-strikeout"]) || (null != oSession["ui-hide"])) oStyle |= FontStyle.Strikeout;
             if (oLVI.Font.Style != oStyle)
             {
                 oLVI.Font = new Font(oLVI.Font, oStyle);

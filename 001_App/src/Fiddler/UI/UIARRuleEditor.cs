@@ -31,7 +31,7 @@ namespace Fiddler
             udLatency = new NumericUpDown { Maximum = 600000, Value = oRule.iLatency };
             txtComment = new TextBox { Text = oRule.sComment };
             cbOnce = new CheckBox { Text = "Match only once", Checked = oRule.bDisableOnMatch, AutoSize = true };
-            txtResponse = new TextBox { Multiline = true, ScrollBars = ScrollBars.Both, WordWrap = false, Font = new Font(FontFamily.GenericMonospace, 9f) };
+            txtResponse = new TextBox { Multiline = true, AcceptsReturn = true, ScrollBars = ScrollBars.Both, WordWrap = false, Font = new Font(FontFamily.GenericMonospace, 9f) };
             btnSave = new Button { Text = "Save" };
             btnSave.Click += new EventHandler(btnSave_Click);
             AcceptButton = btnSave;

@@ -124,6 +124,8 @@ namespace Fiddler
             if (!tabsViews.TabPages.Contains(WelcomeScreenTab))
             {
                 tabsViews.TabPages.Insert(0, WelcomeScreenTab);
+                // the selected index now names the new page, which is not shown: select the old page's new index first
+                if (0 == tabsViews.SelectedIndex && tabsViews.TabCount > 1) tabsViews.SelectedIndex = 1;
             }
             tabsViews.SelectedTab = WelcomeScreenTab;
         }

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
-using System.Text;
+using ICSharpCode.SharpZipLib.Zip;
 
 namespace Fiddler
 {
@@ -25,6 +24,11 @@ namespace Fiddler
         /// Stored as the archive's (ZIP) comment.
         /// </summary>
         string Comment { get; set; }
+
+        /// <summary>
+        /// When set, the files added from then on are encrypted with it (AES-256).
+        /// </summary>
+        string Password { get; set; }
 
         void AddFile(string sFilename, SAZWriterDelegate oSWD);
 
@@ -49,39 +53,41 @@ namespace Fiddler
     }
 
     /// <summary>
-    /// Session archives as ZIP files (System.IO.Compression).
+    /// Session archives as ZIP files (SharpZipLib); their files may be encrypted with a password.
     /// </summary>
     internal class SAZProvider : ISAZProvider
     {
         public ISAZWriter CreateSAZ(string sFilename)
         {
-            return new SAZArchive(sFilename, ZipArchiveMode.Create);
+            return new SAZArchive(sFilename, true);
         }
 
         public ISAZReader LoadSAZ(string sFilename)
         {
-            return new SAZArchive(sFilename, ZipArchiveMode.Read);
+            return new SAZArchive(sFilename, false);
         }
     }
 
-    internal class SAZArchive : ISAZWriter, ISAZReader
+    internal class SAZArchive : ISAZWriter, ISAZReader2
     {
         private readonly string m_sFilename;
 
-        private ZipArchive oZip;
+        private ZipOutputStream oZipOut;
 
-        public SAZArchive(string sFilename, ZipArchiveMode oMode)
+        private ZipFile oZipIn;
+
+        private bool bPasswordGiven;
+
+        public SAZArchive(string sFilename, bool bCreate)
         {
             m_sFilename = sFilename;
-            FileStream oFile = (oMode == ZipArchiveMode.Create) ? new FileStream(sFilename, FileMode.Create, FileAccess.ReadWrite) : new FileStream(sFilename, FileMode.Open, FileAccess.Read);
-            try
+            if (bCreate)
             {
-                oZip = new ZipArchive(oFile, oMode);
+                oZipOut = new ZipOutputStream(new FileStream(sFilename, FileMode.Create, FileAccess.ReadWrite));
             }
-            catch
+            else
             {
-                oFile.Dispose();
-                throw;
+                oZipIn = new ZipFile(sFilename);
             }
         }
 
@@ -95,62 +101,89 @@ namespace Fiddler
 
         public string Comment { get; set; }
 
-        public void AddFile(string sFilename, SAZWriterDelegate oSWD)
-        {
-            using (Stream oStream = oZip.CreateEntry(sFilename, CompressionLevel.Optimal).Open())
-            {
-                oSWD(oStream);
-            }
-        }
+        public string Password { get; set; }
 
         /// <summary>
-        /// Closes the ZIP; a comment is then written into its end record, whose last two bytes are
-        /// the comment length.
+        /// Asked for the password when the first encrypted file is read.
         /// </summary>
+        public GetPasswordDelegate PasswordCallback { get; set; }
+
+        public void AddFile(string sFilename, SAZWriterDelegate oSWD)
+        {
+            ZipEntry oEntry = new ZipEntry(sFilename) { DateTime = DateTime.Now };
+            if (!String.IsNullOrEmpty(Password))
+            {
+                oZipOut.Password = Password;
+                oEntry.AESKeySize = 256;
+            }
+            oZipOut.PutNextEntry(oEntry);
+            oSWD(oZipOut);
+            oZipOut.CloseEntry();
+        }
+
         public bool CompleteArchive()
         {
-            Close();
             if (!String.IsNullOrEmpty(Comment))
             {
-                byte[] arrComment = Encoding.UTF8.GetBytes(Utilities.TrimTo(Comment, 0xFFFF));
-                using (FileStream oFile = new FileStream(m_sFilename, FileMode.Open, FileAccess.ReadWrite))
-                {
-                    oFile.Seek(-2, SeekOrigin.End);
-                    oFile.Write(new byte[] { (byte)arrComment.Length, (byte)(arrComment.Length >> 8) }, 0, 2);
-                    oFile.Write(arrComment, 0, arrComment.Length);
-                }
+                oZipOut.SetComment(Utilities.TrimTo(Comment, 0xFFFF));
             }
+            Close();
             return true;
         }
 
         public string[] GetRequestFileList()
         {
-            return oZip.Entries.Select(e => e.FullName)
+            return oZipIn.Cast<ZipEntry>().Select(e => e.Name)
                 .Where(s => s.StartsWith("raw/", StringComparison.OrdinalIgnoreCase) && s.EndsWith("_c.txt", StringComparison.OrdinalIgnoreCase))
                 .OrderBy(s => s.Length).ThenBy(s => s, StringComparer.OrdinalIgnoreCase).ToArray();
         }
 
+        /// <summary>
+        /// An encrypted file that cannot be read (no password, or a wrong one) throws UnauthorizedAccessException.
+        /// </summary>
         public byte[] GetFileBytes(string sFilename)
         {
-            ZipArchiveEntry oEntry = oZip.GetEntry(sFilename);
+            ZipEntry oEntry = oZipIn.GetEntry(sFilename);
             if (oEntry == null)
             {
                 return null;
             }
-            using (Stream oStream = oEntry.Open())
-            using (MemoryStream oOut = new MemoryStream())
+            if (oEntry.IsCrypted && !bPasswordGiven)
             {
-                oStream.CopyTo(oOut);
-                return oOut.ToArray();
+                string sPassword = (PasswordCallback == null) ? null : PasswordCallback(m_sFilename, sFilename);
+                if (String.IsNullOrEmpty(sPassword))
+                {
+                    throw new UnauthorizedAccessException("The archive is password-protected and no password was given.");
+                }
+                oZipIn.Password = sPassword;
+                bPasswordGiven = true;
+            }
+            try
+            {
+                using (Stream oStream = oZipIn.GetInputStream(oEntry))
+                using (MemoryStream oOut = new MemoryStream())
+                {
+                    oStream.CopyTo(oOut);
+                    return oOut.ToArray();
+                }
+            }
+            catch (ZipException eX) when (oEntry.IsCrypted)
+            {
+                throw new UnauthorizedAccessException("The password does not open " + sFilename + ": " + eX.Message, eX);
             }
         }
 
         public void Close()
         {
-            if (oZip != null)
+            if (oZipOut != null)
             {
-                oZip.Dispose();
-                oZip = null;
+                oZipOut.Dispose();
+                oZipOut = null;
+            }
+            if (oZipIn != null)
+            {
+                oZipIn.Close();
+                oZipIn = null;
             }
         }
     }

@@ -432,15 +432,20 @@ namespace Fiddler
 
         /// <summary>
         /// Reads the sessions of a .saz archive through FiddlerApplication.oSAZProvider; null when it
-        /// cannot be read. A session one of whose files does not parse is passed over (logged). The sessions
-        /// are not recorded (FiddlerApplication.AddSessions does that).
+        /// cannot be read, or when it is password-protected and oPasswordCallback gives no password that opens
+        /// it. A session one of whose files does not parse is passed over (logged). The sessions are not
+        /// recorded (FiddlerApplication.AddSessions does that).
         /// </summary>
-        public static Session[] ReadSessionArchive(string sFilename)
+        public static Session[] ReadSessionArchive(string sFilename, GetPasswordDelegate oPasswordCallback = null)
         {
             ISAZReader oReader = null;
             try
             {
                 oReader = FiddlerApplication.oSAZProvider.LoadSAZ(sFilename);
+                if (oReader is ISAZReader2)
+                {
+                    ((ISAZReader2)oReader).PasswordCallback = oPasswordCallback;
+                }
                 List<Session> listSessions = new List<Session>();
                 foreach (string sRequestFile in oReader.GetRequestFileList())
                 {
@@ -456,7 +461,7 @@ namespace Fiddler
                         oSession.SetBitFlag(SessionFlags.LoadedFromSAZ, true);
                         listSessions.Add(oSession);
                     }
-                    catch (Exception eX)
+                    catch (Exception eX) when (!(eX is UnauthorizedAccessException))
                     {
                         FiddlerApplication.Log.LogFormat("Passed over {0} of the archive {1}: {2}", sPrefix, sFilename, eX.Message);
                     }
@@ -494,14 +499,15 @@ namespace Fiddler
 
         /// <summary>
         /// Writes the sessions as a .saz archive: raw/NN_c.txt (request), NN_s.txt (response) and
-        /// NN_m.xml (flags) for each, through FiddlerApplication.oSAZProvider.
+        /// NN_m.xml (flags) for each, through FiddlerApplication.oSAZProvider; encrypted when a password is given.
         /// </summary>
-        public static bool WriteSessionArchive(string sFilename, Session[] arrSessions)
+        public static bool WriteSessionArchive(string sFilename, Session[] arrSessions, string sPassword = null)
         {
             try
             {
                 ISAZWriter oWriter = FiddlerApplication.oSAZProvider.CreateSAZ(sFilename);
                 oWriter.Comment = "Fiddler (v" + Application.ProductVersion + ") Session Archive.";
+                oWriter.Password = sPassword;
                 string sFormat = "D" + Math.Max(2, arrSessions.Length.ToString().Length);
                 for (int i = 0; i < arrSessions.Length; i++)
                 {

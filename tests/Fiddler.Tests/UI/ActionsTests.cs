@@ -173,6 +173,49 @@ namespace Fiddler.Tests.UI
             Assert.Contains(FiddlerApplication.Log.GetLines(), s => s.Contains("Passed over raw/02"));
         }
 
+        private void AnswerPrompt(string sText)
+        {
+            frmPrompt oPrompt = (frmPrompt)w.WaitForForm(f => f is frmPrompt && f.Visible);
+            Assert.NotNull(oPrompt);
+            w.Run(v => { oPrompt.txtUserInput.Text = sText; oPrompt.btnOK.PerformClick(); });
+        }
+
+        [Fact]
+        public void PasswordProtectedArchiveIsEncryptedAndLoadsOnlyWithItsPassword()
+        {
+            Add("http://secret.test/a", "hidden");
+            string sFile = Path.Combine(sDir, "locked.saz");
+            w.Run(v => v.SaveArchiveDialog.FilterIndex = 2);    // the type "密码保护 SAZ"
+            try
+            {
+                ManualResetEvent oDone = Begin(v => v.SaveAllSessionsMenuItem.PerformClick());
+                AnswerFileDialog("保存会话存档", sFile);
+                AnswerPrompt("s3cret");
+                Assert.True(oDone.WaitOne(10000));
+            }
+            finally
+            {
+                w.Run(v => v.SaveArchiveDialog.FilterIndex = 1);
+            }
+            using (ICSharpCode.SharpZipLib.Zip.ZipFile oZip = new ICSharpCode.SharpZipLib.Zip.ZipFile(sFile))
+            {
+                Assert.All(oZip.Cast<ICSharpCode.SharpZipLib.Zip.ZipEntry>(), e => Assert.True(e.IsCrypted));
+            }
+            w.ClearSessions();
+
+            ManualResetEvent oLoaded = Begin(v => v.OpenRecentArchive(sFile));
+            AnswerPrompt("s3cret");
+            Assert.True(oLoaded.WaitOne(10000));
+            Assert.Equal(new[] { "http://secret.test/a" }, ListedUrls());
+
+            w.ClearSessions();
+            oLoaded = Begin(v => v.OpenRecentArchive(sFile));
+            AnswerPrompt("wrong");
+            Assert.True(oLoaded.WaitOne(10000));
+            Assert.Empty(ListedUrls());
+            Assert.Contains(FiddlerApplication.Log.GetLines(), s => s.Contains("Load Failed: '" + sFile + "' could not be read as a Session Archive."));
+        }
+
         [Fact]
         public void SaveSessionsAsArchiveTextAndBodies()
         {
@@ -345,6 +388,22 @@ namespace Fiddler.Tests.UI
             Assert.True(w.Run(v => !v.Visible && v.TrayIcon.Visible));
             w.Run(v => v.miNotifyRestore.PerformClick());
             Assert.True(w.Run(v => v.Visible && !v.TrayIcon.Visible));
+        }
+
+        [Fact]
+        public void ViewMenuShowsAndHidesTheToolbarWhoseWinConfigButtonRunsTheTool()
+        {
+            string sLog = Path.Combine(sDir, "stubs.log");
+            Environment.SetEnvironmentVariable("FIDDLER_STUB_LOG", sLog);
+            w.Run(v => v.ShowToolbarMenuItem.PerformClick());
+            Assert.False(w.Run(v => v.oToolbar.Visible || v.ShowToolbarMenuItem.Checked));
+            Assert.False(FiddlerApplication.Prefs.GetBoolPref("fiddler.ui.toolbar.visible", true));
+            w.Run(v => v.ShowToolbarMenuItem.PerformClick());
+            Assert.True(w.Run(v => v.oToolbar.Visible && v.ShowToolbarMenuItem.Checked));
+            Assert.True(FiddlerApplication.Prefs.GetBoolPref("fiddler.ui.toolbar.visible", false));
+
+            w.Run(v => v.oToolbar.Items.Cast<ToolStripItem>().First(i => i.Text == "WinConfig").PerformClick());
+            Assert.True(SpinWait.SpinUntil(() => File.Exists(sLog) && File.ReadAllText(sLog).Contains("EnableLoopback.exe"), 10000));
         }
 
         [Fact]

@@ -11,11 +11,13 @@ namespace Fiddler
     {
         /// <summary>
         /// The kind of answer asked for; it names the icon beside the prompt (no art ships, so none is drawn).
+        /// A password is not shown as it is typed.
         /// </summary>
         public enum PromptIcon
         {
             Default,
-            Numbers
+            Numbers,
+            Password
         }
 
         internal Label lblPrompt;
@@ -61,6 +63,7 @@ namespace Fiddler
                 oPrompt.lblPrompt.Text = sPrompt;
                 oPrompt.txtUserInput.Text = sDefault;
                 oPrompt.txtUserInput.SelectAll();
+                oPrompt.txtUserInput.UseSystemPasswordChar = (PromptIcon.Password == oIcon);
                 if (DialogResult.OK == oPrompt.ShowDialog(FiddlerApplication.UI))
                 {
                     return oPrompt.txtUserInput.Text;

@@ -18,8 +18,10 @@ namespace Fiddler
     public partial class frmViewer
     {
         /// <summary>
-        /// The toolbar's Save button; this version has no toolbar, so it stays null.
+        /// The toolbar, and its Save button (set by the toolbar).
         /// </summary>
+        internal FiddlerToolbar oToolbar;
+
         internal ToolStripItem tsFile_SaveSAZ;
 
         /// <summary>
@@ -64,8 +66,10 @@ namespace Fiddler
             ApplyBreakpointMode();
 
             OrientScreenLayout(oPrefs.GetInt32Pref("fiddler.ui.layout.mode", 0));
+            Controls.Add(oToolbar = new FiddlerToolbar(this));
             ApplyViewPrefs();
             AlwaysOnTopMenuItem.Click += delegate { ApplyViewPrefs(); };  // after menuItem_51_Click has stored the pref
+            ShowToolbarMenuItem.Click += delegate { ApplyViewPrefs(); };  // after menuItem_128_Click
             lvSessions.MouseClick += lvSessions_MouseClick;
 
             miCaptureEnabled.Enabled = miNotifyCapturing.Enabled = !FiddlerApplication.IsViewerMode;
@@ -75,12 +79,12 @@ namespace Fiddler
         }
 
         /// <summary>
-        /// Always-on-top and the toolbar check follow their prefs.
+        /// Always-on-top and the toolbar (and their checks) follow their prefs.
         /// </summary>
         private void ApplyViewPrefs()
         {
             TopMost = AlwaysOnTopMenuItem.Checked = FiddlerApplication.Prefs.GetBoolPref("fiddler.ui.stayontop", false);
-            ShowToolbarMenuItem.Checked = FiddlerApplication.Prefs.GetBoolPref("fiddler.ui.toolbar.visible", true);
+            oToolbar.Visible = ShowToolbarMenuItem.Checked = FiddlerApplication.Prefs.GetBoolPref("fiddler.ui.toolbar.visible", true);
         }
 
         private void frmViewer_Shown(object sender, EventArgs e)
@@ -502,7 +506,10 @@ namespace Fiddler
 
         internal bool actLoadSessionArchive(string sFilename)
         {
-            Session[] arrSessions = Utilities.ReadSessionArchive(sFilename);
+            Session[] arrSessions = Utilities.ReadSessionArchive(sFilename, delegate (string sSAZ, string sInnerFile)
+            {
+                return frmPrompt.GetUserString("Password-Protected Session Archive", "Enter the password for\n" + sSAZ, string.Empty, true, frmPrompt.PromptIcon.Password);
+            });
             if (null == arrSessions)
             {
                 if (File.Exists(sFilename))
@@ -532,11 +539,20 @@ namespace Fiddler
             SaveSessionArchive(GetSelectedSessions());
         }
 
+        /// <summary>
+        /// Asks where to save; the type "密码保护 SAZ" (the second) also asks for a password: an empty one saves plain.
+        /// </summary>
         private void SaveSessionArchive(Session[] arrSessions)
         {
             if ((arrSessions.Length < 1) || (DialogResult.OK != SaveArchiveDialog.ShowDialog(this))) return;
             string sFilename = SaveArchiveDialog.FileName;
-            if (Utilities.WriteSessionArchive(sFilename, arrSessions))
+            string sPassword = null;
+            if (2 == SaveArchiveDialog.FilterIndex)
+            {
+                sPassword = frmPrompt.GetUserString("Password-Protect Session Archive", "Enter the password that will protect\n" + sFilename, string.Empty, true, frmPrompt.PromptIcon.Password);
+                if (null == sPassword) return;
+            }
+            if (Utilities.WriteSessionArchive(sFilename, arrSessions, sPassword))
             {
                 m_SessionArchiveRecents.AddToList(sFilename);
                 SetStatusText(String.Format("Saved {0} sessions to {1}", arrSessions.Length, sFilename));

@@ -9,7 +9,11 @@ namespace Fiddler.SetupHelper
     {
         private const String KeyName = "HKEY_CURRENT_USER\\Environment";
 
+        private const String SubKeyName = "Environment";
+
         private const String ValueName = "PATH";
+
+        private static RegistryValueKind valueKind = RegistryValueKind.String;
 
         private static Int32 Main(String[] args)
         {
@@ -145,7 +149,13 @@ namespace Fiddler.SetupHelper
         {
             try
             {
-                value = Registry.GetValue(KeyName, ValueName, null) as String;
+                // Read as stored, so that %VARIABLE% references are kept and written back unexpanded,
+                // in the value's own kind.
+                using (var key = Registry.CurrentUser.OpenSubKey(SubKeyName))
+                {
+                    value = key?.GetValue(ValueName, null, RegistryValueOptions.DoNotExpandEnvironmentNames) as String;
+                    valueKind = value == null ? RegistryValueKind.String : key.GetValueKind(ValueName);
+                }
                 return true;
             }
             catch
@@ -159,7 +169,7 @@ namespace Fiddler.SetupHelper
         {
             try
             {
-                Registry.SetValue(KeyName, ValueName, value);
+                Registry.SetValue(KeyName, ValueName, value, valueKind);
                 return true;
             }
             catch

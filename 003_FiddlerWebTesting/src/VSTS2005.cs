@@ -50,15 +50,17 @@ namespace Fiddler.WebTesting
                     }
                     else
                     {
-                        frmSelectPlugins frmSP = new frmSelectPlugins(oAllPlugins);
-                        if (DialogResult.OK == frmSP.ShowDialog())
+                        using (frmSelectPlugins frmSP = new frmSelectPlugins(oAllPlugins))
                         {
-                            test.LoadPlugins(frmSP.SelectedPlugins);
-                            test.Save(filename, evtProgressNotifications);
-                        }
-                        else
-                        {
-                            return false;
+                            if (DialogResult.OK == frmSP.ShowDialog())
+                            {
+                                test.LoadPlugins(frmSP.SelectedPlugins);
+                                test.Save(filename, evtProgressNotifications);
+                            }
+                            else
+                            {
+                                return false;
+                            }
                         }
                     }
                     

@@ -949,11 +949,11 @@ namespace FSE
 
                 string ext = Path.GetExtension(sFilename);
 
-                if (ext == ".js")
+                if (ext.Equals(".js", StringComparison.OrdinalIgnoreCase))
                 {
                     ScriptLanguage = Fiddler.ScriptLanguage.JScript;
                 }
-                else if (ext == ".cs")
+                else if (ext.Equals(".cs", StringComparison.OrdinalIgnoreCase))
                 {
                     ScriptLanguage = Fiddler.ScriptLanguage.CSharp;
                 }
@@ -1150,6 +1150,7 @@ namespace FSE
 			key.SetValue(f.Name + "_Width", f.Width);
 
             key.SetValue("FontSize", f.lblInfo.Font.Size.ToString(CultureInfo.InvariantCulture));
+            key.Close();
         }
 		
 

@@ -67,6 +67,8 @@ namespace Fiddler.Tests
             Assert.Equal(sChunked, Encoding.UTF8.GetString(oPost.requestBodyBytes));
             oPost.utilDecodeResponse();
             Assert.Equal("abcde", Encoding.UTF8.GetString(oPost.responseBodyBytes));
+            // a size past int.MaxValue is malformed, not a negative size
+            Assert.Equal(ChunkedTransferState.Malformed, new App.Interop.ChunkedBodyParser().ProcessBytes(Encoding.ASCII.GetBytes("80000000\r\nab"), 0, 12));
 
             // the process column, where the stand-in iphlpapi is on the library path
             string sLibPath = Environment.GetEnvironmentVariable("LD_LIBRARY_PATH") ?? "";

@@ -42,6 +42,17 @@ namespace Tools.Tests
         }
 
         [Fact]
+        public void ExpandablePathKeepsItsVariablesAndKind()
+        {
+            string f = Path.Combine(home, ".mono/registry/CurrentUser/environment/values.xml");
+            Directory.CreateDirectory(Path.GetDirectoryName(f));
+            File.WriteAllText(f, "<values><value name=\"PATH\" type=\"expand\">%HOME%/tools</value></values>");
+            Assert.Equal(0, Run("/a /opt/x", out _));
+            Assert.Equal("%HOME%/tools;/opt/x", UserPath());
+            Assert.Contains("type=\"expand\"", File.ReadAllText(f));
+        }
+
+        [Fact]
         public void WrongInputExitCodes()
         {
             Assert.Equal(1, Run("/a", out string s));

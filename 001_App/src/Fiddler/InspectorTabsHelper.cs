@@ -12,7 +12,7 @@ namespace Fiddler
         None = 0,
         AlwaysCommitEdits = 1,
         HideInAutoResponder = 2,
-        HideInNewWindow = 3
+        HideInNewWindow = 4
     }
 
     /// <summary>

@@ -82,23 +82,29 @@ namespace Fiddler
 				text += Utilities.FileExtensionForMIMEType(Utilities.TrimAfter(responseHeaders["Content-Type"], ";"));
 				// File.Create overwrites any existing desktop file with the same name.
 				FileStream fileStream = File.Create(text);
-				bool flag = true;
-				// A 200 image response is written as the body alone so the file opens as a plain
-				// image; every other response keeps its header block ahead of the body.
-				if (responseHeaders.HTTPResponseCode == 200 && responseHeaders["Content-Type"].OICStartsWith("image/"))
+				try
 				{
-					flag = false;
+					bool flag = true;
+					// A 200 image response is written as the body alone so the file opens as a plain
+					// image; every other response keeps its header block ahead of the body.
+					if (responseHeaders.HTTPResponseCode == 200 && responseHeaders["Content-Type"].OICStartsWith("image/"))
+					{
+						flag = false;
+					}
+					if (flag)
+					{
+						byte[] array = responseHeaders.ToByteArray(true, true);
+						fileStream.Write(array, 0, array.Length);
+					}
+					if (responseBytes != null)
+					{
+						fileStream.Write(responseBytes, 0, responseBytes.Length);
+					}
 				}
-				if (flag)
+				finally
 				{
-					byte[] array = responseHeaders.ToByteArray(true, true);
-					fileStream.Write(array, 0, array.Length);
+					fileStream.Close();
 				}
-				if (responseBytes != null)
-				{
-					fileStream.Write(responseBytes, 0, responseBytes.Length);
-				}
-				fileStream.Close();
 				// Clearing the headers ends HasImportedResponse, so the rule now serves the saved
 				// file named in action; this must follow the write.
 				responseHeaders = null;

@@ -751,7 +751,7 @@ namespace Fiddler
                 {
                     // Check whether some other process is listening on the specific IP and Port assigned to us
                     string sProcessNameOrId = PortOwnerLookup.GetPortOwners(CONFIG.ListenPort);
-                    if (!string.IsNullOrEmpty(sProcessNameOrId) && !sProcessNameOrId.EndsWith(Process.GetCurrentProcess().Id.ToString()))
+                    if (!string.IsNullOrEmpty(sProcessNameOrId) && !sProcessNameOrId.EndsWith(":" + Process.GetCurrentProcess().Id))
                     {
                         FiddlerApplication.DoNotifyUser(
                             string.Format("Fiddler's configured Listen Port ({0}) is also in use (for at least some IP addresses) by a different process ('{1}').\n\nThis problem may cause some traffic to be missed.",

@@ -689,7 +689,7 @@ namespace Fiddler
                         {
                             if (original.fullUrl == current.fullUrl && original.RequestMethod.Equals(current.RequestMethod, StringComparison.OrdinalIgnoreCase))
                             {
-                                if (!current.isFlagSet(SessionFlags.CompareAborted) || !current.isFlagSet(SessionFlags.CompareCompleted))
+                                if (!current.isFlagSet(SessionFlags.CompareAborted) && !current.isFlagSet(SessionFlags.CompareCompleted))
                                 {
                                     if (current.state >= SessionStates.Done)
                                     {
@@ -818,7 +818,7 @@ namespace Fiddler
                                 }
                                 else if (s.state == SessionStates.Aborted)
                                 {
-                                    s.SetBitFlag(SessionFlags.CompareCompleted, false);
+                                    s.SetBitFlag(SessionFlags.CompareAborted, false);
                                 }
                             }));
                             session.Tag = prevSessionMatch;
@@ -845,8 +845,7 @@ namespace Fiddler
             {
                 if (oOriginal.state > SessionStates.ReadingResponse)
                 {
-                    Session oMatching = FiddlerApplication.oProxy.SendRequest(oOriginal.oRequest.headers, oOriginal.requestBodyBytes, null);
-                    oMatching.OnStateChanged += delegate (Object oSender, StateChangeEventArgs e)
+                    FiddlerApplication.oProxy.SendRequest(oOriginal.oRequest.headers, oOriginal.requestBodyBytes, null, delegate (Object oSender, StateChangeEventArgs e)
                     {
                         Session s = (Session)oSender;
                         if (s.state == SessionStates.Done)
@@ -860,7 +859,7 @@ namespace Fiddler
                         {
                             s["ui-backcolor"] = "red";
                         }
-                    };
+                    });
                 }
             }
         }

@@ -62,7 +62,6 @@ namespace Notifications
 			btnWinConfig = new Button();
 			pnlWinConfig.SuspendLayout();
 			pnlContent.SuspendLayout();
-			pnlWinConfig.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)picIcon).BeginInit();
 			SuspendLayout();
 			pnlContent.Controls.Add(pnlWinConfig);

@@ -45,13 +45,17 @@ namespace UsageTracking
 
         private void Call(TrackingOperation operation)
         {
-            if (this.lazyCompositeTracker.IsValueCreated)
+            // The lock keeps a call from running between the tracker's creation and the queue's drain.
+            lock (this.lazyCompositeTracker)
             {
-                operation.Execute();
-            }
-            else
-            {
-                this.actionQueue.Enqueue(operation);
+                if (this.lazyCompositeTracker.IsValueCreated)
+                {
+                    operation.Execute();
+                }
+                else
+                {
+                    this.actionQueue.Enqueue(operation);
+                }
             }
         }
 
@@ -59,8 +63,11 @@ namespace UsageTracking
         {
             FiddlerApplication.FiddlerBoot -= this.OnFirstBoot;
 
-            this.compositeTracker = this.lazyCompositeTracker.Value;
-            this.ExecuteQueuedActions();
+            lock (this.lazyCompositeTracker)
+            {
+                this.compositeTracker = this.lazyCompositeTracker.Value;
+                this.ExecuteQueuedActions();
+            }
         }
 
         private void ExecuteQueuedActions()

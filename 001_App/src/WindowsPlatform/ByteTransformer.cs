@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.IO;
 using System.Runtime.InteropServices;
 
@@ -42,42 +43,54 @@ namespace WindowsPlatform
 			}
 			MemoryStream memoryStream = new MemoryStream();
 			IntPtr phContext;
-			CreateDecompressor(CompressorOptions.Raw | CompressorOptions.Option2 | CompressorOptions.Option1, IntPtr.Zero, out phContext);
-			int offset = 0;
-			UIntPtr puiUncompressedDataSize = default(UIntPtr);
-			do
+			if (!CreateDecompressor(CompressorOptions.Raw | CompressorOptions.Option2 | CompressorOptions.Option1, IntPtr.Zero, out phContext))
 			{
-				if (data.Length - offset < 8)
-				{
-					throw new InvalidDataException(string.Format("Expecting a block header of 8 bytes, but only {0:N0} bytes remain in this stream", data.Length - offset));
-				}
-				// Header holds the uncompressed size, then the compressed size, as 32-bit integers
-				// in machine byte order.
-				int uncompressedSize = BitConverter.ToInt32(data, offset);
-				offset += 4;
-				// This cap bounds the buffer allocated for the block below.
-				if (uncompressedSize < 0 || uncompressedSize > 1000000000)
-				{
-					throw new InvalidDataException(string.Format("Uncompressed data was too large {0:N0} bytes", uncompressedSize));
-				}
-				int compressedSize = BitConverter.ToInt32(data, offset);
-				offset += 4;
-				// Keeps the copy in range and ensures offset never passes the end of data.
-				if (compressedSize < 0 || compressedSize > data.Length - offset)
-				{
-					throw new InvalidDataException(string.Format("Expecting {0:N0} bytes of compressed data, but only {1:N0} bytes remain in this stream", compressedSize, data.Length - offset));
-				}
-				byte[] compressedBlock = new byte[compressedSize];
-				Buffer.BlockCopy(data, offset, compressedBlock, 0, compressedBlock.Length);
-				byte[] uncompressedBlock = new byte[uncompressedSize];
-				Decompress(phContext, compressedBlock, (UIntPtr)(ulong)compressedBlock.Length, uncompressedBlock, (IntPtr)uncompressedBlock.Length, out puiUncompressedDataSize);
-				// Only the bytes the decompressor reports are kept, which may be fewer than the
-				// header size.
-				memoryStream.Write(uncompressedBlock, 0, (int)(ulong)puiUncompressedDataSize.ToUInt32());
-				offset += compressedSize;
+				throw new Win32Exception(Marshal.GetLastWin32Error());
 			}
-			while (offset < data.Length);
-			CloseDecompressor(phContext);
+			try
+			{
+				int offset = 0;
+				UIntPtr puiUncompressedDataSize = default(UIntPtr);
+				do
+				{
+					if (data.Length - offset < 8)
+					{
+						throw new InvalidDataException(string.Format("Expecting a block header of 8 bytes, but only {0:N0} bytes remain in this stream", data.Length - offset));
+					}
+					// Header holds the uncompressed size, then the compressed size, as 32-bit integers
+					// in machine byte order.
+					int uncompressedSize = BitConverter.ToInt32(data, offset);
+					offset += 4;
+					// This cap bounds the buffer allocated for the block below.
+					if (uncompressedSize < 0 || uncompressedSize > 1000000000)
+					{
+						throw new InvalidDataException(string.Format("Uncompressed data was too large {0:N0} bytes", uncompressedSize));
+					}
+					int compressedSize = BitConverter.ToInt32(data, offset);
+					offset += 4;
+					// Keeps the copy in range and ensures offset never passes the end of data.
+					if (compressedSize < 0 || compressedSize > data.Length - offset)
+					{
+						throw new InvalidDataException(string.Format("Expecting {0:N0} bytes of compressed data, but only {1:N0} bytes remain in this stream", compressedSize, data.Length - offset));
+					}
+					byte[] compressedBlock = new byte[compressedSize];
+					Buffer.BlockCopy(data, offset, compressedBlock, 0, compressedBlock.Length);
+					byte[] uncompressedBlock = new byte[uncompressedSize];
+					if (!Decompress(phContext, compressedBlock, (UIntPtr)(ulong)compressedBlock.Length, uncompressedBlock, (IntPtr)uncompressedBlock.Length, out puiUncompressedDataSize))
+					{
+						throw new InvalidDataException(string.Format("Unable to decompress a block of {0:N0} bytes (error {1})", compressedSize, Marshal.GetLastWin32Error()));
+					}
+					// Only the bytes the decompressor reports are kept, which may be fewer than the
+					// header size.
+					memoryStream.Write(uncompressedBlock, 0, (int)(ulong)puiUncompressedDataSize.ToUInt32());
+					offset += compressedSize;
+				}
+				while (offset < data.Length);
+			}
+			finally
+			{
+				CloseDecompressor(phContext);
+			}
 			return memoryStream.ToArray();
 		}
 	}

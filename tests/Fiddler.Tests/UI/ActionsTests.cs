@@ -437,6 +437,18 @@ namespace Fiddler.Tests.UI
             w.Click("miSessionHideMenu_Popup");
             w.Run(v => v.miSessionHideMenu.MenuItems.Cast<MenuItem>().First(m => m.Text == "隐藏 'fam.test'").PerformClick());
             Assert.Equal(new[] { "http://other.test/" }, ListedUrls());
+
+            // by process: the name entry hides every id of that name, "show only" keeps one id
+            Session oCurl1 = Add("http://p.test/1"), oCurl2 = Add("http://p.test/2"), oWget = Add("http://p.test/3");
+            oCurl1.LocalProcess = "curl:101"; oCurl2.LocalProcess = "curl:102"; oWget.LocalProcess = "wget:103";
+            Select(oCurl1);
+            w.Click("miSessionHideMenu_Popup");
+            w.Run(v => v.miSessionHideMenu.MenuItems.Cast<MenuItem>().First(m => m.Text == "隐藏 'curl:*'").PerformClick());
+            Assert.Equal(new[] { "http://other.test/", "http://p.test/3" }, ListedUrls());
+            Select(oWget);
+            w.Click("miSessionHideMenu_Popup");
+            w.Run(v => v.miSessionHideMenu.MenuItems.Cast<MenuItem>().First(m => m.Text == "仅显示&进程=103").PerformClick());
+            Assert.Equal(new[] { "http://p.test/3" }, ListedUrls());
         }
 
         [Fact]

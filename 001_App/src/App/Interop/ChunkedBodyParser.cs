@@ -63,7 +63,13 @@ namespace App.Interop
                         int intB = HexValue(byte1);
                         if (intB > -1)
                         {
-                            // Size accumulates as hex, e.g. "1A" gives 1, then 1 * 16 + 10 = 26.
+                            // Size accumulates as hex, e.g. "1A" gives 1, then 1 * 16 + 10 = 26; a size
+                            // past int.MaxValue is an error.
+                            if (this._chunkRemaining > (int.MaxValue - intB) / 16)
+                            {
+                                chunkedTransferState = this._state = ChunkedTransferState.Malformed;
+                                return chunkedTransferState;
+                            }
                             this._chunkRemaining = this._chunkRemaining * 16 + intB;
                         }
                         else

@@ -41,6 +41,8 @@ namespace App.Interop
             {
                 if (Utilities.GetTickCount() > _Task.LastRunTick + (ulong)_Task.PeriodMs)
                 {
+                    // Out of reach while the handler runs, so a later tick does not start it again.
+                    _Task.LastRunTick = ulong.MaxValue - _Task.PeriodMs;
                     _Task.Handler();
                     // Taken after the handler returns, so its running time does not count toward
                     // the period.

@@ -49,7 +49,12 @@ namespace App.Interop
             try
             {
                 ProcessNameLookup.CacheEntry entry;
-                if (ProcessNameLookup.cache.TryGetValue(processId, out entry))
+                bool bCached;
+                lock (ProcessNameLookup.cache)
+                {
+                    bCached = ProcessNameLookup.cache.TryGetValue(processId, out entry);
+                }
+                if (bCached)
                 {
                     if (entry.TimestampTicks > Utilities.GetTickCount() - 30000UL)
                     {
@@ -62,8 +67,11 @@ namespace App.Interop
                     }
                 }
 
-                var processById = Process.GetProcessById(processId);
-                var text2 = processById.ProcessName.ToLower();
+                string text2;
+                using (var processById = Process.GetProcessById(processId))
+                {
+                    text2 = processById.ProcessName.ToLower();
+                }
                 if (string.IsNullOrEmpty(text2))
                 {
                     // Empty names are not cached, so they are looked up again on each call.

@@ -265,11 +265,11 @@ namespace WelcomeScreen.Views.WinForms
             SuspendLayout();
 
             // horizontal alignment
-            LayoutPanel.Left = Math.Max(0, (ClientSize.Width - LayoutPanel.ClientSize.Width) / 2);
-            // A positive offset means the tab is wider than the panel, so the panel can take its
-            // full 900 width. For example, a 1000-wide tab and a 900-wide panel give Left 50. A
-            // 700-wide tab gives a negative offset, clamped to 0, and the panel takes the tab's
-            // width. Widths under 640 are raised back to the MinimumSize.
+            LayoutPanel.Left = Math.Max(0, (ClientSize.Width - LayoutPanel.MaximumSize.Width) / 2);
+            // A positive offset means the tab is wider than the panel's maximum, so the panel can
+            // take its full 900 width. For example, a 1000-wide tab gives Left 50. A 700-wide tab
+            // gives a negative offset, clamped to 0, and the panel takes the tab's width. Widths
+            // under 640 are raised back to the MinimumSize.
             if (LayoutPanel.Left > 0)
             {
                 // For bigger screen regions
@@ -282,7 +282,7 @@ namespace WelcomeScreen.Views.WinForms
             }
 
             // vertical alignment
-            LayoutPanel.Top = Math.Max(0, (ClientSize.Height - LayoutPanel.ClientSize.Height) / 2);
+            LayoutPanel.Top = Math.Max(0, (ClientSize.Height - LayoutPanel.MaximumSize.Height) / 2);
             // Same rule vertically, with the 650 maximum height and the 540 minimum.
             if (LayoutPanel.Top > 0)
             {

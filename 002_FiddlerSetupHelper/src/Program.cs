@@ -101,7 +101,7 @@ namespace Fiddler.SetupHelper
                     return ExitCode.PathWillExceed2048Chars;
                 }
 
-                if (!TrySetStringRegistryValue(String.IsNullOrWhiteSpace(envValue) ? path : envValue + ";" + path))
+                if (!TrySetStringRegistryValue(String.IsNullOrWhiteSpace(envValue) ? path : envValue + Constants.PathSeparator + path))
                 {
                     return ExitCode.CannotWritePathToRegistry;
                 }

@@ -17,7 +17,6 @@ namespace Fiddler.WebTesting
         {
             if (sFormat != "Visual Studio WebTest") { return false; }
 
-            bool bResult = false;
             string filename = null;
 
             if ((null != dictOptions) && dictOptions.ContainsKey("Filename"))
@@ -72,7 +71,7 @@ namespace Fiddler.WebTesting
                     return false;
                 }
             }
-            return bResult;
+            return false;
         }
         #region IDisposable Members
 

@@ -16,10 +16,9 @@ namespace ForceX86
             {
                 using (FileStream fs = new FileStream("fiddler.exe", FileMode.Open, FileAccess.Read))
                 {
-                    var _br = new BinaryReader(fs);
+                    var reader = new BinaryReader(fs);
                     fs.Seek(CONST_BITNESSOFFSET, SeekOrigin.Begin);
-                    Byte bitness = _br.ReadByte();
-                    return bitness;
+                    return reader.ReadByte();
                 }
             }
             catch (Exception e)
@@ -34,10 +33,10 @@ namespace ForceX86
             try
             {
                 var fs = new FileStream("fiddler.exe", FileMode.Open, FileAccess.Write);
-                var _bw = new BinaryWriter(fs);
-                _bw.Seek(CONST_BITNESSOFFSET, SeekOrigin.Begin);
-                _bw.Write(newValue);
-                _bw.Close();
+                var writer = new BinaryWriter(fs);
+                writer.Seek(CONST_BITNESSOFFSET, SeekOrigin.Begin);
+                writer.Write(newValue);
+                writer.Close();
                 return true;
             }
             catch(Exception e)

@@ -1138,7 +1138,7 @@ namespace FSE
 		{
 			RegistryKey key = Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Microsoft\Fiddler2\Editor", RegistryKeyPermissionCheck.ReadWriteSubTree);
 			key.SetValue(f.Name + "_WState", (int)f.WindowState);
-			if ((int)f.WindowState != (int)FormWindowState.Normal)
+			if (f.WindowState != FormWindowState.Normal)
 			{
 				f.Hide();
 				f.WindowState = FormWindowState.Normal;

@@ -6,7 +6,7 @@ namespace FSE.Analytics
 
 		private AnalyticsFactory()
 		{
-			this.Analytics = CONFIG.IsAnalyticsEnabled ? FseAnalytics.Instance : (IAnalytics) new EmptyAnalytics();
+			this.Analytics = CONFIG.IsAnalyticsEnabled ? FseAnalytics.Instance : new EmptyAnalytics();
 		}
 
 		internal static AnalyticsFactory Instance => instance;

@@ -1495,13 +1495,13 @@ namespace FSE
 
                 e.Handled = e.SuppressKeyPress = true;
 
-                float flBorder = Math.Min(this.txtScript.Font.Size + 1.0f, 32f);
+                float flNewSize = Math.Min(this.txtScript.Font.Size + 1.0f, 32f);
 
-                this.txtScript.Font = new Font(this.txtScript.Font.FontFamily, flBorder);
+                this.txtScript.Font = new Font(this.txtScript.Font.FontFamily, flNewSize);
 
-                flBorder = Math.Min(this.tv_Inspector.Font.Size + 1.0f, 24f);
-                this.tv_Inspector.Font = new Font(this.tv_Inspector.Font.FontFamily, flBorder);
-                this.lblInfo.Font = new Font(this.lblInfo.Font.FontFamily, flBorder);
+                flNewSize = Math.Min(this.tv_Inspector.Font.Size + 1.0f, 24f);
+                this.tv_Inspector.Font = new Font(this.tv_Inspector.Font.FontFamily, flNewSize);
+                this.lblInfo.Font = new Font(this.lblInfo.Font.FontFamily, flNewSize);
             }
             else if ((e.KeyData == (Keys.Control | Keys.Subtract)) ||        // VS.NET-like
                 (e.KeyData == (Keys.OemMinus | Keys.Control)))    // VS2005-like
@@ -1509,12 +1509,12 @@ namespace FSE
                 FSE.Analytics.AnalyticsFactory.Instance.Analytics.TrackFeature("FontSize", "Decrease");
                 e.Handled = e.SuppressKeyPress = true;
 
-                float flBorder = Math.Max(this.txtScript.Font.Size - 1.0f, 2.0f);
-                this.txtScript.Font = new Font(this.txtScript.Font.FontFamily, flBorder);
+                float flNewSize = Math.Max(this.txtScript.Font.Size - 1.0f, 2.0f);
+                this.txtScript.Font = new Font(this.txtScript.Font.FontFamily, flNewSize);
 
-                flBorder = Math.Max(this.tv_Inspector.Font.Size - 1.0f, 8.0f);
-                this.tv_Inspector.Font = new Font(this.tv_Inspector.Font.FontFamily, flBorder);
-                this.lblInfo.Font = new Font(this.lblInfo.Font.FontFamily, flBorder);
+                flNewSize = Math.Max(this.tv_Inspector.Font.Size - 1.0f, 8.0f);
+                this.tv_Inspector.Font = new Font(this.tv_Inspector.Font.FontFamily, flNewSize);
+                this.lblInfo.Font = new Font(this.lblInfo.Font.FontFamily, flNewSize);
             }
             else if ((e.KeyData == (Keys.D0 | Keys.Control)) ||         // VS.NET-like
                 (e.KeyData == (Keys.Control | Keys.NumPad0)))                   // VS2005-like

@@ -1,5 +1,0 @@
-using Fiddler;
-
-namespace Fiddler
-{
-}

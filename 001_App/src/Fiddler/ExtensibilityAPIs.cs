@@ -80,8 +80,8 @@ namespace Fiddler
     }
 
     /// <summary>
-    /// Each numbered interface extends the earlier ones, so implementing IAutoTamper3 also requires
-    /// IAutoTamper2 and IAutoTamper.
+    /// Each numbered interface extends the earlier ones, so implementing IAutoTamper2 also requires
+    /// IAutoTamper.
     /// </summary>
     public interface IAutoTamper2 : IFiddlerExtension, IAutoTamper
     {
@@ -104,7 +104,7 @@ namespace Fiddler
     }
 
     /// <summary>
-    /// Each version adds to the previous provider contract, so a version-4 provider must implement
+    /// Each version adds to the previous provider contract, so a version-3 provider must implement
     /// all earlier members.
     /// </summary>
     public interface ICertificateProvider3 : ICertificateProvider2, ICertificateProvider

@@ -59,13 +59,13 @@ namespace Fiddler
 			if (name.IndexOfAny(invalidFileNameChars) >= 0)
 			{
 				StringBuilder stringBuilder = new StringBuilder(name);
-				for (int num = 0; num < stringBuilder.Length; num++)
+				for (int ix = 0; ix < stringBuilder.Length; ix++)
 				{
 					// The builder keeps the length of name, so indexing name stays aligned; each
 					// invalid character becomes '-'.
-					if (Array.IndexOf(invalidFileNameChars, name[num]) > -1)
+					if (Array.IndexOf(invalidFileNameChars, name[ix]) > -1)
 					{
-						stringBuilder[num] = '-';
+						stringBuilder[ix] = '-';
 					}
 				}
 				return Utilities.TrimTo(stringBuilder.ToString(), 160);
@@ -78,23 +78,23 @@ namespace Fiddler
 			if (HasImportedResponse)
 			{
 				string path = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
-				string text = path + Path.DirectorySeparatorChar + ResponderRule.SanitizeFileName(action);
-				text += Utilities.FileExtensionForMIMEType(Utilities.TrimAfter(responseHeaders["Content-Type"], ";"));
+				string sFilename = path + Path.DirectorySeparatorChar + ResponderRule.SanitizeFileName(action);
+				sFilename += Utilities.FileExtensionForMIMEType(Utilities.TrimAfter(responseHeaders["Content-Type"], ";"));
 				// File.Create overwrites any existing desktop file with the same name.
-				FileStream fileStream = File.Create(text);
+				FileStream fileStream = File.Create(sFilename);
 				try
 				{
-					bool flag = true;
+					bool bWriteHeaders = true;
 					// A 200 image response is written as the body alone so the file opens as a plain
 					// image; every other response keeps its header block ahead of the body.
 					if (responseHeaders.HTTPResponseCode == 200 && responseHeaders["Content-Type"].OICStartsWith("image/"))
 					{
-						flag = false;
+						bWriteHeaders = false;
 					}
-					if (flag)
+					if (bWriteHeaders)
 					{
-						byte[] array = responseHeaders.ToByteArray(true, true);
-						fileStream.Write(array, 0, array.Length);
+						byte[] arrHeaders = responseHeaders.ToByteArray(true, true);
+						fileStream.Write(arrHeaders, 0, arrHeaders.Length);
 					}
 					if (responseBytes != null)
 					{
@@ -109,7 +109,7 @@ namespace Fiddler
 				// file named in action; this must follow the write.
 				responseHeaders = null;
 				responseBytes = null;
-				action = text;
+				action = sFilename;
 				// ruleListItem must already be set; column 1 shows the action.
 				ruleListItem.SubItems[1].Text = action;
 			}
@@ -174,10 +174,10 @@ namespace Fiddler
 			}
 		}
 
-		internal ResponderRule(string strMatch, HTTPResponseHeaders oResponseHeaders, byte[] arrResponseBytes, string strDescription, string strComment, int iLatencyMS, bool bEnabled)
+		internal ResponderRule(string strMatch, HTTPResponseHeaders oResponseHeaders, byte[] arrResponseBytes, string strAction, string strComment, int iLatencyMS, bool bEnabled)
 		{
 			sMatch = strMatch;
-			sAction = strDescription;
+			sAction = strAction;
 			sComment = strComment;
 			iLatency = iLatencyMS;
 			responseHeaders = oResponseHeaders;

@@ -1244,7 +1244,7 @@ namespace Fiddler
                 this.cbxLoadFrom.SelectedIndex = 0;
             }
             this.cbxLoadFrom.Items.Add("Find a file...");
-            FiddlerApplication.oAutoResponder.AddRuleSuggestions(new string[] { "*bpu", "*bpafter", "*exit", "*drop", "*reset", "*delay:100", "*ReplyWithTunnel", "*CORSPreflightAllow", "*flag:ui-backcolor=#FFD700", "*header:HeaderName=NewValue", "*redir:http://www.example.com", "*script:FiddlerScriptFunctionName", "http://www.example.com", AutoResponder.sSuggestion1, AutoResponder.sSuggestion0 });
+            FiddlerApplication.oAutoResponder.AddRuleSuggestions(new string[] { "*bpu", "*bpafter", "*exit", "*drop", "*reset", "*delay:100", "*ReplyWithTunnel", "*CORSPreflightAllow", "*flag:ui-backcolor=#FFD700", "*header:HeaderName=NewValue", "*redir:http://www.example.com", "*script:FiddlerScriptFunctionName", "http://www.example.com", AutoResponder.sFindFileSuggestion, AutoResponder.sNewResponseSuggestion });
         }
     
     }

@@ -16,9 +16,9 @@ namespace Fiddler
     public class AutoResponder
     {
         /// <summary>Action suggestion: give the rule a response of its own, edited in the rule editor.</summary>
-        public static string sSuggestion0 = "Create New Response...";
+        public static string sNewResponseSuggestion = "Create New Response...";
         /// <summary>Action suggestion: pick a file to answer with.</summary>
-        public static string sSuggestion1 = "Find a file...";
+        public static string sFindFileSuggestion = "Find a file...";
 
         private readonly List<ResponderRule> alRules = new List<ResponderRule>();
         private readonly List<string> alSuggestions = new List<string>();

@@ -66,14 +66,14 @@ namespace Fiddler
         private void cbxAction_SelectionChangeCommitted(object sender, EventArgs e)
         {
             string sChoice = cbxAction.SelectedItem as string;
-            if (sChoice == AutoResponder.sSuggestion1)
+            if (sChoice == AutoResponder.sFindFileSuggestion)
             {
                 using (OpenFileDialog dlgOpen = new OpenFileDialog { Title = "Choose the file to respond with" })
                 {
                     BeginInvoke(new MethodInvoker(delegate { cbxAction.Text = (DialogResult.OK == dlgOpen.ShowDialog(this)) ? dlgOpen.FileName : oRule.sAction; }));
                 }
             }
-            else if (sChoice == AutoResponder.sSuggestion0)
+            else if (sChoice == AutoResponder.sNewResponseSuggestion)
             {
                 oRule.responseHeaders = HTTPResponseHeaders.Parse("HTTP/1.1 200 OK\r\nContent-Type: text/html\r\n");
                 oRule.responseBytes = Utilities.emptyByteArray;

@@ -9,7 +9,7 @@ namespace Fiddler
 
 	internal class DataPoints
 	{
-		internal long AwaitingRequest = (long)0;
+		internal long AwaitingRequest = 0;
 		internal int iThreadCount
 		{
 			get

@@ -78,8 +78,7 @@ namespace Fiddler
             oInstance.cbxMethod.Text = oHeaders.HTTPMethod;
             oInstance.txtURL.Text = oSession.fullUrl;
             oInstance.cbxVersion.Text = oHeaders.HTTPVersion;
-            string sHead = Encoding.UTF8.GetString(oHeaders.ToByteArray(false, false, false));
-            oInstance.txtHeaders.Text = sHead;
+            oInstance.txtHeaders.Text = Encoding.UTF8.GetString(oHeaders.ToByteArray(false, false, false));
             oInstance.txtBody.Text = (null == oSession.requestBodyBytes) ? String.Empty : Encoding.UTF8.GetString(oSession.requestBodyBytes);
         }
 

@@ -56,7 +56,7 @@ namespace Fiddler
         /// </summary>
         public static bool IsControlCol(int iColumn)
         {
-            return (0 == iColumn) || (1 == iColumn) || (5 == iColumn);
+            return ((int)SessionColumns.ID == iColumn) || ((int)SessionColumns.Result == iColumn) || ((int)SessionColumns.ResponseLength == iColumn);
         }
 
         /// <summary>
@@ -151,17 +151,17 @@ namespace Fiddler
             string sURL = oSession.fullUrl ?? string.Empty;
             int ixScheme = sURL.IndexOf("://", StringComparison.Ordinal);
 
-            oLVI.SubItems[0].Text = oSession.id.ToString();
-            oLVI.SubItems[1].Text = (oSession.responseCode > 0) ? oSession.responseCode.ToString() : "-";
-            oLVI.SubItems[2].Text = (bTunnel || (ixScheme < 0)) ? "HTTP" : sURL.Substring(0, ixScheme).ToUpperInvariant();
-            oLVI.SubItems[3].Text = bTunnel ? "Tunnel to" : oSession.host;
-            oLVI.SubItems[4].Text = bTunnel ? oSession.oRequest.headers.RequestPath : oSession.PathAndQuery;
-            oLVI.SubItems[5].Text = (null == oSession.responseBodyBytes) ? "-1" : oSession.responseBodyBytes.Length.ToString();
-            oLVI.SubItems[6].Text = bResponse ? JoinNonEmpty(oSession.oResponse["Cache-Control"], oSession.oResponse["Expires"] ?? string.Empty) : string.Empty;
-            oLVI.SubItems[7].Text = bResponse ? oSession.oResponse["Content-Type"] : string.Empty;
-            oLVI.SubItems[8].Text = oSession.LocalProcess ?? string.Empty;
-            oLVI.SubItems[9].Text = oSession["ui-hide"] ?? oSession["ui-comments"] ?? string.Empty;
-            oLVI.SubItems[10].Text = oSession["ui-customcolumn"] ?? string.Empty;
+            oLVI.SubItems[(int)SessionColumns.ID].Text = oSession.id.ToString();
+            oLVI.SubItems[(int)SessionColumns.Result].Text = (oSession.responseCode > 0) ? oSession.responseCode.ToString() : "-";
+            oLVI.SubItems[(int)SessionColumns.Protocol].Text = (bTunnel || (ixScheme < 0)) ? "HTTP" : sURL.Substring(0, ixScheme).ToUpperInvariant();
+            oLVI.SubItems[(int)SessionColumns.Host].Text = bTunnel ? "Tunnel to" : oSession.host;
+            oLVI.SubItems[(int)SessionColumns.URLPath].Text = bTunnel ? oSession.oRequest.headers.RequestPath : oSession.PathAndQuery;
+            oLVI.SubItems[(int)SessionColumns.ResponseLength].Text = (null == oSession.responseBodyBytes) ? "-1" : oSession.responseBodyBytes.Length.ToString();
+            oLVI.SubItems[(int)SessionColumns.Expiration].Text = bResponse ? JoinNonEmpty(oSession.oResponse["Cache-Control"], oSession.oResponse["Expires"] ?? string.Empty) : string.Empty;
+            oLVI.SubItems[(int)SessionColumns.ContentType].Text = bResponse ? oSession.oResponse["Content-Type"] : string.Empty;
+            oLVI.SubItems[(int)SessionColumns.Process].Text = oSession.LocalProcess ?? string.Empty;
+            oLVI.SubItems[(int)SessionColumns.Comments].Text = oSession["ui-hide"] ?? oSession["ui-comments"] ?? string.Empty;
+            oLVI.SubItems[(int)SessionColumns.Custom].Text = oSession["ui-customcolumn"] ?? string.Empty;
 
             oLVI.ImageIndex = GetImageIndex(oSession, bTunnel, bResponse);
 

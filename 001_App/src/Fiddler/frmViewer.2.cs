@@ -44,19 +44,19 @@ namespace Fiddler
 
         #region Fiddler Menu Handlers
 
-        private void menuItem_1_Click(object sender, System.EventArgs e)
+        private void ExitMenuItem_Click(object sender, System.EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("Configuration", "Menu.File", "Exit");
             this.actExit();
         }
 
-        private void menuItem_147_Click(object sender, EventArgs e)
+        private void ClearRecentArchivesMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("ShareTraffic", "Menu.File", "Recent.Clear");
             this.m_SessionArchiveRecents.ClearList();
         }
 
-        private void menuItem_148_Click(object sender, EventArgs e)
+        private void DeleteOldArchivesMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("ShareTraffic", "Menu.File", "Prune");
             this.m_SessionArchiveRecents.PruneList();
@@ -68,7 +68,7 @@ namespace Fiddler
             FiddlerApplication.UI.SetStatusText(sPath);
         }
 
-        private void menuItem_145_Popup(object sender, EventArgs e)
+        private void RecentArchivesMenu_Popup(object sender, EventArgs e)
         {
             try
             {
@@ -130,7 +130,7 @@ namespace Fiddler
             }
         }
 
-        private void menuItem_101_Click(object sender, System.EventArgs e)
+        private void LoadArchiveMenuItem_Click(object sender, System.EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("ShareTraffic", "Menu.File", "Load");
             ShowLoadArchiveDialog();
@@ -302,14 +302,14 @@ namespace Fiddler
             return false;
         }
 
-        private void menuItem_150_Click(object sender, EventArgs e)
+        private void NewViewerMenuItem_Click(object sender, EventArgs e)
         { // File->New->Viewer
             FiddlerApplication.oTelemetry.TrackFeature("TrafficInspection", "Menu.File", "NewViewer");
 
             Utilities.RunExecutable(Assembly.GetExecutingAssembly().Location, "-viewer");
         }
 
-        private void menuItem_0_Popup(object sender, EventArgs e)
+        private void FileMenu_Popup(object sender, EventArgs e)
         {
             this.SaveMenu.Enabled = (0 < this.lvSessions.Items.Count);
             if (null != this.tsFile_SaveSAZ)
@@ -318,7 +318,7 @@ namespace Fiddler
             }
         }
 
-        private void menuItem_70_Popup(object sender, EventArgs e)
+        private void SaveMenu_Popup(object sender, EventArgs e)
         {
             this.SaveRequestsMenu.Enabled =
                 this.SaveResponsesMenu.Enabled =
@@ -327,7 +327,7 @@ namespace Fiddler
 
         #region miClicks
 
-        private void menuItem_127_Click(object sender, EventArgs e)
+        private void SaveAllSessionsMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("TrafficInspection", "Menu.File", "Save.AllSessions");
 
@@ -341,7 +341,7 @@ namespace Fiddler
             this.actToggleCapture();
         }
 
-        private void menuItem_67_Click(object sender, EventArgs e)
+        private void MinimizeToTrayMenuItem_Click(object sender, EventArgs e)
         {
             this.actMinimizeToTray();
         }
@@ -349,13 +349,13 @@ namespace Fiddler
 
         #region Edit Menu
 
-        private void menuItem_74_Popup(object sender, EventArgs e)
+        private void RemoveMenu_Popup(object sender, EventArgs e)
         {
             this.RemoveSelectedSessionsMenuItem.Enabled =
                 this.RemoveDeselectSessionsMenuItem.Enabled = (0 < this.lvSessions.SelectedCount);
         }
 
-        private void menuItem_43_Popup(object sender, EventArgs e)
+        private void EditMenu_Popup(object sender, EventArgs e)
         {
             try
             {
@@ -376,19 +376,19 @@ namespace Fiddler
             catch (Exception) { }
         }
 
-        private void menuItem_155_Click(object sender, EventArgs e)
+        private void UndeleteMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("TrafficInspection", "Menu.Edit", "Undelete");
             this.UndeleteSelectedSessions();
         }
 
-        private void menuItem_78_Click(object sender, EventArgs e)
+        private void SelectAllMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("TrafficInspection", "Menu.Edit", "SelectAll");
             this.actSelectAll();
         }
 
-        private void menuItem_140_Click(object sender, EventArgs e)
+        private void PasteToSessionMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("Clipboard", "Menu.Edit", "Paste");
             this.actPasteAsSessions();
@@ -405,14 +405,14 @@ namespace Fiddler
             catch (Exception) { }
         }
 
-        private void menuItem_141_Click(object sender, EventArgs e)
+        private void UnlockEditMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("TrafficInspection", "Menu.Edit", "Unlock");
 
             this.ToggleUnlock();
         }
 
-        private void menuItem_13_Click(object sender, EventArgs e)
+        private void CustomRulesMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("FiddlerScript", "Menu.Rules", "Customize");
 
@@ -496,7 +496,7 @@ namespace Fiddler
             FiddlerApplication.Prefs.SetBoolPref("fiddler.ui.rules.hideconnects", miRulesIgnoreConnects.Checked);
         }
 
-        private void menuItem_105_Click(object sender, System.EventArgs e)
+        private void IgnoreImagesMenuItem_Click(object sender, System.EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeatureValue("Breakpoints", "Menu.Rules", "IgnoreImages", (IgnoreImagesMenuItem.Checked ? 1 : 0));
             IgnoreImagesMenuItem.Checked = !IgnoreImagesMenuItem.Checked;
@@ -537,14 +537,14 @@ namespace Fiddler
             this.CompareTextMenuItem.Enabled = (2 == lvSessions.SelectedCount);
         }
 
-        private void menuItem_39_Click(object sender, System.EventArgs e)
+        private void OptionsMenuItem_Click(object sender, System.EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("Configuration", "Menu.Tools", "Options");
 
             this.actShowOptions();
         }
 
-        private void menuItem_77_Click(object sender, System.EventArgs e)
+        private void TextWizardMenuItem_Click(object sender, System.EventArgs e)
         {
             this.actShowTextWizard(null);
         }
@@ -557,22 +557,22 @@ namespace Fiddler
             TW.Show(this);
         }
 
-        private void menuItem_7_Click(object sender, System.EventArgs e)
+        private void WinInetOptionsMenuItem_Click(object sender, System.EventArgs e)
         {
             this.actLaunchIEProxy();
         }
 
-        private void menuItem_8_Click(object sender, System.EventArgs e)
+        private void ClearWinInetCacheMenuItem_Click(object sender, System.EventArgs e)
         {
             actClearWinINETCache();
         }
 
-        private void menuItem_32_Click(object sender, System.EventArgs e)
+        private void ClearWinInetCookiesMenuItem_Click(object sender, System.EventArgs e)
         {
             actClearWinINETCookies();
         }
 
-        private void menuItem_65_Click(object sender, System.EventArgs e)
+        private void FindSessionMenuItem_Click(object sender, System.EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("InspectTraffic", "Menu.Edit", "Find");
 
@@ -582,14 +582,14 @@ namespace Fiddler
 
         #region View menu
 
-        private void menuItem_128_Click(object sender, EventArgs e)
+        private void ShowToolbarMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeatureValue("Configuration", "Menu.View", "ShowToolbar", (ShowToolbarMenuItem.Checked ? 1 : 0));
             ShowToolbarMenuItem.Checked = !ShowToolbarMenuItem.Checked;
             FiddlerApplication.Prefs.SetBoolPref("fiddler.ui.toolbar.visible", ShowToolbarMenuItem.Checked);
         }
 
-        private void menuItem_34_Click(object sender, EventArgs e)
+        private void AutoScrollSessionListMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeatureValue("Configuration", "Menu.View", "AutoScroll", (AutoScrollSessionListMenuItem.Checked ? 1 : 0));
             SmoothAutoScrollLists(AutoScrollSessionListMenuItem.Checked);
@@ -618,7 +618,7 @@ namespace Fiddler
             }
         }
 
-        private void menuItem_49_Click(object sender, EventArgs e)
+        private void RefreshMenuItem_Click(object sender, EventArgs e)
         {
             actRefreshUI();
 
@@ -660,7 +660,7 @@ namespace Fiddler
             }
         }
 
-        private void menuItem_45_Click(object sender, EventArgs e)
+        private void StatisticsMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("InspectTraffic", "Menu.View", "Satistics");
 
@@ -671,7 +671,7 @@ namespace Fiddler
             this.tabsViews.SelectedTab = pageStatistics;
         }
 
-        private void menuItem_46_Click(object sender, EventArgs e)
+        private void InspectorMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("InspectTraffic", "Menu.View", "Inspectors");
 
@@ -682,19 +682,19 @@ namespace Fiddler
             this.tabsViews.SelectedTab = pageInspector;
         }
 
-        private void menuItem_47_Click(object sender, EventArgs e)
+        private void ComposerMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("InspectTraffic", "Menu.View", "Composer");
 
             UIComposer.LaunchComposeUI();
         }
 
-        private void menuItem_66_Click(object sender, System.EventArgs e)
+        private void SessionListFormatMenuItem_Click(object sender, System.EventArgs e)
         {
             actToggleSquish();
         }
 
-        private void menuItem_51_Click(object sender, EventArgs e)
+        private void AlwaysOnTopMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.Prefs.SetBoolPref("fiddler.ui.stayontop", !AlwaysOnTopMenuItem.Checked);
         }
@@ -704,35 +704,35 @@ namespace Fiddler
 
         #region Help menu
 
-        private void menuItem_124_Click(object sender, EventArgs e)
+        private void ForumMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("Help", "Menu.Help", "Forums");
 
             Utilities.LaunchHyperlink(@"https://forums.vendor.example/fiddler");
         }
 
-        private void menuItem_158_Click(object sender, EventArgs e)
+        private void GetPrioritySupportMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("Help", "Menu.Help", "Support");
 
             Utilities.LaunchHyperlink(CONFIG.GetUrl("PrioritySupport"));
         }
 
-        private void menuItem_68_Click(object sender, EventArgs e)
+        private void SendFeedbackMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("Help", "Menu.Help", "Feedback");
 
             FeedbackLauncher.ShowBugReport();
         }
 
-        private void menuItem_3_Click(object sender, EventArgs e)
+        private void AboutMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("Other", "Menu.Help", "About");
 
             frmAbout.ShowAboutBox();
         }
 
-        private void menuItem_137_Click(object sender, System.EventArgs e)
+        private void TroubleshootingMenuItem_Click(object sender, System.EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("Help", "Menu.Help", "Troubleshoot");
 
@@ -796,14 +796,14 @@ namespace Fiddler
             }
         }
 
-        private void menuItem_54_Click(object sender, EventArgs e)
+        private void HttpReferenceMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("Help", "Menu.Help", "HttpReference");
 
             Utilities.LaunchHyperlink(CONFIG.GetRedirUrl("HTTPREFERENCE"));
         }
 
-        private void menuItem_36_Click(object sender, EventArgs e)
+        private void CheckForUpdatesMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("Configuration", "Menu.About", "CheckForUpdate");
             ThreadPool.QueueUserWorkItem(new WaitCallback(UpdateChecker.GetUpdatedVersionInfo), true);
@@ -814,13 +814,13 @@ namespace Fiddler
             Utilities.LaunchHyperlink(CONFIG.GetUrl("HelpContents") + Application.ProductVersion);
         }
 
-        private void menuItem_6_Click(object sender, EventArgs e)
+        private void HelpMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("Help", "Menu.Help", "Help");
             this.ShowHelpContents();
         }
 
-        private void menuItem_157_Click(object sender, EventArgs e)
+        private void GetFiddlerBookMenuItem_Click(object sender, EventArgs e)
         {
             Utilities.LaunchHyperlink(CONFIG.GetRedirUrl("FiddlerBook"));
         }
@@ -828,7 +828,7 @@ namespace Fiddler
 
         #endregion Fiddler Menu Handlers
 
-        private void menuItem_30_Click(object sender, System.EventArgs e)
+        private void InspectorPropertiesMenuItem_Click(object sender, System.EventArgs e)
         { // Inspector context menu: Properties
             FiddlerApplication.oTelemetry.TrackFeature("InspectTraffic", "Inspectors.ContextMenu", "ShowProperties");
 
@@ -845,7 +845,7 @@ namespace Fiddler
             }
         }
 
-        private void menuItem_159_Click(object sender, System.EventArgs e)
+        private void CopyToImageMenuItem_Click(object sender, System.EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("InspectTraffic", "Inspectors.ContextMenu", "ShowProperties");
 
@@ -867,7 +867,7 @@ namespace Fiddler
             }
         }
 
-        private void menuItem_132_Click(object sender, System.EventArgs e)
+        private void HideInspectorMenuItem_Click(object sender, System.EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("InspectTraffic", "Inspectors.ContextMenu", "Hide");
 
@@ -905,7 +905,7 @@ namespace Fiddler
             }
         }
 
-        private void menuItem_162_Click(object sender, EventArgs e)
+        private void AverageMenuItem_Click(object sender, EventArgs e)
         {
             try
             {
@@ -947,7 +947,7 @@ namespace Fiddler
             }
         }
 
-        private void menuItem_138_Click(object sender, EventArgs e)
+        private void miSessionInspect_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("InspectTraffic", "SessionsList.ContextMenu", "InspectInNewWindow");
 

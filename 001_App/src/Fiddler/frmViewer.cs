@@ -561,7 +561,7 @@ namespace Fiddler
             this.FileSeparator2,
             this.ExitMenuItem});
             this.FileMenu.Text = "&文件";
-            this.FileMenu.Popup += new System.EventHandler(this.menuItem_0_Popup);
+            this.FileMenu.Popup += new System.EventHandler(this.FileMenu_Popup);
             // 
             // miCaptureEnabled
             // 
@@ -579,13 +579,13 @@ namespace Fiddler
             // 
             this.NewViewerMenuItem.Index = 2;
             this.NewViewerMenuItem.Text = "&新建查看器";
-            this.NewViewerMenuItem.Click += new System.EventHandler(this.menuItem_150_Click);
+            this.NewViewerMenuItem.Click += new System.EventHandler(this.NewViewerMenuItem_Click);
             // 
             // LoadArchiveMenuItem
             // 
             this.LoadArchiveMenuItem.Index = 3;
             this.LoadArchiveMenuItem.Text = "&加载存档.";
-            this.LoadArchiveMenuItem.Click += new System.EventHandler(this.menuItem_101_Click);
+            this.LoadArchiveMenuItem.Click += new System.EventHandler(this.LoadArchiveMenuItem_Click);
             // 
             // RecentArchivesMenu
             // 
@@ -595,7 +595,7 @@ namespace Fiddler
             this.ClearRecentArchivesMenuItem,
             this.DeleteOldArchivesMenuItem});
             this.RecentArchivesMenu.Text = "&最近存档";
-            this.RecentArchivesMenu.Popup += new System.EventHandler(this.menuItem_145_Popup);
+            this.RecentArchivesMenu.Popup += new System.EventHandler(this.RecentArchivesMenu_Popup);
             // 
             // RecentArchivesSeparator
             // 
@@ -606,13 +606,13 @@ namespace Fiddler
             // 
             this.ClearRecentArchivesMenuItem.Index = 1;
             this.ClearRecentArchivesMenuItem.Text = "&清除列表";
-            this.ClearRecentArchivesMenuItem.Click += new System.EventHandler(this.menuItem_147_Click);
+            this.ClearRecentArchivesMenuItem.Click += new System.EventHandler(this.ClearRecentArchivesMenuItem_Click);
             // 
             // DeleteOldArchivesMenuItem
             // 
             this.DeleteOldArchivesMenuItem.Index = 2;
             this.DeleteOldArchivesMenuItem.Text = "&删除旧存档";
-            this.DeleteOldArchivesMenuItem.Click += new System.EventHandler(this.menuItem_148_Click);
+            this.DeleteOldArchivesMenuItem.Click += new System.EventHandler(this.DeleteOldArchivesMenuItem_Click);
             // 
             // SaveMenu
             // 
@@ -624,13 +624,13 @@ namespace Fiddler
             this.SaveRequestsMenu,
             this.SaveResponsesMenu});
             this.SaveMenu.Text = "&保存";
-            this.SaveMenu.Popup += new System.EventHandler(this.menuItem_70_Popup);
+            this.SaveMenu.Popup += new System.EventHandler(this.SaveMenu_Popup);
             // 
             // SaveAllSessionsMenuItem
             // 
             this.SaveAllSessionsMenuItem.Index = 0;
             this.SaveAllSessionsMenuItem.Text = "&所有会话";
-            this.SaveAllSessionsMenuItem.Click += new System.EventHandler(this.menuItem_127_Click);
+            this.SaveAllSessionsMenuItem.Click += new System.EventHandler(this.SaveAllSessionsMenuItem_Click);
             // 
             // SaveSeparator1
             // 
@@ -727,7 +727,7 @@ namespace Fiddler
             // 
             this.ExitMenuItem.Index = 7;
             this.ExitMenuItem.Text = "&退出";
-            this.ExitMenuItem.Click += new System.EventHandler(this.menuItem_1_Click);
+            this.ExitMenuItem.Click += new System.EventHandler(this.ExitMenuItem_Click);
             // 
             // EditMenu
             // 
@@ -744,7 +744,7 @@ namespace Fiddler
             this.EditSeparator2,
             this.FindSessionMenuItem});
             this.EditMenu.Text = "&编辑";
-            this.EditMenu.Popup += new System.EventHandler(this.menuItem_43_Popup);
+            this.EditMenu.Popup += new System.EventHandler(this.EditMenu_Popup);
             // 
             // CopyMenu
             // 
@@ -795,7 +795,7 @@ namespace Fiddler
             this.RemoveDeselectSessionsMenuItem,
             this.RemoveAllSessionsMenuItem});
             this.RemoveMenu.Text = "&移除";
-            this.RemoveMenu.Popup += new System.EventHandler(this.menuItem_74_Popup);
+            this.RemoveMenu.Popup += new System.EventHandler(this.RemoveMenu_Popup);
             // 
             // RemoveSelectedSessionsMenuItem
             // 
@@ -819,19 +819,19 @@ namespace Fiddler
             // 
             this.SelectAllMenuItem.Index = 2;
             this.SelectAllMenuItem.Text = "&全选\tCtrl+A";
-            this.SelectAllMenuItem.Click += new System.EventHandler(this.menuItem_78_Click);
+            this.SelectAllMenuItem.Click += new System.EventHandler(this.SelectAllMenuItem_Click);
             // 
             // UndeleteMenuItem
             // 
             this.UndeleteMenuItem.Index = 3;
             this.UndeleteMenuItem.Text = "&取消删除";
-            this.UndeleteMenuItem.Click += new System.EventHandler(this.menuItem_155_Click);
+            this.UndeleteMenuItem.Click += new System.EventHandler(this.UndeleteMenuItem_Click);
             // 
             // PasteToSessionMenuItem
             // 
             this.PasteToSessionMenuItem.Index = 4;
             this.PasteToSessionMenuItem.Text = "&粘贴到会话";
-            this.PasteToSessionMenuItem.Click += new System.EventHandler(this.menuItem_140_Click);
+            this.PasteToSessionMenuItem.Click += new System.EventHandler(this.PasteToSessionMenuItem_Click);
             // 
             // EditSeparator1
             // 
@@ -857,7 +857,7 @@ namespace Fiddler
             // 
             this.MarkStrikethroughMenuItem.Index = 0;
             this.MarkStrikethroughMenuItem.Text = "删除线\tMinus";
-            this.MarkStrikethroughMenuItem.Click += new System.EventHandler(this.menuItem_152_Click);
+            this.MarkStrikethroughMenuItem.Click += new System.EventHandler(this.MarkStrikethroughMenuItem_Click);
             // 
             // miHighlightRed
             // 
@@ -910,7 +910,7 @@ namespace Fiddler
             // 
             this.UnlockEditMenuItem.Index = 7;
             this.UnlockEditMenuItem.Text = "&解锁编辑\tF2";
-            this.UnlockEditMenuItem.Click += new System.EventHandler(this.menuItem_141_Click);
+            this.UnlockEditMenuItem.Click += new System.EventHandler(this.UnlockEditMenuItem_Click);
             // 
             // EditSeparator2
             // 
@@ -922,7 +922,7 @@ namespace Fiddler
             this.FindSessionMenuItem.Index = 9;
             this.FindSessionMenuItem.Shortcut = System.Windows.Forms.Shortcut.CtrlF;
             this.FindSessionMenuItem.Text = "&查找会话";
-            this.FindSessionMenuItem.Click += new System.EventHandler(this.menuItem_65_Click);
+            this.FindSessionMenuItem.Click += new System.EventHandler(this.FindSessionMenuItem_Click);
             // 
             // mnuRules
             // 
@@ -1002,14 +1002,14 @@ namespace Fiddler
             this.IgnoreImagesMenuItem.Checked = true;
             this.IgnoreImagesMenuItem.Index = 4;
             this.IgnoreImagesMenuItem.Text = "&忽略图像";
-            this.IgnoreImagesMenuItem.Click += new System.EventHandler(this.menuItem_105_Click);
+            this.IgnoreImagesMenuItem.Click += new System.EventHandler(this.IgnoreImagesMenuItem_Click);
             // 
             // CustomRulesMenuItem
             // 
             this.CustomRulesMenuItem.Index = 4;
             this.CustomRulesMenuItem.Shortcut = System.Windows.Forms.Shortcut.CtrlR;
             this.CustomRulesMenuItem.Text = "&自定义规则";
-            this.CustomRulesMenuItem.Click += new System.EventHandler(this.menuItem_13_Click);
+            this.CustomRulesMenuItem.Click += new System.EventHandler(this.CustomRulesMenuItem_Click);
             // 
             // RulesSeparator2
             // 
@@ -1054,13 +1054,13 @@ namespace Fiddler
             // 
             this.OptionsMenuItem.Index = 0;
             this.OptionsMenuItem.Text = "&选项";
-            this.OptionsMenuItem.Click += new System.EventHandler(this.menuItem_39_Click);
+            this.OptionsMenuItem.Click += new System.EventHandler(this.OptionsMenuItem_Click);
             // 
             // WinInetOptionsMenuItem
             // 
             this.WinInetOptionsMenuItem.Index = 1;
             this.WinInetOptionsMenuItem.Text = "&WinINET选项.";
-            this.WinInetOptionsMenuItem.Click += new System.EventHandler(this.menuItem_7_Click);
+            this.WinInetOptionsMenuItem.Click += new System.EventHandler(this.WinInetOptionsMenuItem_Click);
             // 
             // ToolsSeparator1
             // 
@@ -1072,13 +1072,13 @@ namespace Fiddler
             this.ClearWinInetCacheMenuItem.Index = 3;
             this.ClearWinInetCacheMenuItem.Shortcut = System.Windows.Forms.Shortcut.CtrlShiftX;
             this.ClearWinInetCacheMenuItem.Text = "&清理WinINET缓存";
-            this.ClearWinInetCacheMenuItem.Click += new System.EventHandler(this.menuItem_8_Click);
+            this.ClearWinInetCacheMenuItem.Click += new System.EventHandler(this.ClearWinInetCacheMenuItem_Click);
             // 
             // ClearWinInetCookiesMenuItem
             // 
             this.ClearWinInetCookiesMenuItem.Index = 4;
             this.ClearWinInetCookiesMenuItem.Text = "清理WinINET Coo&kies";
-            this.ClearWinInetCookiesMenuItem.Click += new System.EventHandler(this.menuItem_32_Click);
+            this.ClearWinInetCookiesMenuItem.Click += new System.EventHandler(this.ClearWinInetCookiesMenuItem_Click);
             // 
             // ToolsSeparator2
             // 
@@ -1090,7 +1090,7 @@ namespace Fiddler
             this.TextWizardMenuItem.Index = 6;
             this.TextWizardMenuItem.Shortcut = System.Windows.Forms.Shortcut.CtrlE;
             this.TextWizardMenuItem.Text = "&文本向导";
-            this.TextWizardMenuItem.Click += new System.EventHandler(this.menuItem_77_Click);
+            this.TextWizardMenuItem.Click += new System.EventHandler(this.TextWizardMenuItem_Click);
             // 
             // CompareTextMenuItem
             // 
@@ -1131,7 +1131,7 @@ namespace Fiddler
             this.ShowToolbarMenuItem.Checked = true;
             this.ShowToolbarMenuItem.Index = 0;
             this.ShowToolbarMenuItem.Text = "&显示工具栏";
-            this.ShowToolbarMenuItem.Click += new System.EventHandler(this.menuItem_128_Click);
+            this.ShowToolbarMenuItem.Click += new System.EventHandler(this.ShowToolbarMenuItem_Click);
             // 
             // ViewSeparator1
             // 
@@ -1175,21 +1175,21 @@ namespace Fiddler
             this.StatisticsMenuItem.Index = 7;
             this.StatisticsMenuItem.Shortcut = System.Windows.Forms.Shortcut.F7;
             this.StatisticsMenuItem.Text = "&统计";
-            this.StatisticsMenuItem.Click += new System.EventHandler(this.menuItem_45_Click);
+            this.StatisticsMenuItem.Click += new System.EventHandler(this.StatisticsMenuItem_Click);
             // 
             // InspectorMenuItem
             // 
             this.InspectorMenuItem.Index = 8;
             this.InspectorMenuItem.Shortcut = System.Windows.Forms.Shortcut.F8;
             this.InspectorMenuItem.Text = "&检查器";
-            this.InspectorMenuItem.Click += new System.EventHandler(this.menuItem_46_Click);
+            this.InspectorMenuItem.Click += new System.EventHandler(this.InspectorMenuItem_Click);
             // 
             // ComposerMenuItem
             // 
             this.ComposerMenuItem.Index = 9;
             this.ComposerMenuItem.Shortcut = System.Windows.Forms.Shortcut.F9;
             this.ComposerMenuItem.Text = "&组合器";
-            this.ComposerMenuItem.Click += new System.EventHandler(this.menuItem_47_Click);
+            this.ComposerMenuItem.Click += new System.EventHandler(this.ComposerMenuItem_Click);
             // 
             // ViewSeparator3
             // 
@@ -1201,13 +1201,13 @@ namespace Fiddler
             this.MinimizeToTrayMenuItem.Index = 11;
             this.MinimizeToTrayMenuItem.Shortcut = System.Windows.Forms.Shortcut.CtrlM;
             this.MinimizeToTrayMenuItem.Text = "&最小化到托盘";
-            this.MinimizeToTrayMenuItem.Click += new System.EventHandler(this.menuItem_67_Click);
+            this.MinimizeToTrayMenuItem.Click += new System.EventHandler(this.MinimizeToTrayMenuItem_Click);
             // 
             // AlwaysOnTopMenuItem
             // 
             this.AlwaysOnTopMenuItem.Index = 12;
             this.AlwaysOnTopMenuItem.Text = "&窗口置顶";
-            this.AlwaysOnTopMenuItem.Click += new System.EventHandler(this.menuItem_51_Click);
+            this.AlwaysOnTopMenuItem.Click += new System.EventHandler(this.AlwaysOnTopMenuItem_Click);
             // 
             // ViewSeparator4
             // 
@@ -1219,21 +1219,21 @@ namespace Fiddler
             this.SessionListFormatMenuItem.Index = 14;
             this.SessionListFormatMenuItem.Shortcut = System.Windows.Forms.Shortcut.F6;
             this.SessionListFormatMenuItem.Text = "&会话列表格式";
-            this.SessionListFormatMenuItem.Click += new System.EventHandler(this.menuItem_66_Click);
+            this.SessionListFormatMenuItem.Click += new System.EventHandler(this.SessionListFormatMenuItem_Click);
             // 
             // AutoScrollSessionListMenuItem
             // 
             this.AutoScrollSessionListMenuItem.Checked = true;
             this.AutoScrollSessionListMenuItem.Index = 15;
             this.AutoScrollSessionListMenuItem.Text = "&自动滚动会话列表";
-            this.AutoScrollSessionListMenuItem.Click += new System.EventHandler(this.menuItem_34_Click);
+            this.AutoScrollSessionListMenuItem.Click += new System.EventHandler(this.AutoScrollSessionListMenuItem_Click);
             // 
             // RefreshMenuItem
             // 
             this.RefreshMenuItem.Index = 16;
             this.RefreshMenuItem.Shortcut = System.Windows.Forms.Shortcut.F5;
             this.RefreshMenuItem.Text = "&刷新";
-            this.RefreshMenuItem.Click += new System.EventHandler(this.menuItem_49_Click);
+            this.RefreshMenuItem.Click += new System.EventHandler(this.RefreshMenuItem_Click);
             // 
             // HelpMenu
             // 
@@ -1257,23 +1257,23 @@ namespace Fiddler
             // WelcomeMenuItem
             // 
             this.WelcomeMenuItem.Text = "&欢迎窗口";
-            this.WelcomeMenuItem.Click += new System.EventHandler(this.menuItem_5_Click);
+            this.WelcomeMenuItem.Click += new System.EventHandler(this.WelcomeMenuItem_Click);
             // 
             // HelpMenuItem
             // 
             this.HelpMenuItem.Shortcut = System.Windows.Forms.Shortcut.F1;
             this.HelpMenuItem.Text = "&帮助";
-            this.HelpMenuItem.Click += new System.EventHandler(this.menuItem_6_Click);
+            this.HelpMenuItem.Click += new System.EventHandler(this.HelpMenuItem_Click);
             // 
             // GetFiddlerBookMenuItem
             // 
             this.GetFiddlerBookMenuItem.Text = "&获取Fiddler书籍";
-            this.GetFiddlerBookMenuItem.Click += new System.EventHandler(this.menuItem_157_Click);
+            this.GetFiddlerBookMenuItem.Click += new System.EventHandler(this.GetFiddlerBookMenuItem_Click);
             // 
             // ForumMenuItem
             // 
             this.ForumMenuItem.Text = "&论坛";
-            this.ForumMenuItem.Click += new System.EventHandler(this.menuItem_124_Click);
+            this.ForumMenuItem.Click += new System.EventHandler(this.ForumMenuItem_Click);
             // 
             // HelpSeparator1
             // 
@@ -1282,7 +1282,7 @@ namespace Fiddler
             // HttpReferenceMenuItem
             // 
             this.HttpReferenceMenuItem.Text = "HTTP &引用";
-            this.HttpReferenceMenuItem.Click += new System.EventHandler(this.menuItem_54_Click);
+            this.HttpReferenceMenuItem.Click += new System.EventHandler(this.HttpReferenceMenuItem_Click);
             // 
             // HelpSeparator2
             // 
@@ -1291,22 +1291,22 @@ namespace Fiddler
             // TroubleshootingMenuItem
             // 
             this.TroubleshootingMenuItem.Text = "&疑难解答";
-            this.TroubleshootingMenuItem.Click += new System.EventHandler(this.menuItem_137_Click);
+            this.TroubleshootingMenuItem.Click += new System.EventHandler(this.TroubleshootingMenuItem_Click);
             // 
             // GetPrioritySupportMenuItem
             // 
             this.GetPrioritySupportMenuItem.Text = "&得到优先支持";
-            this.GetPrioritySupportMenuItem.Click += new System.EventHandler(this.menuItem_158_Click);
+            this.GetPrioritySupportMenuItem.Click += new System.EventHandler(this.GetPrioritySupportMenuItem_Click);
             // 
             // CheckForUpdatesMenuItem
             // 
             this.CheckForUpdatesMenuItem.Text = "&检查更新";
-            this.CheckForUpdatesMenuItem.Click += new System.EventHandler(this.menuItem_36_Click);
+            this.CheckForUpdatesMenuItem.Click += new System.EventHandler(this.CheckForUpdatesMenuItem_Click);
             // 
             // SendFeedbackMenuItem
             // 
             this.SendFeedbackMenuItem.Text = "&发送反馈";
-            this.SendFeedbackMenuItem.Click += new System.EventHandler(this.menuItem_68_Click);
+            this.SendFeedbackMenuItem.Click += new System.EventHandler(this.SendFeedbackMenuItem_Click);
             // 
             // HelpSeparator3
             // 
@@ -1315,7 +1315,7 @@ namespace Fiddler
             // AboutMenuItem
             // 
             this.AboutMenuItem.Text = "&关于";
-            this.AboutMenuItem.Click += new System.EventHandler(this.menuItem_3_Click);
+            this.AboutMenuItem.Click += new System.EventHandler(this.AboutMenuItem_Click);
             // 
             // mnuSessionContext
             // 
@@ -1576,7 +1576,7 @@ namespace Fiddler
             // 
             this.AverageMenuItem.Index = 0;
             this.AverageMenuItem.Text = "&求平均值";
-            this.AverageMenuItem.Click += new System.EventHandler(this.menuItem_162_Click);
+            this.AverageMenuItem.Click += new System.EventHandler(this.AverageMenuItem_Click);
             // 
             // miSessionMarkMenu
             // 
@@ -1597,7 +1597,7 @@ namespace Fiddler
             // 
             this.ContextMarkStrikethroughMenuItem.Index = 0;
             this.ContextMarkStrikethroughMenuItem.Text = "删除线\tMinus";
-            this.ContextMarkStrikethroughMenuItem.Click += new System.EventHandler(this.menuItem_153_Click);
+            this.ContextMarkStrikethroughMenuItem.Click += new System.EventHandler(this.ContextMarkStrikethroughMenuItem_Click);
             // 
             // miMarkRed
             // 
@@ -1688,7 +1688,7 @@ namespace Fiddler
             // 
             this.ReplaySequentialMenuItem.Index = 4;
             this.ReplaySequentialMenuItem.Text = "依次重放\tS";
-            this.ReplaySequentialMenuItem.Click += new System.EventHandler(this.menuItem_154_Click);
+            this.ReplaySequentialMenuItem.Click += new System.EventHandler(this.ReplaySequentialMenuItem_Click);
             // 
             // ReplayFromComposerMenuItem
             // 
@@ -1780,7 +1780,7 @@ namespace Fiddler
             // 
             this.miSessionInspect.Index = 18;
             this.miSessionInspect.Text = "&在新窗口检查\tShift+Enter";
-            this.miSessionInspect.Click += new System.EventHandler(this.menuItem_138_Click);
+            this.miSessionInspect.Click += new System.EventHandler(this.miSessionInspect_Click);
             // 
             // miSessionProperties
             // 
@@ -2132,13 +2132,13 @@ namespace Fiddler
             // 
             this.InspectorPropertiesMenuItem.Index = 0;
             this.InspectorPropertiesMenuItem.Text = "探测器&属性";
-            this.InspectorPropertiesMenuItem.Click += new System.EventHandler(this.menuItem_30_Click);
+            this.InspectorPropertiesMenuItem.Click += new System.EventHandler(this.InspectorPropertiesMenuItem_Click);
             // 
             // CopyToImageMenuItem
             // 
             this.CopyToImageMenuItem.Index = 1;
             this.CopyToImageMenuItem.Text = "&复制到图片";
-            this.CopyToImageMenuItem.Click += new System.EventHandler(this.menuItem_159_Click);
+            this.CopyToImageMenuItem.Click += new System.EventHandler(this.CopyToImageMenuItem_Click);
             // 
             // InspectorSeparator
             // 
@@ -2149,7 +2149,7 @@ namespace Fiddler
             // 
             this.HideInspectorMenuItem.Index = 3;
             this.HideInspectorMenuItem.Text = "&隐藏探测器";
-            this.HideInspectorMenuItem.Click += new System.EventHandler(this.menuItem_132_Click);
+            this.HideInspectorMenuItem.Click += new System.EventHandler(this.HideInspectorMenuItem_Click);
             // 
             // pnlInfoTip
             // 

@@ -127,7 +127,7 @@ namespace Fiddler.Tests.UI
             Assert.Equal(new[] { sOne, sTwo }, oRecents.GetRecentsArray().Take(2).OrderBy(s => s));
 
             w.ClearSessions();
-            w.Click("menuItem_145_Popup");
+            w.Click("RecentArchivesMenu_Popup");
             w.Run(v => v.RecentArchivesMenu.MenuItems.Cast<MenuItem>().First(m => sTwo.Equals(m.Tag)).PerformClick());
             Assert.Equal(new[] { "http://two.test/c" }, ListedUrls());
         }
@@ -146,11 +146,11 @@ namespace Fiddler.Tests.UI
             Assert.True(oDone.WaitOne(10000));
             Assert.Equal(new[] { sKept, sOld }, w.Run(v => oRecents.GetRecentsArray()));
 
-            w.Click("menuItem_148_Click");  // prune
+            w.Click("DeleteOldArchivesMenuItem_Click");  // prune
             Assert.Equal(new[] { sKept }, w.Run(v => oRecents.GetRecentsArray()));
-            w.Click("menuItem_147_Click");  // clear
+            w.Click("ClearRecentArchivesMenuItem_Click");  // clear
             Assert.Empty(w.Run(v => oRecents.GetRecentsArray()));
-            w.Click("menuItem_145_Popup");
+            w.Click("RecentArchivesMenu_Popup");
             Assert.Equal("<None>", w.Run(v => v.RecentArchivesMenu.MenuItems[0].Text));
         }
 

@@ -39,7 +39,7 @@ namespace Fiddler.Tests.UI
 
         private void Select(params Session[] arrSessions)
         {
-            w.Click("menuItem_46_Click");
+            w.Click("InspectorMenuItem_Click");
             w.Run(delegate (frmViewer v)
             {
                 v.lvSessions.SelectedItems.Clear();
@@ -126,7 +126,7 @@ namespace Fiddler.Tests.UI
             Session oS = AddSession("http://example.test/window", "in a window");
             oS["x-test-flag"] = "seen";
             Select(oS);
-            w.Click("menuItem_138_Click");
+            w.Click("miSessionInspect_Click");
             frmInspectSession oWindow = (frmInspectSession)w.WaitForForm(f => f is frmInspectSession);
             Assert.NotNull(oWindow);
             w.Run(delegate (frmViewer v)
@@ -157,7 +157,7 @@ namespace Fiddler.Tests.UI
             Session oA = AddSession("http://example.test/s1", "12345");
             Session oB = AddSession("http://example.test/s2", "1234567890");
             Select(oA, oB);
-            w.Click("menuItem_45_Click");
+            w.Click("StatisticsMenuItem_Click");
             Assert.True(w.WaitFor(v => v.pageStatistics.Controls[0].Text.Contains("Request Count:   2")));
             string sStats = w.Run(v => v.pageStatistics.Controls[0].Text);
             Assert.Contains("body:15)", sStats);

@@ -250,10 +250,10 @@ namespace Fiddler.Tests.UI
             FiddlerApplication.Prefs.SetStringPref("fiddler.updatecheck.url", "http://127.0.0.1:" + iPort + "/check?ver=");
             try
             {
-                w.Click("menuItem_36_Click");
+                w.Click("CheckForUpdatesMenuItem_Click");
                 Assert.True(w.WaitFor(v => FiddlerApplication.Log.GetLines().Any(s => s.Contains("Update Available: Version 99.1.0.0 is available") && s.Contains("Faster things"))));
                 oServer.Stop();
-                w.Click("menuItem_36_Click");
+                w.Click("CheckForUpdatesMenuItem_Click");
                 Assert.True(w.WaitFor(v => FiddlerApplication.Log.GetLines().Any(s => s.Contains("Update Check Failed: The update check at http://127.0.0.1:" + iPort))));
             }
             finally
@@ -272,12 +272,12 @@ namespace Fiddler.Tests.UI
             File.WriteAllText(Path.Combine(sCache, "cookie"), "Cookie:user@cached.test/\nsid=1");
             try
             {
-                w.Click("menuItem_8_Click");
+                w.Click("ClearWinInetCacheMenuItem_Click");
                 Assert.Equal(new[] { "cookie" }, Directory.GetFiles(sCache).Select(Path.GetFileName));
-                w.Click("menuItem_32_Click");
+                w.Click("ClearWinInetCookiesMenuItem_Click");
                 Assert.Empty(Directory.GetFiles(sCache));
 
-                w.Click("menuItem_7_Click");
+                w.Click("WinInetOptionsMenuItem_Click");
                 Assert.Equal("control.exe \"inetcpl.cpl,,4\"", WaitForStubLog("control.exe"));
             }
             finally

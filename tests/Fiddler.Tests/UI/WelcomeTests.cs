@@ -96,7 +96,7 @@ namespace Fiddler.Tests.UI
             Assert.True(new WelcomeScreenStore().ShowOnStartupSetting);
 
             oWindow.Run(v => { v.tabsViews.TabPages.Remove(v.WelcomeScreenTab); v.tabsViews.SelectedIndex = 0; });
-            oWindow.Click("menuItem_5_Click");
+            oWindow.Click("WelcomeMenuItem_Click");
             Assert.True(oWindow.Run(v => v.tabsViews.SelectedTab == v.WelcomeScreenTab && v.WelcomeScreenTab.Visible));
         }
 

@@ -68,8 +68,8 @@ namespace Fiddler
             OrientScreenLayout(oPrefs.GetInt32Pref("fiddler.ui.layout.mode", 0));
             Controls.Add(oToolbar = new FiddlerToolbar(this));
             ApplyViewPrefs();
-            AlwaysOnTopMenuItem.Click += delegate { ApplyViewPrefs(); };  // after menuItem_51_Click has stored the pref
-            ShowToolbarMenuItem.Click += delegate { ApplyViewPrefs(); };  // after menuItem_128_Click
+            AlwaysOnTopMenuItem.Click += delegate { ApplyViewPrefs(); };  // after AlwaysOnTopMenuItem_Click has stored the pref
+            ShowToolbarMenuItem.Click += delegate { ApplyViewPrefs(); };  // after ShowToolbarMenuItem_Click
             lvSessions.MouseClick += lvSessions_MouseClick;
 
             miCaptureEnabled.Enabled = miNotifyCapturing.Enabled = !FiddlerApplication.IsViewerMode;
@@ -122,7 +122,7 @@ namespace Fiddler
             TrayIcon.Visible = false;
         }
 
-        private void menuItem_5_Click(object sender, EventArgs e)
+        private void WelcomeMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("Help", "Menu.Help", "Welcome");
             if (!tabsViews.TabPages.Contains(WelcomeScreenTab))
@@ -474,7 +474,7 @@ namespace Fiddler
             }
         }
 
-        private void menuItem_152_Click(object sender, EventArgs e)
+        private void MarkStrikethroughMenuItem_Click(object sender, EventArgs e)
         {
             foreach (Session oSession in GetSelectedSessions())
             {
@@ -483,9 +483,9 @@ namespace Fiddler
             }
         }
 
-        private void menuItem_153_Click(object sender, EventArgs e)
+        private void ContextMarkStrikethroughMenuItem_Click(object sender, EventArgs e)
         {
-            menuItem_152_Click(sender, e);
+            MarkStrikethroughMenuItem_Click(sender, e);
         }
 
         /// <summary>
@@ -900,7 +900,7 @@ namespace Fiddler
                 case Keys.Control | Keys.Shift | Keys.S: actSessionCopy(); break;
                 case Keys.Control | Keys.Shift | Keys.T: actSessionCopyHeadlines(); break;
                 case Keys.OemMinus:
-                case Keys.Subtract: menuItem_152_Click(sender, e); break;
+                case Keys.Subtract: MarkStrikethroughMenuItem_Click(sender, e); break;
                 case Keys.M: CommentSelectedSessions(); break;
                 case Keys.R:
                 case Keys.Shift | Keys.R: actReissueSelected(false); break;
@@ -908,7 +908,7 @@ namespace Fiddler
                 case Keys.Shift | Keys.U: actUnconditionallyReissueSelected(); break;
                 case Keys.E: actReissueSelected(true); break;
                 case Keys.V: ReissueWithProxy(); break;
-                case Keys.S: menuItem_154_Click(sender, e); break;
+                case Keys.S: ReplaySequentialMenuItem_Click(sender, e); break;
                 case Keys.P: OnSelectParentClick(sender, e); break;
                 case Keys.C: OnSelectChildrenClick(sender, e); break;
                 case Keys.D: OnSelectDuplicatesClick(sender, e); break;
@@ -1134,7 +1134,7 @@ namespace Fiddler
         /// <summary>
         /// Reissues the selected requests one after another: each is sent when the one before has finished.
         /// </summary>
-        private void menuItem_154_Click(object sender, EventArgs e)
+        private void ReplaySequentialMenuItem_Click(object sender, EventArgs e)
         {
             FiddlerApplication.oTelemetry.TrackFeature("InspectTraffic", "SessionsList.ContextMenu", "Replay.Sequential");
             Session[] arrSessions = Array.FindAll(GetSelectedSessions(), oS => Utilities.HasHeaders(oS.oRequest));

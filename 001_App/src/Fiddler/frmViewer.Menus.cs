@@ -29,7 +29,7 @@ namespace Fiddler
         /// Does this regex.Match() match the specified string, or should substring-matching be used?
         /// </summary>
         /// <returns>True if the string matches the specified Regex or contains the specified text</returns>
-        private bool MatchesText(string s, Regex regex, string matchThis, bool bInvariant)
+        private bool MatchesText(string s, Regex regex, string matchThis, bool bCaseSensitive)
         {
             if (null != regex)
             {
@@ -38,7 +38,7 @@ namespace Fiddler
             else
             {
                 // Otherwise, IndexOf substring is used
-                return (-1 < s.IndexOf(matchThis, (bInvariant ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase)));
+                return (-1 < s.IndexOf(matchThis, (bCaseSensitive ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase)));
             }
         }
 
@@ -178,9 +178,9 @@ namespace Fiddler
             try
             {
                 bool bSourceIsZipContainer = sFilename.OICEndsWithAny(".raz", ".saz");
-                byte[] bazof = File.ReadAllBytes(sFilename);
+                byte[] arrSourceBytes = File.ReadAllBytes(sFilename);
 
-                int iCurrentPosition = Utilities.IndexOfSequence(new byte[] { 0x50, 0x4b, 0x03, 0x04 }, bazof, 0);
+                int iCurrentPosition = Utilities.IndexOfSequence(new byte[] { 0x50, 0x4b, 0x03, 0x04 }, arrSourceBytes, 0);
                 bool bDone = (0 > iCurrentPosition);
                 int iRecovered = 0;
 
@@ -198,13 +198,13 @@ namespace Fiddler
 
                 while (!bDone)
                 {
-                    int iNext = Utilities.IndexOfSequence(new byte[] { 0x50, 0x4b, 0x03, 0x04 }, bazof, iCurrentPosition + 4);
+                    int iNext = Utilities.IndexOfSequence(new byte[] { 0x50, 0x4b, 0x03, 0x04 }, arrSourceBytes, iCurrentPosition + 4);
                     if (iNext < 0)
                     {// Probably reached the final entry
-                        iNext = Utilities.IndexOfSequence(new byte[] { 0x50, 0x4b, 0x01, 0x02 }, bazof, iCurrentPosition + 4);
+                        iNext = Utilities.IndexOfSequence(new byte[] { 0x50, 0x4b, 0x01, 0x02 }, arrSourceBytes, iCurrentPosition + 4);
                         if (iNext < 0)
                         {
-                            iNext = bazof.Length;
+                            iNext = arrSourceBytes.Length;
                         }
                         bDone = true;
                     }
@@ -216,7 +216,7 @@ namespace Fiddler
                         // Header Signature (0x03054b50) (4 bytes)
                         // Version needed to extract (minimum) [2 bytes]
                         // Compression Method: E.g., 0x08 is Deflate, 0x00 is Store (2 bytes)
-                        int iCompressionMethod = bazof[iCurrentPosition + 8] + (bazof[iCurrentPosition + 9] << 8);
+                        int iCompressionMethod = arrSourceBytes[iCurrentPosition + 8] + (arrSourceBytes[iCurrentPosition + 9] << 8);
 
                         // General purpose bit flag: (2 bytes)
                         // Last mod file time [2bytes] 
@@ -225,10 +225,10 @@ namespace Fiddler
                         // Compressed Size [4 bytes]
                         // Uncompressed Size [4 bytes]
                         // File Name Length [2bytes]
-                        int iFileNameLength = bazof[iCurrentPosition + 26] + (bazof[iCurrentPosition + 27] << 8);
+                        int iFileNameLength = arrSourceBytes[iCurrentPosition + 26] + (arrSourceBytes[iCurrentPosition + 27] << 8);
 
                         // Extra Field Length [2 bytes]
-                        int iExtraLength = bazof[iCurrentPosition + 28] + (bazof[iCurrentPosition + 29] << 8);
+                        int iExtraLength = arrSourceBytes[iCurrentPosition + 28] + (arrSourceBytes[iCurrentPosition + 29] << 8);
 
                         if (1 > iFileNameLength)
                         {
@@ -241,7 +241,7 @@ namespace Fiddler
                             throw new InvalidDataException(string.Format("Data length for Entry at 0x{0:x} was invalid: {1}", iCurrentPosition, iDataLength));
                         }
 
-                        string sEntryFilename = System.Text.Encoding.UTF8.GetString(bazof, iCurrentPosition + 30, iFileNameLength);
+                        string sEntryFilename = System.Text.Encoding.UTF8.GetString(arrSourceBytes, iCurrentPosition + 30, iFileNameLength);
                         if (
                             // Skip entries whose names are not valid filenames, folders and package metadata.
                             Utilities.IsEmptyOrInvalidFilename(sEntryFilename) ||
@@ -255,7 +255,7 @@ namespace Fiddler
                         }
 
                         byte[] bEntryData = new byte[iDataLength];
-                        Buffer.BlockCopy(bazof, iNext - iDataLength, bEntryData, 0, iDataLength);
+                        Buffer.BlockCopy(arrSourceBytes, iNext - iDataLength, bEntryData, 0, iDataLength);
 
                         // Per the spec, 0x08 is a DEFLATE'd file
                         if (0x08 == iCompressionMethod)
@@ -783,7 +783,7 @@ namespace Fiddler
 
                 try
                 {
-                    new Thread(this.InformCaller) { IsBackground = true }.Start();
+                    new Thread(this.LogTroubleshootingInfo) { IsBackground = true }.Start();
                     new Thread(new ThreadStart(FiddlerApplication.Log.CollectAndUpload)) { IsBackground = true }.Start();
                 }
                 catch { }
@@ -927,9 +927,9 @@ namespace Fiddler
 
                 foreach (ListViewItem lvi in this.lvSessions.SelectedItems)
                 {
-                    double out1 = 0.0;
-                    double.TryParse(lvi.SubItems[sci].Text, out out1);
-                    dblSum += out1;
+                    double dblValue = 0.0;
+                    double.TryParse(lvi.SubItems[sci].Text, out dblValue);
+                    dblSum += dblValue;
                 }
 
                 double dblAverage = dblSum / iCount;

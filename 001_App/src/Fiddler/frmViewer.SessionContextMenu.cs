@@ -263,31 +263,31 @@ namespace Fiddler
             Session[] oSessions = GetSelectedSessions();
             if (2 == oSessions.Length)
             {
-                Session soldInvalidSession, oNewlyValidSession;
+                Session oOldInvalidSession, oNewlyValidSession;
                 if (oSessions[0].state >= oSessions[1].state)
                 {
                     oNewlyValidSession = oSessions[0];
-                    soldInvalidSession = oSessions[1];
+                    oOldInvalidSession = oSessions[1];
                 }
                 else
                 {
                     oNewlyValidSession = oSessions[1];
-                    soldInvalidSession = oSessions[0];
+                    oOldInvalidSession = oSessions[0];
                 }
 
                 if (oNewlyValidSession.bHasResponse)
                 {
-                    if ((soldInvalidSession.state == SessionStates.HandTamperRequest) || (soldInvalidSession.state == SessionStates.HandTamperResponse))
+                    if ((oOldInvalidSession.state == SessionStates.HandTamperRequest) || (oOldInvalidSession.state == SessionStates.HandTamperResponse))
                     {
-                        soldInvalidSession.responseBodyBytes = Utilities.Dupe(
+                        oOldInvalidSession.responseBodyBytes = Utilities.Dupe(
                             oNewlyValidSession.responseBodyBytes
                             );
-                        soldInvalidSession.oResponse.headers = (HTTPResponseHeaders)(oNewlyValidSession.oResponse.headers.Clone());
-                        soldInvalidSession.state = SessionStates.HandTamperResponse;
+                        oOldInvalidSession.oResponse.headers = (HTTPResponseHeaders)(oNewlyValidSession.oResponse.headers.Clone());
+                        oOldInvalidSession.state = SessionStates.HandTamperResponse;
 
                         lvSessions.SelectedItems.Clear();
-                        soldInvalidSession.ViewItem.Selected = soldInvalidSession.ViewItem.Focused = true;
-                        updateSession(soldInvalidSession);
+                        oOldInvalidSession.ViewItem.Selected = oOldInvalidSession.ViewItem.Focused = true;
+                        updateSession(oOldInvalidSession);
 
                         actUpdateInspector(false, true);
 
@@ -682,7 +682,7 @@ namespace Fiddler
                             MessageBoxIcon.Asterisk);
                         return;
                     }
-                    StringDictionary stringDictionary = BuildReissueHeaders();
+                    StringDictionary oHeaders = BuildReissueHeaders();
                     foreach (Session current in FiddlerApplication.GetAllSessions())
                     {
                         if (current != original)
@@ -698,7 +698,7 @@ namespace Fiddler
                                     else if (current.state < SessionStates.SendingRequest && original.oResponse.headers.Exists("ETag"))
                                     {
                                         current.SetBitFlag(SessionFlags.CompareAborted, true);
-                                        int iSessionId = FiddlerApplication.oProxy.SendRequest(current.oRequest.headers, current.requestBodyBytes, stringDictionary, delegate (object oSender, StateChangeEventArgs StateChangeArgs)
+                                        int iSessionId = FiddlerApplication.oProxy.SendRequest(current.oRequest.headers, current.requestBodyBytes, oHeaders, delegate (object oSender, StateChangeEventArgs StateChangeArgs)
                                         {
                                             Session tmpCurrent = (Session)oSender;
                                             if (tmpCurrent.state == SessionStates.Done)
@@ -729,7 +729,7 @@ namespace Fiddler
             }
             else
             {
-                System.Threading.ThreadStart trdActionMark = delegate
+                System.Threading.ThreadStart verifyMultiple = delegate
                 {
                     StringDictionary oHeaders = BuildReissueHeaders();
                     Session[] arraySessions = oSelected;
@@ -763,7 +763,7 @@ namespace Fiddler
                                     else if (current.state < SessionStates.SendingRequest && prevSessionMatch.oResponse.headers.Exists("ETag"))
                                     {
                                         current.SetBitFlag(SessionFlags.CompareAborted, true);
-                                        Session prevSessionMatch3 = prevSessionMatch;
+                                        Session oCompareWith = prevSessionMatch;
                                         Session current3 = current;
                                         int sessionId = FiddlerApplication.oProxy.SendRequest(current.oRequest.headers, current.requestBodyBytes, oHeaders, delegate (Object oSender, StateChangeEventArgs e)
                                         {
@@ -772,12 +772,12 @@ namespace Fiddler
                                             {
                                                 if (s.responseBodyBytes != null)
                                                 {
-                                                    CompareSessionResponses(prevSessionMatch3, s);
+                                                    CompareSessionResponses(oCompareWith, s);
                                                     s.SetBitFlag(SessionFlags.CompareCompleted, true);
                                                     s.SetBitFlag(SessionFlags.CompareAborted, false);
                                                     if (!prevMatchSession[iMatch][0].isFlagSet(SessionFlags.CompareCompleted))
                                                     {
-                                                        CompareSessionResponses(prevSessionMatch3, s);
+                                                        CompareSessionResponses(oCompareWith, s);
                                                         current3.SetBitFlag(SessionFlags.CompareCompleted, true);
                                                         current3.SetBitFlag(SessionFlags.CompareAborted, false);
                                                     }
@@ -826,7 +826,7 @@ namespace Fiddler
                     }
                     MessageBox.Show("Cache verification complete!", "Fiddler - Verify Cache", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 };
-                new Thread(trdActionMark)
+                new Thread(verifyMultiple)
                 {
                     IsBackground = true
                 }.Start();
@@ -1045,7 +1045,7 @@ namespace Fiddler
             string verbPlusUrl = oSession.RequestMethod + oSession.fullUrl;
 
             // Remember the Session's id here, why not
-            int oSessionId = oSession.id;
+            int iSessionId = oSession.id;
 
             // Block Application Events while we play with selection & painting so nothing flashes
             FiddlerApplication.SuppressReportUpdates = true;
@@ -1059,7 +1059,7 @@ namespace Fiddler
             foreach (ListViewItem itmSess in lvSessions.Items)
             {
                 Session oItem = (Session)itmSess.Tag;
-                if (oItem.id <= oSessionId) continue;
+                if (oItem.id <= iSessionId) continue;
 
                 if (
                         (oItem != null) &&

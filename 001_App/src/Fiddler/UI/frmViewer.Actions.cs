@@ -137,7 +137,7 @@ namespace Fiddler
         /// <summary>
         /// Work started beside the troubleshooter: writes what it needs to know to the log.
         /// </summary>
-        private void InformCaller()
+        private void LogTroubleshootingInfo()
         {
             Proxy oProxy = FiddlerApplication.oProxy;
             FiddlerApplication.Log.LogFormat("Troubleshooter: listen port {0}, system proxy attached: {1}, {2} sessions recorded.",

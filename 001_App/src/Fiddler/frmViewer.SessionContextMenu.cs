@@ -90,9 +90,9 @@ namespace Fiddler
             if (1 == iCount)
             {
                 Session oS = lvSessions.SelectedItems[0].Tag as Session;
-                miSessionAbort.Enabled = ((int)oS.state < (int)SessionStates.Done) ||
+                miSessionAbort.Enabled = (oS.state < SessionStates.Done) ||
                                         oS.isAnyFlagSet(SessionFlags.IsBlindTunnel | SessionFlags.IsDecryptingTunnel | SessionFlags.IsWebSocketTunnel);
-                miSessionUnlock.Enabled = ((int)oS.state >= (int)SessionStates.Done);
+                miSessionUnlock.Enabled = (oS.state >= SessionStates.Done);
                 miSessionUnlock.Checked = oS.oFlags.ContainsKey("X-Unlocked");
                 miSessionCometPeek.Enabled = (oS.state == SessionStates.ReadingResponse);
             }
@@ -732,12 +732,11 @@ namespace Fiddler
                 System.Threading.ThreadStart verifyMultiple = delegate
                 {
                     StringDictionary oHeaders = BuildReissueHeaders();
-                    Session[] arraySessions = oSelected;
-                    Session[][] prevMatchSession = new Session[arraySessions.Length][];
-                    for (int i = 0; i < arraySessions.Length; i++)
+                    Session[][] prevMatchSession = new Session[oSelected.Length][];
+                    for (int i = 0; i < oSelected.Length; i++)
                     {
                         int iMatch = i; // the SendRequest callback below runs after the loop has moved on
-                        Session prevSessionMatch = arraySessions[i];
+                        Session prevSessionMatch = oSelected[i];
                         Session[] allSessions = FiddlerApplication.GetAllSessions();
                         bool bPrevSessionMatchFound = false;
                         prevSessionMatch.ResetBitFlag(SessionFlags.CompareAborted | SessionFlags.CompareCompleted);
@@ -764,7 +763,6 @@ namespace Fiddler
                                     {
                                         current.SetBitFlag(SessionFlags.CompareAborted, true);
                                         Session oCompareWith = prevSessionMatch;
-                                        Session current3 = current;
                                         int sessionId = FiddlerApplication.oProxy.SendRequest(current.oRequest.headers, current.requestBodyBytes, oHeaders, delegate (Object oSender, StateChangeEventArgs e)
                                         {
                                             Session s = (Session)oSender;
@@ -778,8 +776,8 @@ namespace Fiddler
                                                     if (!prevMatchSession[iMatch][0].isFlagSet(SessionFlags.CompareCompleted))
                                                     {
                                                         CompareSessionResponses(oCompareWith, s);
-                                                        current3.SetBitFlag(SessionFlags.CompareCompleted, true);
-                                                        current3.SetBitFlag(SessionFlags.CompareAborted, false);
+                                                        current.SetBitFlag(SessionFlags.CompareCompleted, true);
+                                                        current.SetBitFlag(SessionFlags.CompareAborted, false);
                                                     }
                                                 }
                                             }

@@ -70,7 +70,7 @@ namespace Fiddler
                 int iColIndex = lvSessions.GetSubItemIndexFromPoint(lvSessions.PointToClient(lastContextPoint));
                 if (iColIndex > 0)
                 {
-                    bShowControlColumn = SessionListView.IsControlCol(iColIndex) && !(1 == iColIndex);
+                    bShowControlColumn = SessionListView.IsControlCol(iColIndex) && !((int)SessionColumns.Result == iColIndex);
                 }
             }
             miSessionColumnFilter.Visible = bShowControlColumn;
@@ -475,7 +475,7 @@ namespace Fiddler
                 {
                     oS.oFlags.Remove("ui-comments");
                 }
-                if (null != oS.ViewItem) oS.ViewItem.SubItems[9].Text = strUserComment;
+                if (null != oS.ViewItem) oS.ViewItem.SubItems[(int)SessionColumns.Comments].Text = strUserComment;
             }
 
             lvSessions.EndUpdate();

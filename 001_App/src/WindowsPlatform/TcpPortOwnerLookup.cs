@@ -42,16 +42,16 @@ namespace WindowsPlatform
 
 		internal static bool LookupProcessOwner(int port, out string processName, out int processId, out string error)
 		{
-			int num = 0;
+			int ownerProcessId = 0;
 			try
 			{
-				num = FindOwningProcessId(port, 2u, TcpTableClass.OwnerPidListener, out error);
-				if (num < 1)
+				ownerProcessId = FindOwningProcessId(port, AfInet, TcpTableClass.OwnerPidListener, out error);
+				if (ownerProcessId < 1)
 				{
-					num = FindOwningProcessId(port, 23u, TcpTableClass.OwnerPidListener, out error);
+					ownerProcessId = FindOwningProcessId(port, AfInet6, TcpTableClass.OwnerPidListener, out error);
 				}
-				processId = num;
-				if (num < 1)
+				processId = ownerProcessId;
+				if (ownerProcessId < 1)
 				{
 					processName = string.Empty;
 					if (string.IsNullOrEmpty(error))
@@ -60,7 +60,7 @@ namespace WindowsPlatform
 					}
 					return false;
 				}
-				processName = Process.GetProcessById(num).ProcessName.ToLower();
+				processName = Process.GetProcessById(ownerProcessId).ProcessName.ToLower();
 				if (string.IsNullOrEmpty(processName))
 				{
 					processName = "unknown";
@@ -78,15 +78,15 @@ namespace WindowsPlatform
 
 		private static int GetConnectionOwner(int port, bool includeIPv6, out string error)
 		{
-			int num = 0;
+			int ownerProcessId = 0;
 			try
 			{
-				num = FindOwningProcessId(port, 2u, TcpTableClass.OwnerPidConnections, out error);
-				if (num <= 0 && includeIPv6)
+				ownerProcessId = FindOwningProcessId(port, AfInet, TcpTableClass.OwnerPidConnections, out error);
+				if (ownerProcessId <= 0 && includeIPv6)
 				{
-					return FindOwningProcessId(port, 23u, TcpTableClass.OwnerPidConnections, out error);
+					return FindOwningProcessId(port, AfInet6, TcpTableClass.OwnerPidConnections, out error);
 				}
-				return num;
+				return ownerProcessId;
 			}
 			catch (Exception ex)
 			{
@@ -97,60 +97,60 @@ namespace WindowsPlatform
 
 		private static int FindOwningProcessId(int port, uint addressFamily, TcpTableClass tableClass, out string error)
 		{
-			IntPtr intPtr = IntPtr.Zero;
-			uint num = 32768u;
+			IntPtr tcpTable = IntPtr.Zero;
+			uint tableSize = 32768u;
 			try
 			{
-				intPtr = Marshal.AllocHGlobal(32768);
-				uint num2 = GetExtendedTcpTable(intPtr, ref num, false, addressFamily, tableClass, 0u);
-				while (122u == num2)
+				tcpTable = Marshal.AllocHGlobal(32768);
+				uint result = GetExtendedTcpTable(tcpTable, ref tableSize, false, addressFamily, tableClass, 0u);
+				while (ErrorInsufficientBuffer == result)
 				{
-					Marshal.FreeHGlobal(intPtr);
-					num += 2048u;
-					intPtr = Marshal.AllocHGlobal((int)num);
-					num2 = GetExtendedTcpTable(intPtr, ref num, false, addressFamily, tableClass, 0u);
+					Marshal.FreeHGlobal(tcpTable);
+					tableSize += 2048u;
+					tcpTable = Marshal.AllocHGlobal((int)tableSize);
+					result = GetExtendedTcpTable(tcpTable, ref tableSize, false, addressFamily, tableClass, 0u);
 				}
-				if (num2 != 0)
+				if (result != NoError)
 				{
-					error = string.Format("!GetExtendedTcpTable() returned error #0x{0:x} when looking for port {1}", num2, port);
+					error = string.Format("!GetExtendedTcpTable() returned error #0x{0:x} when looking for port {1}", result, port);
 					return 0;
 				}
-				int num3;
+				int ofsFirstLocalPort;
 				int ofsProcessId;
-				int num4;
-				if (addressFamily == 2)
+				int rowSize;
+				if (addressFamily == AfInet)
 				{
-					num3 = 12;
+					ofsFirstLocalPort = 12;
 					ofsProcessId = 12;
-					num4 = 24;
+					rowSize = 24;
 				}
 				else
 				{
-					num3 = 24;
+					ofsFirstLocalPort = 24;
 					ofsProcessId = 32;
-					num4 = 56;
+					rowSize = 56;
 				}
-				int num5 = ((port & 0xFF) << 8) + ((port & 0xFF00) >> 8);
-				int num6 = Marshal.ReadInt32(intPtr);
-				if (num6 == 0)
+				int portInNetworkOrder = ((port & 0xFF) << 8) + ((port & 0xFF00) >> 8);
+				int rowCount = Marshal.ReadInt32(tcpTable);
+				if (rowCount == 0)
 				{
 					error = null;
 					return 0;
 				}
-				IntPtr intPtr2 = IntPtr.Add(intPtr, num3);
-				for (int i = 0; i < num6; i++)
+				IntPtr localPortPtr = IntPtr.Add(tcpTable, ofsFirstLocalPort);
+				for (int i = 0; i < rowCount; i++)
 				{
-					if (num5 == Marshal.ReadInt32(intPtr2))
+					if (portInNetworkOrder == Marshal.ReadInt32(localPortPtr))
 					{
 						error = null;
-						return Marshal.ReadInt32(intPtr2, ofsProcessId);
+						return Marshal.ReadInt32(localPortPtr, ofsProcessId);
 					}
-					intPtr2 = IntPtr.Add(intPtr2, num4);
+					localPortPtr = IntPtr.Add(localPortPtr, rowSize);
 				}
 			}
 			finally
 			{
-				Marshal.FreeHGlobal(intPtr);
+				Marshal.FreeHGlobal(tcpTable);
 			}
 			error = null;
 			return 0;

@@ -27,16 +27,16 @@ namespace App.Interop
             {
                 // Expired keys are gathered first because removing from a Dictionary while
                 // enumerating it throws.
-                var list = new List<int>();
+                var expiredKeys = new List<int>();
                 foreach (var keyValuePair in cache)
                 {
-                    if (keyValuePair.Value.TimestampTicks < Utilities.GetTickCount() - 30000UL)
+                    if (keyValuePair.Value.TimestampTicks < Utilities.GetTickCount() - ExpiryMilliseconds)
                     {
-                        list.Add(keyValuePair.Key);
+                        expiredKeys.Add(keyValuePair.Key);
                     }
                 }
 
-                foreach (var key in list)
+                foreach (var key in expiredKeys)
                 {
                     cache.Remove(key);
                 }
@@ -45,7 +45,7 @@ namespace App.Interop
 
         internal static string GetProcessName(int processId)
         {
-            string text;
+            string result;
             try
             {
                 ProcessNameLookup.CacheEntry entry;
@@ -56,7 +56,7 @@ namespace App.Interop
                 }
                 if (bCached)
                 {
-                    if (entry.TimestampTicks > Utilities.GetTickCount() - 30000UL)
+                    if (entry.TimestampTicks > Utilities.GetTickCount() - ExpiryMilliseconds)
                     {
                         return entry.ProcessName;
                     }
@@ -67,21 +67,21 @@ namespace App.Interop
                     }
                 }
 
-                string text2;
+                string processName;
                 using (var processById = Process.GetProcessById(processId))
                 {
-                    text2 = processById.ProcessName.ToLower();
+                    processName = processById.ProcessName.ToLower();
                 }
-                if (string.IsNullOrEmpty(text2))
+                if (string.IsNullOrEmpty(processName))
                 {
                     // Empty names are not cached, so they are looked up again on each call.
-                    text = string.Empty;
+                    result = string.Empty;
                 }
                 else
                 {
                     if (ProcessNameLookup.decorateWithAppName)
                     {
-                        text2 = PlatformProvider.Instance.GetEngine().DecorateProcessName(processId, text2);
+                        processName = PlatformProvider.Instance.GetEngine().DecorateProcessName(processId, processName);
                     }
 
                     lock (ProcessNameLookup.cache)
@@ -90,21 +90,21 @@ namespace App.Interop
                         // would throw on a duplicate key, which would make this call return empty.
                         if (!ProcessNameLookup.cache.ContainsKey(processId))
                         {
-                            ProcessNameLookup.cache.Add(processId, new ProcessNameLookup.CacheEntry(text2));
+                            ProcessNameLookup.cache.Add(processId, new ProcessNameLookup.CacheEntry(processName));
                         }
                     }
 
-                    text = text2;
+                    result = processName;
                 }
             }
             catch (Exception)
             {
                 // Any failure, such as the process having exited or being inaccessible, yields an
                 // empty name, and nothing is cached.
-                text = string.Empty;
+                result = string.Empty;
             }
 
-            return text;
+            return result;
         }
 
         private static bool decorateWithAppName;

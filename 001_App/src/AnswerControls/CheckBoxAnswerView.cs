@@ -24,7 +24,7 @@ namespace AnswerControls
 
         private void OnCheckedChanged(object sender, System.EventArgs e)
         {
-            method_0();
+            RaiseAnswerChanged();
         }
     }
 }

@@ -19,7 +19,7 @@ namespace AnswerControls
         {
             get
             {
-                return answer_0;
+                return answer;
             }
         }
 

@@ -23,8 +23,8 @@ namespace AnswerControls
         {
             get
             {
-                answer_0.Text = Control.Text;
-                return answer_0;
+                answer.Text = Control.Text;
+                return answer;
             }
         }
 

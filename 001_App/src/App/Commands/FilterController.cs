@@ -34,7 +34,7 @@ namespace App.Commands
 			filterTargetSystem.Refresh();
 		}
 
-		public void SetProgress(int processId)
+		public void ShowOnlyProcess(int processId)
 		{
 			// A negative id is skipped. ApplyRules always passes ShowOnlyPID, so a negative value
 			// applies no restriction.
@@ -42,7 +42,7 @@ namespace App.Commands
 			{
 				return;
 			}
-			// "!=" keeps this key apart from SetTimeout's "Hide Process=" key, so both can exist
+			// "!=" keeps this key apart from HideProcess's "Hide Process=" key, so both can exist
 			// for one id.
 			string text = string.Format("Hide Process!={0}", processId);
 			if (undoActions.ContainsKey(text))
@@ -54,7 +54,7 @@ namespace App.Commands
 			view.AddFilterItem(text);
 		}
 
-		public void AppendLog(string hostName)
+		public void HideHost(string hostName)
 		{
 			if (string.IsNullOrEmpty(hostName))
 			{
@@ -72,7 +72,7 @@ namespace App.Commands
 			view.AddFilterItem(text);
 		}
 
-		public void ShowMessage(string path)
+		public void HidePath(string path)
 		{
 			if (string.IsNullOrEmpty(path))
 			{
@@ -88,7 +88,7 @@ namespace App.Commands
 			view.AddFilterItem(text);
 		}
 
-		public void SetTimeout(int processId)
+		public void HideProcess(int processId)
 		{
 			if (processId < 0)
 			{
@@ -104,7 +104,7 @@ namespace App.Commands
 			view.AddFilterItem(text);
 		}
 
-		public void SetFooter(string mimeType)
+		public void HideMimeType(string mimeType)
 		{
 			if (string.IsNullOrEmpty(mimeType))
 			{
@@ -120,7 +120,7 @@ namespace App.Commands
 			view.AddFilterItem(text);
 		}
 
-		public void SetTitle(string processName)
+		public void HideProcessName(string processName)
 		{
 			if (string.IsNullOrEmpty(processName))
 			{
@@ -137,7 +137,7 @@ namespace App.Commands
 			view.AddFilterItem(text);
 		}
 
-		public void SetStatus(string urlFragment)
+		public void HideUrlContaining(string urlFragment)
 		{
 			if (string.IsNullOrEmpty(urlFragment))
 			{
@@ -196,31 +196,31 @@ namespace App.Commands
 		{
 			foreach (string blockedPath in filterNowRules.BlockedPaths)
 			{
-				ShowMessage(blockedPath);
+				HidePath(blockedPath);
 			}
 			foreach (string blockedHostName in filterNowRules.BlockedHostNames)
 			{
-				AppendLog(blockedHostName);
+				HideHost(blockedHostName);
 			}
-			foreach (string item in filterNowRules.BlockedURLsContaining)
+			foreach (string urlFragment in filterNowRules.BlockedURLsContaining)
 			{
-				SetStatus(item);
+				HideUrlContaining(urlFragment);
 			}
-			foreach (string item2 in filterNowRules.BlockedMIMEs)
+			foreach (string mimeType in filterNowRules.BlockedMIMEs)
 			{
-				SetFooter(item2);
+				HideMimeType(mimeType);
 			}
 			foreach (string blockedProcessName in filterNowRules.BlockedProcessNames)
 			{
-				SetTitle(blockedProcessName);
+				HideProcessName(blockedProcessName);
 			}
 			int[] blockedPIDs = filterNowRules.BlockedPIDs;
 			for (int i = 0; i < blockedPIDs.Length; i++)
 			{
-				SetTimeout(blockedPIDs[i]);
+				HideProcess(blockedPIDs[i]);
 			}
 			// Applied last, after all hide rules.
-			SetProgress(filterNowRules.ShowOnlyPID);
+			ShowOnlyProcess(filterNowRules.ShowOnlyPID);
 		}
 	}
 }

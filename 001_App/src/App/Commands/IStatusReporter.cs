@@ -5,19 +5,19 @@ namespace App.Commands
 {
     internal interface IStatusReporter
     {
-        void SetProgress(int value);
+        void ShowOnlyProcess(int processId);
 
-        void SetTimeout(int value);
+        void HideProcess(int processId);
 
-        void ShowMessage(string text);
+        void HidePath(string path);
 
-        void AppendLog(string text);
+        void HideHost(string hostName);
 
-        void SetTitle(string text);
+        void HideProcessName(string processName);
 
-        void SetStatus(string text);
+        void HideUrlContaining(string urlFragment);
 
-        void SetFooter(string text);
+        void HideMimeType(string mimeType);
 
         void Refresh();
     }

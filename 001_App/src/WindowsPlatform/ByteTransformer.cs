@@ -82,7 +82,7 @@ namespace WindowsPlatform
 					}
 					// Only the bytes the decompressor reports are kept, which may be fewer than the
 					// header size.
-					memoryStream.Write(uncompressedBlock, 0, (int)(ulong)puiUncompressedDataSize.ToUInt32());
+					memoryStream.Write(uncompressedBlock, 0, (int)puiUncompressedDataSize.ToUInt32());
 					offset += compressedSize;
 				}
 				while (offset < data.Length);

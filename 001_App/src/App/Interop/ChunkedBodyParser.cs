@@ -76,8 +76,8 @@ namespace App.Interop
                         {
                             FiddlerApplication.DebugSpew("Reached Non-Size character '0x{0:X}'; block size is {1}", new object[2]
                             {
-                (object) byte1,
-                (object) this._chunkRemaining
+                byte1,
+                this._chunkRemaining
                             });
                             switch (byte1)
                             {
@@ -180,7 +180,7 @@ namespace App.Interop
                             if (this._chunkRemaining != 0)
                                 FiddlerApplication.Log.LogFormat("! BUG BUG BUG Expecting {0} more", new object[1]
                                 {
-                  (object)this._chunkRemaining
+                  this._chunkRemaining
                                 });
                             break;
                         }
@@ -255,11 +255,11 @@ namespace App.Interop
         /// </summary>
         private int HexValue(byte value)
         {
-            if ((int) value >= 48 && (int) value <= 57) return (int) value - 48;
-            if ((int) value >= 65 && (int) value <= 70)
-                return 10 + ((int) value - 65);
-            if ((int) value >= 97 && (int) value <= 102)
-                return 10 + ((int) value - 97);
+            if (value >= 48 && value <= 57) return value - 48;
+            if (value >= 65 && value <= 70)
+                return 10 + (value - 65);
+            if (value >= 97 && value <= 102)
+                return 10 + (value - 97);
             return -1;
         }
     }

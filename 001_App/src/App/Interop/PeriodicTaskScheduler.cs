@@ -39,7 +39,7 @@ namespace App.Interop
             }
             foreach (ScheduledTask _Task in _Tasks)
             {
-                if (Utilities.GetTickCount() > _Task.LastRunTick + (ulong)_Task.PeriodMs)
+                if (Utilities.GetTickCount() > _Task.LastRunTick + _Task.PeriodMs)
                 {
                     // Out of reach while the handler runs, so a later tick does not start it again.
                     _Task.LastRunTick = ulong.MaxValue - _Task.PeriodMs;

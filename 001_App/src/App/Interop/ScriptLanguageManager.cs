@@ -88,7 +88,7 @@ namespace App.Interop
             get
             {
                 // The fallback must equal a key in languagesByName.
-                return FiddlerApplication.Prefs.GetStringPref(LanguagePrefName, "JScript.NET");
+                return FiddlerApplication.Prefs.GetStringPref(LanguagePrefName, DefaultLanguageName);
             }
             set
             {
@@ -102,7 +102,7 @@ namespace App.Interop
         {
             if (!languagesByName.ContainsKey(ScriptLanguageInSettings))
             {
-                ScriptLanguageInSettings = "JScript.NET";
+                ScriptLanguageInSettings = DefaultLanguageName;
             }
         }
 
@@ -114,7 +114,7 @@ namespace App.Interop
             // keeps the two maps one-to-one.
             foreach (LanguageMapping mapping in new LanguageMapping[]
             {
-                new LanguageMapping(ScriptLanguage.JScript, "JScript.NET"),
+                new LanguageMapping(ScriptLanguage.JScript, JScriptName),
                 new LanguageMapping(ScriptLanguage.CSharp, CSharpName)
             })
             {

@@ -29,24 +29,24 @@ namespace App.Interop
                 _timer.Dispose();
                 return;
             }
-            ScheduledTask[] _Tasks;
+            ScheduledTask[] snapshot;
             // Handlers run on a snapshot outside the lock, so they may add or remove tasks; a task
             // removed mid-tick can still run once.
             lock (_tasks )
             {
-                _Tasks = new ScheduledTask[_tasks.Count];
-                _tasks.CopyTo(_Tasks);
+                snapshot = new ScheduledTask[_tasks.Count];
+                _tasks.CopyTo(snapshot);
             }
-            foreach (ScheduledTask _Task in _Tasks)
+            foreach (ScheduledTask task in snapshot)
             {
-                if (Utilities.GetTickCount() > _Task.LastRunTick + _Task.PeriodMs)
+                if (Utilities.GetTickCount() > task.LastRunTick + task.PeriodMs)
                 {
                     // Out of reach while the handler runs, so a later tick does not start it again.
-                    _Task.LastRunTick = ulong.MaxValue - _Task.PeriodMs;
-                    _Task.Handler();
+                    task.LastRunTick = ulong.MaxValue - task.PeriodMs;
+                    task.Handler();
                     // Taken after the handler returns, so its running time does not count toward
                     // the period.
-                    _Task.LastRunTick = Utilities.GetTickCount();
+                    task.LastRunTick = Utilities.GetTickCount();
                 }
             }
         }

@@ -14,11 +14,11 @@ namespace WindowsPlatform
 		private enum CompressorOptions : uint
 		{
 			None,
-			Option1,
-			Option2,
-			Option3,
-			Option4,
-			Option5,
+			Null,
+			MsZip,
+			Xpress,
+			XpressHuff,
+			Lzms,
 			Raw = 0x20000000u
 		}
 
@@ -43,7 +43,7 @@ namespace WindowsPlatform
 			}
 			MemoryStream memoryStream = new MemoryStream();
 			IntPtr phContext;
-			if (!CreateDecompressor(CompressorOptions.Raw | CompressorOptions.Option2 | CompressorOptions.Option1, IntPtr.Zero, out phContext))
+			if (!CreateDecompressor(CompressorOptions.Raw | CompressorOptions.Xpress, IntPtr.Zero, out phContext))
 			{
 				throw new Win32Exception(Marshal.GetLastWin32Error());
 			}

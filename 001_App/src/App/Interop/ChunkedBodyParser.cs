@@ -59,27 +59,27 @@ namespace App.Interop
                     case Fiddler.ChunkedTransferState.ReadingSize:
                     {
                         count--;
-                        byte byte1 = data[offset ++];
-                        int intB = HexValue(byte1);
-                        if (intB > -1)
+                        byte sizeByte = data[offset ++];
+                        int digit = HexValue(sizeByte);
+                        if (digit > -1)
                         {
                             // Size accumulates as hex, e.g. "1A" gives 1, then 1 * 16 + 10 = 26; a size
                             // past int.MaxValue is an error.
-                            if (this._chunkRemaining > (int.MaxValue - intB) / 16)
+                            if (this._chunkRemaining > (int.MaxValue - digit) / 16)
                             {
                                 chunkedTransferState = this._state = ChunkedTransferState.Malformed;
                                 return chunkedTransferState;
                             }
-                            this._chunkRemaining = this._chunkRemaining * 16 + intB;
+                            this._chunkRemaining = this._chunkRemaining * 16 + digit;
                         }
                         else
                         {
                             FiddlerApplication.DebugSpew("Reached Non-Size character '0x{0:X}'; block size is {1}", new object[2]
                             {
-                byte1,
+                sizeByte,
                 this._chunkRemaining
                             });
-                            switch (byte1)
+                            switch (sizeByte)
                             {
                                 // CR ends the size line.
                                 case 13:

@@ -21,10 +21,10 @@ namespace App.Interop
         public override Regex ComposeRegexMatchingSignatureOf(string methodName)
         {
             // The return type must be a single run of word characters.
-            string b = "[\\w]+";
+            string returnTypePattern = "[\\w]+";
             // methodName is inserted as regex source, unescaped. For "Main" this yields
             // public[\s]+static[\s]+[\w]+[\s]+Main[\s]*\([^()]*\).
-            return new Regex(string.Format("public{0}static{0}{1}{0}{2}{3}{4}{5}{6}", new object[] { WhitespacePattern, b, methodName, OptionalWhitespacePattern, OpenParenPattern, NonParenthesesPattern, CloseParenPattern }));
+            return new Regex(string.Format("public{0}static{0}{1}{0}{2}{3}{4}{5}{6}", new object[] { WhitespacePattern, returnTypePattern, methodName, OptionalWhitespacePattern, OpenParenPattern, NonParenthesesPattern, CloseParenPattern }));
         }
         public override string GetCodeFor(ScriptElement element)
         {

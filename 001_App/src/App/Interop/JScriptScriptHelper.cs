@@ -21,10 +21,10 @@ namespace App.Interop
         public override Regex ComposeRegexMatchingSignatureOf(string methodName)
         {
             // Optional type annotation after the parameter list, such as ": Boolean".
-            string b = string.Format("({0}:{0}[\\w]+)?", OptionalWhitespacePattern);
+            string typeAnnotationPattern = string.Format("({0}:{0}[\\w]+)?", OptionalWhitespacePattern);
             // methodName is inserted as regex source, unescaped. For "Main" this yields
             // static[\s]+function[\s]+Main[\s]*\([^()]*\)([\s]*:[\s]*[\w]+)?.
-            return new Regex(string.Format("static{0}function{0}{1}{2}{3}{4}{5}{6}", new object[] { WhitespacePattern, methodName, OptionalWhitespacePattern, OpenParenPattern, NonParenthesesPattern, CloseParenPattern, b }));
+            return new Regex(string.Format("static{0}function{0}{1}{2}{3}{4}{5}{6}", new object[] { WhitespacePattern, methodName, OptionalWhitespacePattern, OpenParenPattern, NonParenthesesPattern, CloseParenPattern, typeAnnotationPattern }));
         }
         public override string GetCodeFor(ScriptElement element)
         {

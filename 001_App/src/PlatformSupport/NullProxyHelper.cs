@@ -25,22 +25,22 @@ namespace PlatformSupport
 
 		public void Initialize()
 		{
-			throw new NotSupportedException("This method is not supported on your platform.");
+			throw new NotSupportedException(UnsupportedMessages.UnsupportedPlatformMessage);
 		}
 
 		public string GetVersion()
 		{
-			throw new NotSupportedException("This method is not supported on your platform.");
+			throw new NotSupportedException(UnsupportedMessages.UnsupportedPlatformMessage);
 		}
 
 		public void Reset()
 		{
-			throw new NotSupportedException("This method is not supported on your platform.");
+			throw new NotSupportedException(UnsupportedMessages.UnsupportedPlatformMessage);
 		}
 
 		public void SetProxy(string first, string second)
 		{
-			throw new NotSupportedException("This method is not supported on your platform.");
+			throw new NotSupportedException(UnsupportedMessages.UnsupportedPlatformMessage);
 		}
 	}
 }

@@ -33,12 +33,12 @@ namespace PlatformSupport
 
 		public virtual void TrustRootCertificate()
 		{
-			throw new NotSupportedException("This method is not supported on your platform.");
+			throw new NotSupportedException(UnsupportedMessages.UnsupportedPlatformMessage);
 		}
 
 		public virtual bool CheckEnabled()
 		{
-			throw new NotSupportedException("This method is not supported on your platform.");
+			throw new NotSupportedException(UnsupportedMessages.UnsupportedPlatformMessage);
 		}
 
 		internal void RaiseDebugSpew(string message)

@@ -8,7 +8,7 @@ namespace PlatformSupport
 		public override bool TryResolve(int port, bool includeIPv6, out int processId, out string error)
 		{
 			processId = 0;
-			error = "This method is not supported on your platform.";
+			error = UnsupportedMessages.UnsupportedPlatformMessage;
 			return false;
 		}
 
@@ -16,7 +16,7 @@ namespace PlatformSupport
 		{
 			processName = string.Empty;
 			processId = 0;
-			error = "This method is not supported on your platform.";
+			error = UnsupportedMessages.UnsupportedPlatformMessage;
 			return false;
 		}
 
@@ -31,12 +31,12 @@ namespace PlatformSupport
 
 		public override ISessionScope OpenSession(bool firstFlag, string name, bool secondFlag, bool thirdFlag)
 		{
-			throw new NotSupportedException("This method is not supported on your platform.");
+			throw new NotSupportedException(UnsupportedMessages.UnsupportedPlatformMessage);
 		}
 
 		public override byte[] ProcessBytes(byte[] data)
 		{
-			throw new NotSupportedException("This method is not supported on your platform.");
+			throw new NotSupportedException(UnsupportedMessages.UnsupportedPlatformMessage);
 		}
 
 		public override string GetSetting(int processId, string defaultValue)
@@ -46,7 +46,7 @@ namespace PlatformSupport
 
 		public override void WriteTrace(string value)
 		{
-			throw new NotSupportedException("This method is not supported on your platform.");
+			throw new NotSupportedException(UnsupportedMessages.UnsupportedPlatformMessage);
 		}
 
 		public override bool TryGetTimestamp(out ulong timestamp)

@@ -65,21 +65,21 @@ namespace BrowserDetection
                         return this.cachedBrowserName;
                     }
 
-                    string s = rk.GetValue("DetectedBrowser") as string;
+                    string browserName = rk.GetValue("DetectedBrowser") as string;
 
-                    if (string.IsNullOrEmpty(s))
+                    if (string.IsNullOrEmpty(browserName))
                     {
                         this.cachedBrowserName = string.Empty;
                         return this.cachedBrowserName;
                     }
 
-                    int index = s.LastIndexOf('.');
+                    int index = browserName.LastIndexOf('.');
                     if (index > 0)
                     {
-                        s = s.Remove(index);
+                        browserName = browserName.Remove(index);
                     }
 
-                    this.cachedBrowserName = s;
+                    this.cachedBrowserName = browserName;
                     return this.cachedBrowserName;
                 }
             }

@@ -81,10 +81,10 @@ namespace WelcomeScreen
 
             try
             {
-                string itemKey = Path.Combine(this.storageFolderPath, key);
-                if (File.Exists(itemKey))
+                string itemPath = Path.Combine(this.storageFolderPath, key);
+                if (File.Exists(itemPath))
                 {
-                    item = JsonConvert.DeserializeObject<T>(File.ReadAllText(itemKey));
+                    item = JsonConvert.DeserializeObject<T>(File.ReadAllText(itemPath));
                     return true;
                 }
             }

@@ -170,14 +170,14 @@ namespace App.Commands
 			{
 				return;
 			}
-			if (!undoActions.TryGetValue(text, out var value))
+			if (!undoActions.TryGetValue(text, out var undo))
 			{
 				return;
 			}
 			// The entry is dropped before undo runs, and Refresh is called only when a rule is
 			// removed.
 			undoActions.Remove(text);
-			value();
+			undo();
 			view.RemoveFilterItem(text);
 			Refresh();
 		}
